@@ -1,0 +1,7 @@
+namespace Facebook.Unity
+{
+    /// <summary>
+    /// Initialize delegate.
+    /// </summary>
+    public delegate void InitDelegate();
+}

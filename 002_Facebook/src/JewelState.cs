@@ -1,0 +1,8 @@
+public enum JewelState
+{
+	/// <summary>
+	/// Only two states; Idle is zero and the default.
+	/// </summary>
+	Idle,
+	Move,
+}

@@ -1,0 +1,21 @@
+using UserData;
+
+/// <summary>
+/// A currency and an amount; both are set only through the constructor.
+/// </summary>
+public class QRec
+{
+    public QRec()
+    {
+    }
+
+    public QRec(Settings.Currency type, int count)
+    {
+        Type = type;
+        Count = count;
+    }
+
+    public Settings.Currency Type { get; private set; }
+
+    public int Count { get; private set; }
+}

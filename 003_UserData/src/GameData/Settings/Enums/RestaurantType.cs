@@ -1,0 +1,10 @@
+namespace GameData.Settings.Enums
+{
+    /// <summary>
+    /// Restaurant variants; only one exists.
+    /// </summary>
+    public enum RestaurantType
+    {
+        Restaurant1
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using FullSerializer;
+using GameData.Settings;
+using Core.Serialization;
+using UnityEngine;
+using FullSerializer.Internal;
+using Utility;
+
+namespace UserData.Settings
+{
+    /// <summary>
+    /// Fair level config.
+    /// </summary>
+    [Serializable]
+    public class FairLevelConfig : LevelConfig
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using FullSerializer;
+using GameData.Settings;
+using Core.Serialization;
+using Diagnostics;
+using Core;
+
+
+namespace UserData.Settings
+{
+    /// <summary>
+    /// Device whose TimeRedeem sets how long one life takes to come back.
+    /// </summary>
+    [Serializable]
+    public class LiveRespawnDeviceConfig : DeviceConfig
+    {
+        [ShowInInspector]
+        public Duration TimeRedeem { get; set; }
+    }
+}

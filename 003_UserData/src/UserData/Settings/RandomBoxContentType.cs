@@ -1,0 +1,10 @@
+namespace UserData.Settings
+{
+    [System.Serializable]
+    public enum RandomBoxContentType
+    {
+        Keys,
+        Money,
+        Life
+    }
+}

@@ -1,0 +1,8 @@
+namespace Network.Core.Packets
+{
+    public enum PacketType
+    {
+        Client,
+        Server
+    }
+}
