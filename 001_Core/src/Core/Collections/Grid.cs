@@ -129,16 +129,21 @@ namespace Core.Collections
 
     public virtual void CopyFrom(Grid<T> source)
     {
-      // Storage is reallocated only when the sizes differ; otherwise the existing arrays are
-      // overwritten in place.
+      // Storage and the index list are rebuilt only when the sizes differ; otherwise the existing
+      // arrays are overwritten in place.
       if (m_lines != source.Lines || m_columns != source.Columns)
       {
         m_columns = source.Columns;
         m_lines = source.Lines;
         m_grid = new T[m_columns][];
+        m_indices = new List<Index2D>(m_columns * m_lines);
         for (int i = 0; i < m_columns; i++)
         {
           m_grid[i] = new T[m_lines];
+          for (int j = 0; j < m_lines; j++)
+          {
+            m_indices.Add(new Index2D(i, j));
+          }
         }
       }
       for (int i = 0; i < m_columns; i++)

@@ -106,7 +106,7 @@ namespace Core.Serialization
 
       object deserialized = null;
       fsResult result = serializer.TryDeserialize(data, objectType,
-        ref deserialized).AssertSuccess();
+        ref deserialized);
 
       if (result.Failed)
       {
