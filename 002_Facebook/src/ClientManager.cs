@@ -182,7 +182,7 @@ public class ClientManager : MonoBehaviour
 				// without being counted twice.
 				profile.Gifts.AddIfNotExists(responce.Packet.Gifts);
 				break;
-			case LoginResult.NewProfile:
+			case LoginResult.NewUser:
 				profile.Id = responce.Packet.AccountId;
 				PuzzleAnalyticsManager.Inst.SetAccountId(profile.Id);
 				profile.Gifts.AddIfNotExists(responce.Packet.Gifts);
@@ -368,7 +368,7 @@ public class ClientManager : MonoBehaviour
 					if (!rec)
 						callback.SafeInvoke(SocialLoginResult.Success);
 					break;
-				case LoginToPlatformResponce.Result.Conflict:
+				case LoginToPlatformResponce.Result.ConflictWithOther:
 					Log("Show ProfileConflictWindow");
 					var conflicted = Serializer.Deserialize<Profile>(responce.Packet.Profile);
 					conflicted.Initialize(BalanceWrapper.Inst, true, GameManager.Inst);
@@ -396,7 +396,7 @@ public class ClientManager : MonoBehaviour
 						callback.SafeInvoke(SocialLoginResult.Failed);
 					}
 					break;
-				case LoginToPlatformResponce.Result.LackData:
+				case LoginToPlatformResponce.Result.ConflictWithEmpty:
 					Log("Show NewProfileWindow");
 					
 					var popup2 = Interface.Inst.SystemUI.Show<NewProfileWindow>();
@@ -681,7 +681,8 @@ public class ClientManager : MonoBehaviour
 		{
 			var request = new ItemsRequest
 			              	{
-			              		AccountId = ProfileWrapper.Inst.Id
+			              		Platform = MainManager.Inst.SocialManager.Network.PlatformType,
+			              		To = MainManager.Inst.SocialManager.Network.Me.Id
 			              	};
 
 			var responce = new WaitPacket<ItemsResponse>();

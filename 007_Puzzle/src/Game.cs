@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Puzzle.Helpers;
-using Puzzle.Inputs;
 using Puzzle.Steps;
 
 namespace Puzzle
@@ -17,7 +16,7 @@ namespace Puzzle
         public Progress Progress { get { return m_progress; } }
         public Progress WinProgressDone { get { return m_winProgress; } }
         public float WinProgress { get { return m_data.Win.GetProgress(m_progress, m_grid); } }
-        public float FailProgress { get { return m_data.Win.GetProgress(m_progress, m_grid); } }
+        public float FailProgress { get { return m_data.Fail.GetProgress(m_progress, m_grid); } }
 
         private GameState m_state = GameState.None;
         public GameState State { get { return m_state; } }
@@ -115,11 +114,11 @@ namespace Puzzle
                     rest = -Progress.CollectedJewels[curHero];
                     Progress.CollectedJewels[curHero] = 0;
                 }
+                else
+                {
+                    break;
+                }
             }
-
-            // The leftover amount is then written to the first configured id found in the
-            // collected totals; this throws if none is present.
-            Progress.CollectedJewels[m_data.Settings.Container.GoalsSettings.VipFailCollectGoal.ConfigIds.Where(id => Progress.CollectedJewels.ContainsKey(id)).ToList()[0]] = rest;
         }
         
         public List<Step> ForceWin(int score)

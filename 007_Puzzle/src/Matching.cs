@@ -348,12 +348,12 @@ namespace Puzzle {
                     return true;
                 temp = temp[Side2D.Up];
             }
-            temp = index[Side2D.Down];
+            temp = index[Side2D.Bottom];
             while (IsNormalCell(grid, temp) && grid[temp].Id == id && grid[temp].Matchable) {
                 r++;
                 if (r == 3)
                     return true;
-                temp = temp[Side2D.Down];
+                temp = temp[Side2D.Bottom];
             }
             // i and j each take the values -1 and 0, which gives the four square corners that
             // place index inside the square.

@@ -18,18 +18,22 @@ namespace Network.Core.Logger
 
         public static void Log(object message)
         {
+            s_loggers.ForEach(c => c.Log("l:[NetLogger]: " + message));
         }
 
         public static void LogInfo(object message)
         {
+            s_loggers.ForEach(c => c.LogInfo("i:[NetLogger]: " + message));
         }
 
         public static void LogError(object message)
         {
+            s_loggers.ForEach(c => c.LogError("e:[NetLogger]: " + message));
         }
 
         public static void LogWarning(object message)
         {
+            s_loggers.ForEach(c => c.LogWarning("w:[NetLogger]: " + message));
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Puzzle.Steps
 					{
 						// Converted line boosters each get a random axis, horizontal or vertical.
 						int rand = m_chain.Random.Next (0, 2);
-						Axis2D axis = (rand == 0) ? Axis2D.Horizontal : Axis2D.Vertical;
+						Axis2D axis = (rand == 0) ? Axis2D.X : Axis2D.Y;
 						EndGrid[index] = new LineBooster (target.Id, target.BoosterId, axis);
 					}
 					else

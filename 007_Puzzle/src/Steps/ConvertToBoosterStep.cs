@@ -78,9 +78,9 @@ namespace Puzzle.Steps
 			switch (m_chain.Random.Next(0, 3))
 			{
 				case 0:
-					return new LineBooster(StartGrid[index].Id, m_chain.Data.Settings.GetCellId<LineBooster>(), Axis2D.Horizontal);
+					return new LineBooster(StartGrid[index].Id, m_chain.Data.Settings.GetCellId<LineBooster>(), Axis2D.X);
 				case 1:
-					return new LineBooster(StartGrid[index].Id, m_chain.Data.Settings.GetCellId<LineBooster>(), Axis2D.Vertical);
+					return new LineBooster(StartGrid[index].Id, m_chain.Data.Settings.GetCellId<LineBooster>(), Axis2D.Y);
 				default:
 					return new BoomBooster(StartGrid[index].Id, m_chain.Data.Settings.GetCellId<BoomBooster>(), GameBridge.JewelsSettings.BoomBoosterRadius).Default;
 			}

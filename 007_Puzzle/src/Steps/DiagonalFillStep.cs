@@ -20,7 +20,7 @@ namespace Puzzle.Steps
         /// Order matters only for the first entry; the code below never indexes this array, so
         /// changing it has no effect in the shown code.
         /// </summary>
-        private Side2D[] m_sides = new Side2D[] { Side2D.TOP, Side2D.LEFT, Side2D.RIGHT, Side2D.BOTTOM };
+        private Side2D[] m_sides = new Side2D[] { Side2D.Up, Side2D.Left, Side2D.Right, Side2D.Bottom };
 
         private int m_columns = 0;
 

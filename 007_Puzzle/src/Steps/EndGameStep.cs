@@ -1,6 +1,4 @@
 using Core.Collections;
-using Puzzle.Cards;
-using Utility.Extensions;
 using Puzzle.Cells;
 
 namespace Puzzle.Steps

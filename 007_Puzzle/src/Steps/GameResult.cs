@@ -1,12 +1,14 @@
 namespace Puzzle.Steps
 {
     /// <summary>
-    /// How a game ended: won, lost, or stopped before finishing.
+    /// How a game ended: won, lost, or stopped before finishing; AppClose is a session that the
+    /// app left open when it closed.
     /// </summary>
     public enum GameResult
     {
         Victory,
         Defeat,
-        Interrupt
+        Interrupt,
+        AppClose
     }
 }

@@ -1,6 +1,5 @@
 using Core;
 using Core.Collections;
-using Core.Log;
 using Puzzle.Cells;
 using Puzzle.Conditions;
 using Puzzle.Helpers;

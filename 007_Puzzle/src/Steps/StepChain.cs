@@ -336,7 +336,7 @@ namespace Puzzle.Steps
             while (m_mainThread && !Matching.HasMoves(this.Grid))
             {
                 AddStep(new ShuffleStep(this), allowSpawns);
-                StepHelper.ProcessGrid(this, allowSpawns, Axis2D.None);
+                StepHelper.ProcessGrid(this, allowSpawns, Axis2D.O);
             }
 
             switch (m_activator)

@@ -413,6 +413,7 @@ namespace GameData.Progress
             Wallet.InternalInitialize();
             Bonuses.InternalInitialize(this);
             Levels.InternalInitialize(balance, this);
+            Levels.FairLevels.InternalInitialize(balance, this);
             Rewards.InternalInitialize(balance);
             Lives.InternalInitialize(balance, this);
             Friends.InternalInitialize(balance);
@@ -714,6 +715,7 @@ namespace GameData.Progress
             }
         }
 
+        [fsProperty]
         private List<Prize> m_received;
         public List<Prize> Received { get { return m_received; } set { m_received = value; } }
 

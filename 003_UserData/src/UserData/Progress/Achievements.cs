@@ -4,7 +4,6 @@ using System.Linq;
 using UserData.Progress;
 using UserData.Settings;
 using Core;
-using Core.Flags;
 using Core.Serialization;
 using Core.Utility;
 using FullSerializer;

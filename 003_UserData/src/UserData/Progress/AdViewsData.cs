@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Flags;
 using Core.Serialization;
 using Core;
 using Core.Utility;

@@ -1,8 +1,6 @@
 using UserData.Settings;
 using Core.Types;
-using UserData.Inapps;
 using System;
-using Core.Flags;
 using Core.Serialization;
 using Core;
 using Core.Utility;
@@ -21,6 +19,7 @@ namespace UserData.Progress
         internal override void InternalInitialize(bool loaded = false)
         {
             base.InternalInitialize(false);
+            OnItemChangeStatus += OnItemChangeStatusHandler;
         }
 
         private void OnItemChangeStatusHandler(Item item, ItemStatus old)

@@ -71,7 +71,7 @@ namespace UserData.Progress
           // the same visitor.
           for (int i = 1; i < m_profile.Visitors.All.Count; i++)
           {
-            if (m_profile.Visitors.All[i].Status == VisitorStatus.OutOfTheClub && !m_currentCakeUsers.Contains(m_profile.Visitors.All[i]))
+            if (m_profile.Visitors.All[i].Status == VisitorStatus.Hidden && !m_currentCakeUsers.Contains(m_profile.Visitors.All[i]))
               availableVisitors.Add(m_profile.Visitors.All[i]);
           }
 

@@ -1,22 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Avatar;
-using Core.Flags;
-using Core.Localization;
 using Core.Serialization;
-using Core.Ui;
 using Core.Utility;
 using UnityEngine;
 using Core;
 using GameData.Progress;
 using GameData.Settings.Configs;
-using GameData.Windows;
 using UserData.Progress;
 using UserData.Settings;
-using Core.Ads;
-using Core.Sound;
-using GameData.Core;
 using FullSerializer;
 
 namespace UserData.Progress

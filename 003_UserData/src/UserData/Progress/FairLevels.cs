@@ -67,7 +67,7 @@ namespace UserData.Progress
 
     public override Puzzle.HelpType GetHelpTypeForLevel(Level level)
     {
-      return Puzzle.HelpType.Undefined;
+      return Puzzle.HelpType.None;
     }
 
     private void OnLevelStatusChangedHandler(Level level, LevelStatus oldStatus)

@@ -23,7 +23,7 @@ namespace UserData.Progress
   /// Base progress record for one device. Only Status is saved; Config and Balance are re-bound
   /// from the balance on every load.
   /// </summary>
-  public class Item : Progress<ItemConfig>
+  public class Item : GameData.Progress.Progress<ItemConfig>
   {
     protected Profile m_profile = null;
     private ItemStatus m_status;

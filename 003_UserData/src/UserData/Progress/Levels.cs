@@ -141,13 +141,13 @@ namespace UserData.Progress {
 		public virtual HelpType GetHelpTypeForLevel (Level level) {
 			if (Current == null) { return HelpType.None; }
 			// Near the end of the list, with fewer than two levels after the current one, help is
-			// always Last.
-			if (CurrentIndex + 2 >= All.Count) { return HelpType.Last; }
+			// always Interfere.
+			if (CurrentIndex + 2 >= All.Count) { return HelpType.Interfere; }
 			if (level.Status == LevelStatus.Cleard) { return HelpType.None; }
-			if (level.Config.LifesRequired == 0) { return HelpType.Recipes; }
-			// Attempts within the required lives get Last help; more attempts get Recipes.
-			if (level.Attempts <= level.LifesRequired) { return HelpType.Last; }
-			else { return HelpType.Recipes; }
+			if (level.Config.LifesRequired == 0) { return HelpType.Help; }
+			// Attempts within the required lives get Interfere; more attempts get Help.
+			if (level.Attempts <= level.LifesRequired) { return HelpType.Interfere; }
+			else { return HelpType.Help; }
 		}
 
 		private void NewPurchaseHandler(string key) {

@@ -51,14 +51,14 @@ namespace UserData.Progress
 				{
 					switch (finishType)
 					{
-						case GameResult.Good:
-						case GameResult.Bad:
+						case GameResult.Victory:
+						case GameResult.Defeat:
 						Level.Attempts++;
 						break;
 					}
 				}
 
-				if (finishType == GameResult.Good && Level.Config.RandomBoxChance>0 && progress.RandomBoxId > 0)
+				if (finishType == GameResult.Victory && Level.Config.RandomBoxChance>0 && progress.RandomBoxId > 0)
 				{
 					profile.Tutorial[TutorialType.EggGained] = true;
 				}
@@ -73,7 +73,7 @@ namespace UserData.Progress
 
 				switch (finishType)
 				{
-					case GameResult.Good:
+					case GameResult.Victory:
 						if (Level.Status != LevelStatus.Cleard)
 						{
 							profile.AchievementsData.Increment(AchievementType.Visitors);
@@ -146,7 +146,7 @@ namespace UserData.Progress
 							Level.BestScore = achieved;
 						}						
 						break;
-					case GameResult.Bad:
+					case GameResult.Defeat:
 						// On a loss, a critic-level bonus not yet paid for the last played level
 						// is paid once. Then its visitors are removed.
 						if (!profile.Levels.AllCleared && profile.Levels.PrevLevelId == Level.ConfigId &&
@@ -164,7 +164,7 @@ namespace UserData.Progress
 							profile.Visitors.All.RemoveAll(c=>c.Level.ConfigId==Level.ConfigId);
 						}
 						break;
-					case GameResult.Overtime:
+					case GameResult.Interrupt:
 						if (!profile.Levels.AllCleared && profile.Levels.PrevLevelId == Level.ConfigId &&
 						    !profile.Levels.PrevLevelRewardWasPayed)
 						{
@@ -184,7 +184,7 @@ namespace UserData.Progress
 				}
 
 				if (progress != null && !progress.RandomBoxCanBeCreated && progress.RandomBoxId > 0 &&
-				    finishType == GameResult.Good)
+				    finishType == GameResult.Victory)
 				{
 					Level.GotEgg = true;
 				}
@@ -198,7 +198,7 @@ namespace UserData.Progress
 		{
 			profile.Tutorial.IsEnabled = true;
 
-			if (finishType == GameResult.Good && Level.Config.RandomBoxChance > 0 && progress.RandomBoxId > 0)
+			if (finishType == GameResult.Victory && Level.Config.RandomBoxChance > 0 && progress.RandomBoxId > 0)
 			{
 				profile.Tutorial[TutorialType.EggGained] = true;
 			}
@@ -213,7 +213,7 @@ namespace UserData.Progress
 
 			switch (finishType)
 			{
-				case GameResult.Good:
+				case GameResult.Victory:
 					if (Level.Status != LevelStatus.Cleard && Level.Config.IsCritic)
 					{
 						profile.Wallet[Currency.Coins] += Level.Config.CoinsForCrictic;
@@ -225,10 +225,10 @@ namespace UserData.Progress
 
 					Level.Status = LevelStatus.Cleard;
 					break;
-				case GameResult.Bad:
+				case GameResult.Defeat:
 					profile.Levels.FairLevels.Fail();
 					break;
-				case GameResult.Overtime:
+				case GameResult.Interrupt:
 					// An overtime with no turns made does not count as a fail.
 					if (progress != null && progress.Turn > 0)
 					{
@@ -237,7 +237,7 @@ namespace UserData.Progress
 					break;
 			}
 
-			if (progress != null && !progress.RandomBoxCanBeCreated && progress.RandomBoxId > 0 && finishType == GameResult.Good)
+			if (progress != null && !progress.RandomBoxCanBeCreated && progress.RandomBoxId > 0 && finishType == GameResult.Victory)
 			{
 				Level.GotEgg = true;
 			}

@@ -60,6 +60,7 @@ namespace UserData.Progress
         #endregion
 
         #region private fields
+        [FullSerializer.fsProperty]
         private VisitorStatus    m_status = VisitorStatus.Spawned;
         #endregion
     }

@@ -40,8 +40,8 @@ namespace UserData.Progress
         internal void InternalInitialize()
         {
             // Loaded Money entries need their handlers reattached; without this their changes are
-            // not reported.
-            Moneys.ForEach(c => c.OnMoneyCountChanged += OnMoneyChangedHandler);
+            // not reported. Entries made by GetMoney already have it, so it is not attached twice.
+            Moneys.ForEach(c => { c.OnMoneyCountChanged -= OnMoneyChangedHandler; c.OnMoneyCountChanged += OnMoneyChangedHandler; });
         }
         internal Money GetMoney(Currency currency)
         {

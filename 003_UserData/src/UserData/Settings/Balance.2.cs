@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Core.Flags;
 using Core.Serialization;
 using Core.Types;
 using UserData.Progress;
 using GameData.Settings.Configs;
-using GameData.Core;
 using Core;
-using Core.Math;
-using Core.Ads;
-using UserData.Inapps;
 using GameData.Progress;
 using FullSerializer;
 
@@ -162,12 +157,8 @@ namespace UserData.Settings
         public Duration FirstPurchaseBonusDuration { get { return Actions[InappActionType.FirstPurchase].Duration; } }
         public int EveryPackageBonusMultiplier { get { return Actions[InappActionType.OneTimeEveryInappBonus].MoneyMultiplyer; } }
 
-        /// <summary>
-        /// Reads the OneTimeEveryInappBonus entry, not the RealGift entry, despite the property
-        /// name.
-        /// </summary>
-        public bool RealGiftActionEnable { get { return Actions[InappActionType.OneTimeEveryInappBonus].Enable; } }
-        public Duration RealGiftActionDuration { get { return Actions[InappActionType.OneTimeEveryInappBonus].Duration; } }
+        public bool RealGiftActionEnable { get { return Actions[InappActionType.RealGift].Enable; } }
+        public Duration RealGiftActionDuration { get { return Actions[InappActionType.RealGift].Duration; } }
 
         [ShowInInspector]
         public Group Group0To1 { get; set; }

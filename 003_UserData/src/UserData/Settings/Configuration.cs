@@ -3,14 +3,11 @@ using FullSerializer;
 using UnityEngine;
 using Utility;
 using GameData.Settings;
-using GameData.SnallBoard.GameLogic;
 using Puzzle.Conditions;
 using Core;
 using Core.Serialization;
 using System.Linq.Expressions;
-using Diagnostics;
 using GameData.Progress;
-using GameData.Attributes;
 using GameData;
 
 namespace UserData.Settings

@@ -3,7 +3,6 @@ using FullSerializer;
 using GameData.Settings;
 using Core.Serialization;
 using UnityEngine;
-using FullSerializer.Internal;
 using Utility;
 
 namespace UserData.Settings

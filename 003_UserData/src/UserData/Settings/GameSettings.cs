@@ -4,8 +4,6 @@ using System.Linq;
 using Core;
 using Core.Serialization;
 using GameData;
-using GameData.Attributes;
-using GameData.SnallBoard;
 using Puzzle.Conditions;
 using Utility;
 using GameData.Settings;

@@ -1,7 +1,6 @@
 using System;
 using FullSerializer;
 using GameData.Settings;
-using GameData.SnallBoard.GameLogic;
 using System.Collections.Generic;
 using System.Linq;
 using Core;

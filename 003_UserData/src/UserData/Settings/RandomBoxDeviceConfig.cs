@@ -2,7 +2,6 @@ using System;
 using FullSerializer;
 using GameData.Settings;
 using Core.Serialization;
-using Diagnostics;
 using Core;
 
 namespace UserData.Settings

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Core;
 using Core.Serialization;
 using GameData;
-using GameData.Attributes;
-using GameData.SnallBoard;
 using Puzzle.Conditions;
 using Utility;
 using GameData.Settings;

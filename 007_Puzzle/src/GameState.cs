@@ -1,0 +1,9 @@
+namespace Puzzle
+{
+    public enum GameState
+    {
+        None,
+        Run,
+        End
+    }
+}
