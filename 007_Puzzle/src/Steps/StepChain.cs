@@ -331,9 +331,9 @@ namespace Puzzle.Steps
 
             StepHelper.CheckChocoCapture(this, allowSpawns);
 
-            // Only the main thread reshuffles. Without moves the loop keeps going, but a shuffle
-            // with no moves forces a fail in AddStep.
-            while (m_mainThread && !Matching.HasMoves(this.Grid))
+            // Only the main thread reshuffles. A shuffle that leaves no move forces a fail in
+            // AddStep, which ends the loop.
+            while (m_mainThread && !Matching.HasMoves(this.Grid) && !m_data.Fail.ForceDone)
             {
                 AddStep(new ShuffleStep(this), allowSpawns);
                 StepHelper.ProcessGrid(this, allowSpawns, Axis2D.O);
