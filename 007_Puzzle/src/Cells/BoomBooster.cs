@@ -7,55 +7,22 @@ namespace Puzzle.Cells
     /// Clears the square of the given radius around itself; radius 0 reaches nothing but the
     /// centre, which the booster never returns.
     /// </summary>
-    public class BoomBooster : IBoosterCell
+    public class BoomBooster : BoosterCell
     {
-        private readonly int m_id;
-        private readonly int m_boosterId;
         private readonly int m_radius;
 
-        public int Id
+        public override IBoosterCell Default
         {
-            get { return m_id; }
-        }
-
-        public int BoosterId
-        {
-            get { return m_boosterId; }
-        }
-
-        public bool Matchable
-        {
-            get { return true; }
-        }
-
-        public bool Movable
-        {
-            get { return true; }
-        }
-
-        public bool Auto
-        {
-            get { return false; }
-        }
-
-        public ICell Activated
-        {
-            get { return Cell.Empty; }
-        }
-
-        public IBoosterCell Default
-        {
-            get { return new BoomBooster(m_id, m_boosterId, m_radius); }
+            get { return new BoomBooster(Id, BoosterId, m_radius); }
         }
 
         public BoomBooster(int colourId, int boosterId, int radius)
+            : base(colourId, boosterId)
         {
-            m_id = colourId;
-            m_boosterId = boosterId;
             m_radius = radius;
         }
 
-        public List<Index2D> Activate(CellGrid grid, Index2D index)
+        public override List<Index2D> Activate(CellGrid grid, Index2D index)
         {
             List<Index2D> result = new List<Index2D>();
             for (int i = index.I - m_radius; i <= index.I + m_radius; i++)
@@ -71,11 +38,6 @@ namespace Puzzle.Cells
             }
 
             return result;
-        }
-
-        public override string ToString()
-        {
-            return m_id.ToString();
         }
     }
 }

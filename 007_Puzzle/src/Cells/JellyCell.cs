@@ -4,47 +4,18 @@ namespace Puzzle.Cells
     /// Jelly under a cell, kept in CellGrid.JellyLayer. It loses a layer when the cell above it is
     /// cleared.
     /// </summary>
-    public class JellyCell : ICell, ILayeredCell
+    public class JellyCell : LayeredCell
     {
         public const string Name = "Jelly";
 
-        private readonly int m_id;
-        private readonly int m_layers;
-
-        public int Id
-        {
-            get { return m_id; }
-        }
-
-        public bool Matchable
-        {
-            get { return false; }
-        }
-
-        public bool Movable
-        {
-            get { return false; }
-        }
-
-        public int LayerCounter
-        {
-            get { return m_layers; }
-        }
-
         public JellyCell(int id, int layers)
+            : base(id, layers)
         {
-            m_id = id;
-            m_layers = layers;
         }
 
-        public ICell DestroyLayer()
+        protected override ICell WithLayers(int layers)
         {
-            return m_layers > 1 ? new JellyCell(m_id, m_layers - 1) : null;
-        }
-
-        public override string ToString()
-        {
-            return m_id.ToString();
+            return new JellyCell(Id, layers);
         }
     }
 }
