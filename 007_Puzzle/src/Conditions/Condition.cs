@@ -11,17 +11,10 @@ namespace Puzzle.Conditions
     public abstract class Condition
     {
         protected readonly Settings m_settings;
-        private readonly ConditionType m_type;
-
-        public ConditionType Type
-        {
-            get { return m_type; }
-        }
 
         protected Condition(Settings settings, ConditionType type)
         {
             m_settings = settings;
-            m_type = type;
         }
 
         public abstract int StartSteps { get; }
