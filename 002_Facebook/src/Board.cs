@@ -8,14 +8,12 @@ using System.Collections.Generic;
 using UserData.Progress;
 using System.Linq;
 using Puzzle.Steps;
-using Game.Scripts.Matr_Social_Interface.HUD;
 using Core.Utility;
 using GameData.Progress;
 using Core.Collections;
 using Puzzle.Conditions;
 using UserData.Settings;
 using UserData;
-using ModestTree;
 
 public class Board : Bundle
 {

@@ -103,7 +103,7 @@ class DevToDevPlatform : AnalyticsPlatform
 
     public override void ContentSharingEvent(Dictionary<string, object> parameters)
     {
-		Analytics.SocialNetworkPost(SocialNetwork.Facebook, (string)parameters["Content Type"]);
+		Analytics.SocialNetworkPost(DevToDev.SocialNetwork.Facebook, (string)parameters["Content Type"]);
 
         base.ContentSharingEvent(parameters);
     }

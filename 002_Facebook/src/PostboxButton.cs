@@ -1,5 +1,4 @@
 using System.Collections;
-using Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -43,7 +43,7 @@ public class PostboxWindowRealGiftMessageElement : MonoBehaviour, IPostWindowMes
         // With no zip code the server is not asked, and the element goes straight to asking for
         // address data.
         if (string.IsNullOrEmpty(ProfileWrapper.Inst.Addresses.CurrentAddress.ZipCode)) {
-            OnPurchaseStatusHandler(PurchaseStatus.PendingVerification);
+            OnPurchaseStatusHandler(PurchaseStatus.NeedClarification);
         } else {
             SetToDefault();
             // The handler subscribes on every Init with an address, and this class never
@@ -81,7 +81,7 @@ public class PostboxWindowRealGiftMessageElement : MonoBehaviour, IPostWindowMes
                 m_button.SetActive(false);
                 m_title.text = LocalizationManager.Instance.GetString("rg_proc_t");
                 break;
-            case PurchaseStatus.PendingVerification:
+            case PurchaseStatus.NeedClarification:
                 m_button.SetActive(true);
                 m_title.text = LocalizationManager.Instance.GetString("rg_data_t");
                 m_buttonText.text = LocalizationManager.Instance.GetString("rg_data_but");
@@ -99,7 +99,7 @@ public class PostboxWindowRealGiftMessageElement : MonoBehaviour, IPostWindowMes
         // is hidden, so it only acts on the two cases below.
         Interface.Inst.PostboxWindow.Hide();
         switch(m_status) {
-            case PurchaseStatus.PendingVerification:
+            case PurchaseStatus.NeedClarification:
                 PopupManager.Inst.ShowPopup(BalanceWrapper.Inst.Settings.General.PopupSettings.AddressVerificationPopup, null);
                 break;
             case PurchaseStatus.Confirmed:

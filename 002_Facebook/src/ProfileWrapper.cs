@@ -8,14 +8,12 @@ using System.Collections.Generic;
 using System.Threading;
 
 using GameData.Progress;
-using GameData.DevCheats;
 
 using Core.Serialization;
 using Core.Utility;
 
 using UserData.Progress;
 using UserData.Settings;
-using Core.Tweaks;
 
 /// <summary>
 /// Static owner of the single Profile. Progress lives in profile.json, and profile_rsv.json holds

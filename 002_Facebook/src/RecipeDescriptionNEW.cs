@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Core.NetCom;
 using GameData.Progress;
 using UnityEngine;
-using Core.iTween;
 using Core.Utility;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

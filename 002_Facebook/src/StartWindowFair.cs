@@ -7,7 +7,6 @@ using GameData.Progress;
 using UserData.Settings;
 using UserData.Progress;
 using UserData;
-using UI.Controls;
 
 public class StartWindowFair : StartWindow
 {

@@ -7,12 +7,9 @@ using GameData.Progress;
 using UserData.Progress;
 using UserData.Settings;
 using System.Collections;
-using GameData.Extensions;
-using Core.Networking;
 using System.Collections.Generic;
 using System.Linq;
 using Puzzle.Steps;
-using GameData.Return.Interfaces;
 
 public class VipGameHud : Interface.Part
 {

@@ -1,13 +1,18 @@
-// Stands in for the Unity engine's UnityEngine.Debug (the console log): it prints.
+// Stands in for the Unity engine's UnityEngine.Debug (the console log): it prints, messages to standard output, warnings and errors to standard error.
 using System;
 
 namespace UnityEngine
 {
     public static class Debug
     {
+        public static void Log(object message) { Console.Out.WriteLine(message); }
+        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogErrorFormat(string format, params object[] args)
         {
             Console.Error.WriteLine(format, args);
         }
+        public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
     }
 }
