@@ -34,13 +34,13 @@ public class AboutRandomBoxWindow : Interface.Part
 			{
                 switch (types[i])
                 {
-                case RandomBoxContentType.Medals:
-                    m_icon[index].sprite = SingleBehaviour<Interface>.Inst.Icons.GetSprite(Currency.Medals);
+                case RandomBoxContentType.Keys:
+                    m_icon[index].sprite = SingleBehaviour<Interface>.Inst.Icons.GetSprite(Currency.Keys);
                     break;
-                case RandomBoxContentType.Lives:
+                case RandomBoxContentType.Life:
                     m_icon[index].sprite = SingleBehaviour<Interface>.Inst.Icons.LifeSprite;
                     break;
-                case RandomBoxContentType.Coins:
+                case RandomBoxContentType.Money:
                     m_icon[index].sprite = SingleBehaviour<Interface>.Inst.Icons.GetSprite(Currency.Coins);
                     break;
                 }
@@ -92,15 +92,15 @@ public class AboutRandomBoxWindow : Interface.Part
                 {
                     switch (types[i])
                     {
-                        case RandomBoxContentType.Medals:
-                            ProfileWrapper.Inst.Wallet[Currency.Medals] += m_config.Contents[i];
+                        case RandomBoxContentType.Keys:
+                            ProfileWrapper.Inst.Wallet[Currency.Keys] += m_config.Contents[i];
 							PuzzleAnalyticsManager.Inst.RewardGain("Medals", "Currency", m_config.Contents[i], "Egg");
                             break;
-                        case RandomBoxContentType.Lives:
-                            ProfileWrapper.Inst.Lives.AddLives(LiveType.BoughtLive, m_config.Contents[i]);
+                        case RandomBoxContentType.Life:
+                            ProfileWrapper.Inst.Lives.AddLives(LiveType.FromEgg, m_config.Contents[i]);
                             PuzzleAnalyticsManager.Inst.RewardGain("Lives", "Lives", m_config.Contents[i], "Egg");
                             break;
-                        case RandomBoxContentType.Coins:
+                        case RandomBoxContentType.Money:
                             ProfileWrapper.Inst.Wallet[Currency.Coins] += m_config.Contents[i];
                             PuzzleAnalyticsManager.Inst.RewardGain("Coins", "Currency", m_config.Contents[i], "Egg");
                             break;

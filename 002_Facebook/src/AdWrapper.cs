@@ -18,7 +18,7 @@ public class AdWrapper
 
     public static void Init()
     {
-        s_adPlatforms = new List<IAdPlatform>();
+        s_adPlatforms = new List<IAdPlatform> { new GoogleMobiLeAdsAdPlatform(), new AdColonyAdPlatform(), new VungleAdPlatform() };
 
         s_abTestAdEnable = MixpanelWrapper.GetTweak("AdEnable", true);
 
@@ -58,6 +58,7 @@ public class AdWrapper
     public static void ShowVideo(string from, Type adPlatformType, Action<bool> handler)
     {
         IAdPlatform platform = s_adPlatforms.First(a => a.GetType() == adPlatformType);
+        VideoWasViewed += handler;
         platform.ShowVideo();
     }
 

@@ -82,7 +82,7 @@ public class AddLivesPopup : Popup
 	{
 		base.Show();
 
-		m_liveCost = new Money(Currency.Money);
+		m_liveCost = new Money(Currency.Coins);
 		m_liveCost.Count = (BalanceWrapper.Inst.Settings.General.LiveCoust);
 		m_moneyCount.text = BalanceWrapper.Inst.Settings.General.LiveCoust.ToString();
 
@@ -129,7 +129,7 @@ public class AddLivesPopup : Popup
 		if (ProfileWrapper.Inst.Lives.IsInvulnerabilityMode)
 		{
 			m_lifeEndless.SetActive(true);
-			m_lifeEndless.SetActive(true);
+			m_endlessBlock.SetActive(true);
 
 			m_liveText.gameObject.SetActive(false);
 			m_livesFull.SetActive(false);
@@ -222,9 +222,9 @@ public class AddLivesPopup : Popup
 		if (ProfileWrapper.Inst.Wallet.HasMoneyForPrice(m_liveCost)) 
 		{
 			ProfileWrapper.Inst.Wallet.RemoveMoney(m_liveCost);
-			ProfileWrapper.Inst.Lives.AddLives(LiveType.Quest, BalanceWrapper.Inst.Settings.General.LivesMax);
+			ProfileWrapper.Inst.Lives.AddLives(LiveType.Bought, BalanceWrapper.Inst.Settings.General.LivesMax);
 			
-			PuzzleAnalyticsManager.Inst.InGameSpendings("Lives", "Lives", BalanceWrapper.Inst.Settings.General.LivesMax, Currency.Money, m_liveCost.Count);
+			PuzzleAnalyticsManager.Inst.InGameSpendings("Lives", "Lives", BalanceWrapper.Inst.Settings.General.LivesMax, Currency.Coins, m_liveCost.Count);
 
 			base.HideOk();
 		}

@@ -175,11 +175,11 @@ public class AddMovesWindow : Popup
         m_addMovesBlock.SetActive(true);
         m_redeemBarBlock.SetActive(false);
 
-        m_cost = new Money(Currency.Diamonds);
+        m_cost = new Money(Currency.Dimonds);
         // The cost always comes from balance settings, so the label, the wallet check and the
         // deduction agree as long as the setting does not change while the window is open.
         m_cost.Count = BalanceWrapper.Inst.Settings.General.Board.FiveMovesCost;
-        m_diamondIcon.sprite = InterfaceHelper.GetSprite(Currency.Diamonds);
+        m_diamondIcon.sprite = InterfaceHelper.GetSprite(Currency.Dimonds);
         m_costLabel.text = m_cost.Count.ToString();
         m_levelNumber.text = GameManager.Inst.Board.Data.Level.Config.GetLevelNumber();
         m_moneyText.text = "+5 " + LocalizationManager.Instance.GetString("plus_5_turns");
@@ -192,10 +192,10 @@ public class AddMovesWindow : Popup
         m_addMovesBlock.SetActive(false);
         m_redeemBarBlock.SetActive(true);
 
-        m_cost = new Money(Currency.Diamonds);
+        m_cost = new Money(Currency.Dimonds);
         // Redeeming the bar reuses the five-moves price. No separate cost is read.
         m_cost.Count = BalanceWrapper.Inst.Settings.General.Board.FiveMovesCost;
-        m_diamondIcon.sprite = InterfaceHelper.GetSprite(Currency.Diamonds);
+        m_diamondIcon.sprite = InterfaceHelper.GetSprite(Currency.Dimonds);
         m_costLabel.text = m_cost.Count.ToString();
         m_levelNumber.text = GameManager.Inst.Board.Data.Level.Config.GetLevelNumber();
         m_moneyText.text = LocalizationManager.Instance.GetString("minus_half_critic");
@@ -214,8 +214,8 @@ public class AddMovesWindow : Popup
             {
 				// The deduction is saved before the window hides and the game resumes, so the
 				// purchase is kept even if play ends straight after.
-				ProfileWrapper.Inst.Wallet[Currency.Diamonds] -= BalanceWrapper.Inst.Settings.General.Board.FiveMovesCost;
-				PuzzleAnalyticsManager.Inst.InGameSpendings("Moves", "Moves", 5, Currency.Diamonds, m_cost.Count, -1);
+				ProfileWrapper.Inst.Wallet[Currency.Dimonds] -= BalanceWrapper.Inst.Settings.General.Board.FiveMovesCost;
+				PuzzleAnalyticsManager.Inst.InGameSpendings("Moves", "Moves", 5, Currency.Dimonds, m_cost.Count, -1);
 				PuzzleAnalyticsManager.Inst.AddBonus("extra_turn");
                 ProfileWrapper.Save();
                 HideOk();
@@ -250,7 +250,7 @@ public class AddMovesWindow : Popup
         if (ProfileWrapper.Inst.Wallet.HasMoneyForPrice(m_cost))
         {
             // In this branch the deduction is not followed by ProfileWrapper.Save().
-            ProfileWrapper.Inst.Wallet[Currency.Diamonds] -= m_cost.Count;
+            ProfileWrapper.Inst.Wallet[Currency.Dimonds] -= m_cost.Count;
             HideOk();
             GameManager.Inst.EndGameUnpause(true);
         }
@@ -271,7 +271,7 @@ public class AddMovesWindow : Popup
     public override void HideCancel()
     {
         base.HideCancel();
-        PuzzleAnalyticsManager.Inst.LogNumberCombinations(GameResult.Fail);
+        PuzzleAnalyticsManager.Inst.LogNumberCombinations(GameResult.Defeat);
         GameManager.Inst.EndGameUnpause(false);
     }
 
@@ -347,10 +347,10 @@ public class AddMovesWindow : Popup
         {
             switch (conditionType)
             {
-                case ConditionType.CollectJewels:
+                case ConditionType.Collect:
 
                     // One goal slot is filled per collect goal with a positive count. A single
-                    // CollectJewels condition can therefore take several slots.
+                    // Collect condition can therefore take several slots.
                     foreach(CollectGoal collectGoal in GameManager.Inst.Board.Data.Settings.GoalsSettings.CollectGoals)
                     {
                         if(collectGoal.Count > 0)
@@ -385,7 +385,7 @@ public class AddMovesWindow : Popup
 
         m_goals[currentGoalIndex].gameObject.SetActive(true);
 
-        if(conditionType == ConditionType.CollectJewels)
+        if(conditionType == ConditionType.Collect)
         {
             m_goals[currentGoalIndex].Init(collectGoal, GameManager.Inst.Board);
         }
@@ -425,7 +425,7 @@ public class AddMovesWindow : Popup
         {
             return false;
         }
-        if (conditionType == ConditionType.Scores)
+        if (conditionType == ConditionType.Score)
         {
             return false;
         }

@@ -30,7 +30,7 @@ public class AnalyticsManager : MonoBehaviour
 		// lifetime.
 		m_platforms.Add( gameObject.AddComponent<AppsFlyerPlatform>() );
 		m_platforms.Add( gameObject.AddComponent<FBPlatform>() );
-		m_platforms.Add( gameObject.AddComponent<FBPlatform>() );		
+		m_platforms.Add( gameObject.AddComponent<MixPanelPlatform>() );		
 		m_platforms.Add( gameObject.AddComponent<CBPlatform>() );
 		m_platforms.Add( gameObject.AddComponent<GooglePlayServicesAnalyticsPlatform>() );
 		m_platforms.Add( gameObject.AddComponent<DevToDevPlatform>() );

@@ -64,7 +64,7 @@ public class Board : Bundle
     private float m_idleTime;
 
     private List<Index2D> m_replacedJewel = new List<Index2D>();
-    private BonusType m_bonusType = BonusType.ExtraTurn;
+    private BonusType m_bonusType = BonusType.PlusNFriendSteps;
     
     private bool m_firstJewelDestroyed;
 
@@ -237,7 +237,7 @@ public class Board : Bundle
     public void RestoreGame(int count, AddMovesType addMovesType)
     {
         // An ad-style restore clears the help type before turns are added.
-        if(addMovesType == AddMovesType.LikeAd)
+        if(addMovesType == AddMovesType.Ads)
         {
             Data.Settings.HelpType = HelpType.None;
         }
@@ -640,13 +640,13 @@ public class Board : Bundle
     {
         HideHelpArrow();
 
-        if (result == GameResult.Win)
+        if (result == GameResult.Victory)
         {
             StartHappyAnimation();
 
             if (!InvulnerabilityMode)
             {
-                ProfileWrapper.Inst.Lives.AddLives(LiveType.Free);
+                ProfileWrapper.Inst.Lives.AddLives(LiveType.Restore);
             }
             if(ProfileWrapper.Inst.Popups.IsRateLater)
             {
@@ -665,7 +665,7 @@ public class Board : Bundle
                 ProfileWrapper.Inst.Levels.FairLevels.RestoreIndex();
             }
         }
-        else if (result == GameResult.Fail)
+        else if (result == GameResult.Defeat)
         {
             StartSadAnimation();
 
@@ -678,11 +678,11 @@ public class Board : Bundle
                 GameManager.Inst.LevelFalled.Add(Data.Level.ConfigId, 0);
             }
         }
-        else if(result == GameResult.Exit)
+        else if(result == GameResult.Interrupt)
         {
             if (Data.TurnBalance == config.Turns && !InvulnerabilityMode)
             {
-                ProfileWrapper.Inst.Lives.AddLives(LiveType.Free);
+                ProfileWrapper.Inst.Lives.AddLives(LiveType.Restore);
             }
         }
         // Set after the result handling so that ProcessSteps, when it finishes, leaves the board
@@ -698,7 +698,7 @@ public class Board : Bundle
             m_data.BestScore = m_data.CurrStatistics.Score;
         }
 
-        m_data.Recipe = null;
+        m_data.Recipe = ProfileWrapper.Inst.Recipes[m_data.Level];
 
         NewGame();
     }
@@ -793,29 +793,29 @@ public class Board : Bundle
             switch (category)
             {
                 case BonusType.OneTypeKiller:
-                case BonusType.Candy:
-                case BonusType.Hummer:
-                case BonusType.Replace:
+                case BonusType.CandyBoomb:
+                case BonusType.HummerBonus:
+                case BonusType.ReplaceBonus:
                     State = BoardState.WaitForDestroy;
                     break;
-                case BonusType.ExtraTurn:
-                    // ExtraTurn spends every owned extra turn at once: the full count is added to
-                    // all three turn counters, then the count is set to 0.
+                case BonusType.PlusNFriendSteps:
+                    // PlusNFriendSteps (extra turns) spends every owned extra turn at once: the full
+                    // count is added to all three turn counters, then the count is set to 0.
                     m_data.TurnBalance += ProfileWrapper.Inst.Bonuses[m_bonusType].Count;
                     m_game.Progress.AddTurns(ProfileWrapper.Inst.Bonuses[m_bonusType].Count);
                     TurnCondition turnCond = m_game.GameData.Fail.GetCondition<TurnCondition>();
-                    turnCond.AddTurns(ProfileWrapper.Inst.Bonuses[m_bonusType].Count, AddMovesType.BuyFromGame);
+                    turnCond.AddTurns(ProfileWrapper.Inst.Bonuses[m_bonusType].Count, AddMovesType.Money);
                     ActionUtility.SafeInvoke(OnNextTurn, m_data.TurnBalance);
                     ProfileWrapper.Inst.Bonuses[m_bonusType].Count = 0;
-                    UnselectBonuses(BonusType.ExtraTurn);
+                    UnselectBonuses(BonusType.PlusNFriendSteps);
                     break;
-                case BonusType.Napkin:
+                case BonusType.DestroyRandomJewels:
                     // Napkin needs no target tap. It starts straight away and uses one charge.
                     StartCoroutine(ProcessSteps(m_game.DestroyRandomJewels(BalanceWrapper.Inst.Settings.General.RandomJewelsCount)));
                     PuzzleAnalyticsManager.Inst.BonusUsage(m_bonusType);
                     ProfileWrapper.Inst.Bonuses[m_bonusType].Count--;
                     UpdateBonuses();
-                    UnselectBonuses(BonusType.ExtraTurn);
+                    UnselectBonuses(BonusType.PlusNFriendSteps);
                     if (!m_firstJewelDestroyed)
                     {
                         if(GameManager.Inst.Board.Data.Level.Config is FairLevelConfig)
@@ -830,7 +830,7 @@ public class Board : Bundle
         }
         else 
         {
-            if (m_bonusType == BonusType.Replace)
+            if (m_bonusType == BonusType.ReplaceBonus)
             {
                 foreach (Index2D index in m_replacedJewel)
                 {
@@ -840,7 +840,7 @@ public class Board : Bundle
                 m_replacedJewel.Clear();
             }
             State = BoardState.Idle;
-            UnselectBonuses(BonusType.ExtraTurn);
+            UnselectBonuses(BonusType.PlusNFriendSteps);
         }
     }
 
@@ -943,7 +943,7 @@ public class Board : Bundle
         ProfileWrapper.Inst.Bonuses[m_bonusType].Count--;
 
         UpdateBonuses();
-        UnselectBonuses(BonusType.ExtraTurn);
+        UnselectBonuses(BonusType.PlusNFriendSteps);
         
         if (!m_firstJewelDestroyed)
         {
@@ -1034,7 +1034,7 @@ public class Board : Bundle
                         StartCoroutine(OneTypeKillerAnimation(toDestroy));
 
                         UpdateBonuses();
-                        UnselectBonuses(BonusType.ExtraTurn);
+                        UnselectBonuses(BonusType.PlusNFriendSteps);
                         if (!m_firstJewelDestroyed)
                         {
                             if(GameManager.Inst.Board.Data.Level.Config is FairLevelConfig)
@@ -1045,7 +1045,7 @@ public class Board : Bundle
                         }
                         break;
 
-                    case BonusType.Hummer:
+                    case BonusType.HummerBonus:
 
                         PuzzleAnalyticsManager.Inst.BonusUsage(m_bonusType);
 
@@ -1056,7 +1056,7 @@ public class Board : Bundle
                         ProfileWrapper.Inst.Bonuses[m_bonusType].Count--;
 
                         UpdateBonuses();
-                        UnselectBonuses(BonusType.ExtraTurn);
+                        UnselectBonuses(BonusType.PlusNFriendSteps);
                         if (!m_firstJewelDestroyed)
                         {
                             if(GameManager.Inst.Board.Data.Level.Config is FairLevelConfig)
@@ -1067,7 +1067,7 @@ public class Board : Bundle
                         }
                         break;
 
-                    case BonusType.Replace:
+                    case BonusType.ReplaceBonus:
                         
                         PuzzleAnalyticsManager.Inst.BonusUsage(m_bonusType);
 
@@ -1092,7 +1092,7 @@ public class Board : Bundle
 
                         break;
 
-                    case BonusType.Candy:
+                    case BonusType.CandyBoomb:
 
                         JewelRenderer jew = JewelRenderer.Get(jewelItem);
 
@@ -1127,7 +1127,7 @@ public class Board : Bundle
 
                         StartCoroutine(ProcessSteps(m_game.ChangeJewel(candyCell.Index, candyId, true)));
                         UpdateBonuses();
-                        UnselectBonuses(BonusType.ExtraTurn);
+                        UnselectBonuses(BonusType.PlusNFriendSteps);
 
                         break;
                 }
@@ -1141,12 +1141,12 @@ public class Board : Bundle
     }
 
     /// <summary>
-    /// ExtraTurn, which is also the default, means "unselect every bonus". Any other type unselects
-    /// only that one.
+    /// PlusNFriendSteps, which is also the default, means "unselect every bonus". Any other type
+    /// unselects only that one.
     /// </summary>
-    private void UnselectBonuses(BonusType t = BonusType.ExtraTurn)
+    private void UnselectBonuses(BonusType t = BonusType.PlusNFriendSteps)
     {
-        if (t == BonusType.ExtraTurn)
+        if (t == BonusType.PlusNFriendSteps)
         {
             if (Data.Level.Config.IsCritic)
             {

@@ -59,8 +59,8 @@ public class BuyHelpPackPopup : Popup
 
     public void OnClick()
     {
-        // The pack cost is priced in Currency.Money.
-        var money = new UserData.Settings.Money(UserData.Settings.Currency.Money);
+        // The pack cost is priced in Currency.Coins.
+        var money = new UserData.Settings.Money(UserData.Settings.Currency.Coins);
         money.Count = m_bonuses.Cost;
 
         ProfileWrapper.Inst.Wallet.HasMoneyForPrice(money);

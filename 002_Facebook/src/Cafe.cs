@@ -104,7 +104,7 @@ public class Cafe : Bundle
             PrepareRendererByStatus(item);
         }
 
-        foreach (var item in ProfileWrapper.Inst.Items[ItemStatus.New])
+        foreach (var item in ProfileWrapper.Inst.Items[ItemStatus.Available])
         {
             PrepareRendererByStatus(item);
         }
@@ -117,9 +117,10 @@ public class Cafe : Bundle
         // Subscribes to events.
         ProfileWrapper.Inst.Items.OnItemStatusChanged += OnItemStatusChangedHandler;
         ProfileWrapper.Inst.Visitors.OnVisitorSpawned += OnVisitorSpawnedHandler;
+        m_annaCollider.OnDown += OnClickAnnaCollider;
 
         // Show visitors.
-        var currentLevelVisitors = ProfileWrapper.Inst.Visitors[VisitorStatus.InGame].ToList();
+        var currentLevelVisitors = ProfileWrapper.Inst.Visitors[VisitorStatus.Spawned].ToList();
 		var criticIsNotPlaced = false;
         currentLevelVisitors.ForEach(visitor =>
             {
@@ -152,6 +153,8 @@ public class Cafe : Bundle
 		this.ApplySkin();
 
 		EnableHello = true;
+
+		m_videoBubleCorotine = StartCoroutine(VisitorVideoCoroutine());
 	}
 
     private void OnClickAnnaCollider(Item2D item)
@@ -171,12 +174,13 @@ public class Cafe : Bundle
 
         ProfileWrapper.Inst.Items.OnItemStatusChanged -= OnItemStatusChangedHandler;
         ProfileWrapper.Inst.Visitors.OnVisitorSpawned -= OnVisitorSpawnedHandler;
+        m_annaCollider.OnDown -= OnClickAnnaCollider;
     }
     
 	private void OnItemStatusChangedHandler(Item item, ItemStatus old)
     {
         // An item leaving New is prepared hidden, so PlaceItemAnimation can reveal it.
-        PrepareRendererByStatus(item, old == ItemStatus.New);
+        PrepareRendererByStatus(item, old == ItemStatus.Available);
     }
 
     private void OnVisitorSpawnedHandler(Visitor visitor)
@@ -192,7 +196,7 @@ public class Cafe : Bundle
     {
         switch (item.Status)
         {
-            case ItemStatus.New:
+            case ItemStatus.Available:
                 DataManager.GetBundleByGuidAsync<Bundle>(item.Config.Guid, 
                     bundle => 
                     { 
@@ -202,7 +206,7 @@ public class Cafe : Bundle
             case ItemStatus.Bought:
                 PrepareRenderer(item, true, 1.0f, isNew);
                 break;
-            case ItemStatus.Removed:
+            case ItemStatus.Obsolete:
                 // remove state
                 RemoveDevice(item);
                 break;
@@ -399,7 +403,7 @@ public class Cafe : Bundle
         if (!m_items.ContainsKey(device))
             throw new Exception("Can't preview Item '" + device.Config.Name + "' becouse he doesn't loaded");
 
-        if (device.Status != ItemStatus.New)
+        if (device.Status != ItemStatus.Available)
             throw new Exception("Can't preview Item '" + device.Config.Name + "' becouse he doesn't available");
 
         if (device.Config.PrevLevelId != -1)
@@ -418,7 +422,7 @@ public class Cafe : Bundle
     /// </summary>
     public void RemovePreview(Item item)
     {
-        if (item.Status != ItemStatus.New)
+        if (item.Status != ItemStatus.Available)
             throw new Exception("Can't preview Item '" + item.Config.Name + "' becouse he doesn't available");
 
         if (item.Config.PrevLevelId != -1)
@@ -567,7 +571,7 @@ public class Cafe : Bundle
     private void OnApplicationPause(bool pauseStatus)
     {
         // Plays hello on resume, but only after the CafeEnter tutorial flag is set.
-        if (!pauseStatus && EnableHello && ProfileWrapper.Inst.Tutorial[TutorialType.CafeEnter])
+        if (!pauseStatus && EnableHello && ProfileWrapper.Inst.Tutorial[TutorialType.StartCafe])
         {
 			StartCoroutine(PlayAnimation("hello"));
             MusicManager.Inst.PlayOneShot(CafeSoundType.HelloVoice, CafeSoundType.HelloVoice1);

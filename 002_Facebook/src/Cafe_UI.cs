@@ -284,7 +284,7 @@ public class Cafe_UI
 		/// Hides reward slots beyond the game's reward count; with the two slots here, a game with
 		/// no rewards hides slot 0 and then indexes Rewards[1].
 		/// </summary>
-		public void SetVals(GameState game)
+		public void SetVals(World.GameState game)
 		{
 		    for (int i = 0; i < RwdList.Count; i++)
 		    {
@@ -305,8 +305,8 @@ public class Cafe_UI
 		    }
 		    switch (game.CState)
 			{
-				case GameState.State.None:
-				case GameState.State.Started:
+				case World.GameState.State.None:
+				case World.GameState.State.Started:
 					Rq_txt.gameObject.SetActive(true);
 					Rq_ico.SetActive(true);
 					Rq_txt.text = "" + game.RqToGather.Count;
@@ -321,7 +321,7 @@ public class Cafe_UI
 					break;
 				// A played game keeps its requirement visible and offers "Change" on the blue
 				// button instead of "Play" on the green one.
-				case GameState.State.Played:
+				case World.GameState.State.Played:
                     SetRewardColor(defaultColor);
 					Rq_txt.gameObject.SetActive(true);
 					Rq_ico.SetActive(true);
@@ -335,7 +335,7 @@ public class Cafe_UI
 					Blue.SetActive(true);
 					break;
 				// The button is hidden here but its green and blue children are left as they were.
-				case GameState.State.Depleted:
+				case World.GameState.State.Depleted:
                     SetRewardColor(rewardCompletedColor);
 					Rq_txt.gameObject.SetActive(false);
 					Rq_ico.SetActive(false);
@@ -372,7 +372,7 @@ public class Cafe_UI
 
 		public static Sprite ButtonGreen { get; private set; }
 
-		public static Sprite GetRes(Settings.Currency type)
+		public static Sprite GetRes(UserData.Settings.Currency type)
 		{
 		    // Checking coin alone assumes all sprites are set together in InitSprites.
 		    if (coin == null)
@@ -381,11 +381,11 @@ public class Cafe_UI
 		    }
 			switch (type)
 			{
-				case Settings.Currency.Coin:
+				case UserData.Settings.Currency.Coins:
 					return coin;
-				case Settings.Currency.Medal:
+				case UserData.Settings.Currency.Keys:
 					return medal;
-				case Settings.Currency.Dimond:
+				case UserData.Settings.Currency.Dimonds:
 					return dimonds;
 				// Any other currency yields a null sprite, which leaves the image empty.
 				default:

@@ -419,11 +419,11 @@ public class ClientManager : MonoBehaviour
 							yield return null;
 						}
 						newProfile.FacebookConnected = true;
-						newProfile.AchievementsData.Increment(AchievementType.ConnectWithFacebook);
+						newProfile.AchievementsData.Increment(AchievementType.FbConnect);
 						// The bonus is added here instead of through GetCointForConnect, because
 						// FacebookConnected is set to true on the line above. GetCointForConnect
 						// would therefore not grant it a second time.
-						newProfile.Wallet[Currency.Coin] += BalanceWrapper.Inst.Settings.General.FacebookLoginBonusMoney;
+						newProfile.Wallet[Currency.Coins] += BalanceWrapper.Inst.Settings.General.FacebookLoginBonusMoney;
 
 						Interface.Inst.Loading.Show();
 						Log("Relogin to server");
@@ -473,8 +473,8 @@ public class ClientManager : MonoBehaviour
 				yield return null;
 			}
 			profile.FacebookConnected = true;
-			profile.AchievementsData.Increment(AchievementType.ConnectWithFacebook);
-			profile.Wallet[Currency.Coin] += BalanceWrapper.Inst.Settings.General.FacebookLoginBonusMoney;
+			profile.AchievementsData.Increment(AchievementType.FbConnect);
+			profile.Wallet[Currency.Coins] += BalanceWrapper.Inst.Settings.General.FacebookLoginBonusMoney;
 		}
 	}
 
@@ -667,7 +667,7 @@ public class ClientManager : MonoBehaviour
 			// Helpers earn one achievement step per recipient, for example 3 for 3 ids. This
 			// happens only after the server has replied.
 			if (itemType == SocialItemType.Life || itemType == SocialItemType.LifeThank)
-				ProfileWrapper.Inst.AchievementsData.Increment(AchievementType.HelpFriends, ids.Length);
+				ProfileWrapper.Inst.AchievementsData.Increment(AchievementType.SendLives, ids.Length);
 		}
 		else
 		{

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Core.Utility;
+using TasksPublic;
 using UserData.Progress;
 using UnityEngine;
 
@@ -57,7 +58,7 @@ public static class DataManager
 
         // Bundles of visitors already passed are preloaded too, so the café can show them without
         // loading mid-scene.
-        foreach (Visitor visitor in ProfileWrapper.Inst.Visitors[VisitorStatus.Passed])
+        foreach (Visitor visitor in ProfileWrapper.Inst.Visitors[VisitorStatus.Spawned])
         {
             cafeBundles.Add(visitor.Config.Guid);
         }

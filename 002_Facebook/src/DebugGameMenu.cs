@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Facebook.Unity;
 using GameData.Progress;
-using GameData.Progress.Wear;
+using static GameData.Progress.Wear;
 using GoogleMobileAds.Api;
 using UserData.Progress;
 using UserData.Settings;
@@ -76,15 +76,15 @@ public class DebugGameMenu : MonoBehaviour
 
 			// +10 монет
 			if (GUILayout.Button("Add Coins", GUILayout.Height(ButtonsHeight)))
-				ProfileWrapper.Inst.Wallet.Moneys.Find(c => c.Type == Currency.Coin).Count += 10;
+				ProfileWrapper.Inst.Wallet.Moneys.Find(c => c.Type == Currency.Coins).Count += 10;
 			
 			// +1 ключ
 			if (GUILayout.Button("Add Keys", GUILayout.Height(ButtonsHeight)))
-				ProfileWrapper.Inst.Wallet.Moneys.Find(c => c.Type == Currency.Key).Count += 1;
+				ProfileWrapper.Inst.Wallet.Moneys.Find(c => c.Type == Currency.Keys).Count += 1;
 			
 			// +1 сердечко
 			if (GUILayout.Button("Add 1 Live", GUILayout.Height(ButtonsHeight)))
-				ProfileWrapper.Inst.Lives.AddLives(LiveType.Other, 1);
+				ProfileWrapper.Inst.Lives.AddLives(LiveType.Debug, 1);
 			
 			// -all сердечек
 			if (GUILayout.Button("Remove All Live", GUILayout.Height(ButtonsHeight)))
@@ -532,6 +532,14 @@ public class DebugGameMenu : MonoBehaviour
 			ShowDebugMenu = false;
 
 		GUILayout.EndScrollView();
+	}
+
+	private void OnGUI()
+	{
+		if (ShowDebugMenu)
+		{
+			DebugMenuWindow(0);
+		}
 	}
 
 	/// <summary>

@@ -61,7 +61,7 @@ public class FairBook : Interface.Part
 	public override void Show() {
 		m_aboutPrizePopup.SetActive(false);
 		// Single throws unless exactly one fair level is Active.
-		m_level = ProfileWrapper.Inst.Levels.FairLevels.All.Single((v) => v.Status == LevelStatus.Active);
+		m_level = ProfileWrapper.Inst.Levels.FairLevels.All.Single((v) => v.Status == LevelStatus.Available);
 
         base.Show();
 
@@ -86,9 +86,9 @@ public class FairBook : Interface.Part
         DispalySeason(levels);
 
         // All three boosters show the same FairData.BonusCount.
-        DisplayBonus(m_boosterImageOne, m_boosterTextOne, SingleBehaviour<Interface>.Inst.Icons.GetSprite(BonusType.Hammer), ProfileWrapper.Inst.FairData.BonusCount.ToString());
-        DisplayBonus(m_boosterImageTwo, m_boosterTextTwo, SingleBehaviour<Interface>.Inst.Icons.GetSprite(BonusType.Swap), ProfileWrapper.Inst.FairData.BonusCount.ToString());
-        DisplayBonus(m_boosterImageThree, m_boosterTextThree, SingleBehaviour<Interface>.Inst.Icons.GetSprite(BonusType.Shuffle), ProfileWrapper.Inst.FairData.BonusCount.ToString());
+        DisplayBonus(m_boosterImageOne, m_boosterTextOne, SingleBehaviour<Interface>.Inst.Icons.GetSprite(BonusType.HummerBonus), ProfileWrapper.Inst.FairData.BonusCount.ToString());
+        DisplayBonus(m_boosterImageTwo, m_boosterTextTwo, SingleBehaviour<Interface>.Inst.Icons.GetSprite(BonusType.ReplaceBonus), ProfileWrapper.Inst.FairData.BonusCount.ToString());
+        DisplayBonus(m_boosterImageThree, m_boosterTextThree, SingleBehaviour<Interface>.Inst.Icons.GetSprite(BonusType.DestroyRandomJewels), ProfileWrapper.Inst.FairData.BonusCount.ToString());
 
 		// An empty or null RealGift string means no real prize, whatever the inspector flag says.
 		m_haveRealGiftInFair = !string.IsNullOrEmpty(ProfileWrapper.Inst.FairData.RealGift);
@@ -155,8 +155,8 @@ public class FairBook : Interface.Part
 			// Transit label i-1 sits between levels i-1 and i and is coloured by the status of
 			// level i.
 			if (i > 0) {
-				bool isGoodAlpha = ProfileWrapper.Inst.Levels[recipe].Status == LevelStatus.Active ||
-									ProfileWrapper.Inst.Levels[recipe].Status == LevelStatus.Completed;
+				bool isGoodAlpha = ProfileWrapper.Inst.Levels[recipe].Status == LevelStatus.Available ||
+									ProfileWrapper.Inst.Levels[recipe].Status == LevelStatus.Cleard;
 				m_transit[i - 1].color = isGoodAlpha ? m_goodTransitTextColor : m_badTransitTextColor;
 				m_transitOutline[i - 1].effectColor = isGoodAlpha ? m_goodColorTransitOutlineColor : m_badColorTransitOutlineColor;
 			}

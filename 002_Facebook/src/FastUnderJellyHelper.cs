@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Puzzle.Cells;
-using Puzzle.Util;
 using Utility;
 using UserData.Settings;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Puzzle.Cells;
-using Puzzle.Util;
 using Utility;
 using UserData.Settings;
 
@@ -21,7 +20,7 @@ public static class FullUnderJellyHelper
 		MasterLevel level = levelConfig.MLevels[masterLevelIndex];
         // Objects with the same size form one group, placed together so that equal objects are not
         // permuted.
-        IEnumerable<IGrouping<sa<int, int>, Index2D>> ujGroups = level.UnderJellyGoals.GroupBy(a=>new sa<int, int>(a.I, a.J));
+        var ujGroups = level.UnderJellyGoals.GroupBy(a => new { X = a.I, Y = a.J });
 
         List<List<UnderJellyObjectInfo>> result = new List<List<UnderJellyObjectInfo>>();
 

@@ -56,7 +56,7 @@ public class GameHud : Interface.Part
 
     public event System.Action<Puzzle.Steps.GameResult> OnCompleteScoreCounting;
 
-    private Puzzle.Steps.GameResult m_result = Puzzle.Steps.GameResult.Win;
+    private Puzzle.Steps.GameResult m_result = Puzzle.Steps.GameResult.Victory;
 
     public UserData.Settings.FriendConfig Friend { get; private set; }
 
@@ -131,7 +131,7 @@ public class GameHud : Interface.Part
     {
         if (m_goals != null)
         {
-            GoalItem goalItem = Goals.FirstOrDefault(a => a.ConditionType == Puzzle.Conditions.ConditionType.Choco);
+            GoalItem goalItem = Goals.FirstOrDefault(a => a.ConditionType == Puzzle.Conditions.ConditionType.ChocolateCells);
             if (goalItem != null)
             {
                 goalItem.UpdateGoal(chocoStep.EndGrid,null);
@@ -227,13 +227,13 @@ public class GameHud : Interface.Part
 
 
 
-        BonusSettings friendBonus = BalanceWrapper.Inst.Settings.General.BonusesSettings[BonusType.FB];
-        m_friendBonusAvatar.gameObject.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.FB, m_level.Config.Number, m_level.Config is FairLevelConfig));
+        BonusSettings friendBonus = BalanceWrapper.Inst.Settings.General.BonusesSettings[BonusType.PlusNFriendSteps];
+        m_friendBonusAvatar.gameObject.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.PlusNFriendSteps, m_level.Config.Number, m_level.Config is FairLevelConfig));
 
-        m_bonusHB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.CH,m_level.Config.Number, m_level.Config is FairLevelConfig));
-        m_bonusRB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.BF ,m_level.Config.Number, m_level.Config is FairLevelConfig));
-        m_bonusDRJ.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.DRJ, m_level.Config.Number, m_level.Config is FairLevelConfig));
-        m_bonusCB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.CB, m_level.Config.Number, m_level.Config is FairLevelConfig));
+        m_bonusHB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.HummerBonus,m_level.Config.Number, m_level.Config is FairLevelConfig));
+        m_bonusRB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.ReplaceBonus ,m_level.Config.Number, m_level.Config is FairLevelConfig));
+        m_bonusDRJ.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.DestroyRandomJewels, m_level.Config.Number, m_level.Config is FairLevelConfig));
+        m_bonusCB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.CandyBoomb, m_level.Config.Number, m_level.Config is FairLevelConfig));
 
 
         // Fair levels hide the friend bonus, its container and the avatar, overriding the access
@@ -722,7 +722,7 @@ public class GameHud : Interface.Part
 
     public IEnumerator FriendBonusToStepCounterCoroutine()
     {
-        BonusItem friendBonus = Bonuses.First(a => a.Category == BonusType.FB);
+        BonusItem friendBonus = Bonuses.First(a => a.Category == BonusType.PlusNFriendSteps);
 
         // The text rises on a sine arc with a random peak of 200 to 299 units, reaching the top at
         // the halfway point of the 0.5-second flight.
@@ -734,7 +734,7 @@ public class GameHud : Interface.Part
         m_friendBonusText.gameObject.SetActive(true);
         m_friendBonusText.transform.position = friendBonus.transform.position;
         m_friendBonusText.text =
-            "+" + ProfileWrapper.Inst.Bonuses[BonusType.FB].Count;
+            "+" + ProfileWrapper.Inst.Bonuses[BonusType.PlusNFriendSteps].Count;
 
         while (timer < timeToMove)
         {

@@ -235,14 +235,14 @@ public class GameShop : Interface.Part
                 Item item = ProfileWrapper.Inst.Items[config];
                 switch (item.Status)
                 {
-                    case ItemStatus.Done:
+                    case ItemStatus.Bought:
                         items.Add(item);
                         break;
-                    case ItemStatus.New:
+                    case ItemStatus.Available:
                         items.Add(item);
                         break;
-                    case ItemStatus.Got:
-                    case ItemStatus.NoMoney:
+                    case ItemStatus.Obsolete:
+                    case ItemStatus.NotAvailable:
                         
                     	items.Add(item);
                         break;
@@ -391,9 +391,9 @@ public class GameShop : Interface.Part
             collider2D.enabled = false;
         }
 
-        m_goldCount.text = ProfileWrapper.Inst.Wallet[Currency.Gold].ToString();
+        m_goldCount.text = ProfileWrapper.Inst.Wallet[Currency.Coins].ToString();
         m_keysCount.text = ProfileWrapper.Inst.Wallet[Currency.Keys].ToString();
-        m_gemsCount.text = ProfileWrapper.Inst.Wallet[Currency.Gems].ToString();
+        m_gemsCount.text = ProfileWrapper.Inst.Wallet[Currency.Dimonds].ToString();
     }
 
     /// <summary>
@@ -465,7 +465,7 @@ public class GameShop : Interface.Part
         yield return null;
 
         ShopItemDevice current =
-            m_devices.Where(a => a.Value.Status == ItemStatus.New).Select(a => a.Key).FirstOrDefault();
+            m_devices.Where(a => a.Value.Status == ItemStatus.Available).Select(a => a.Key).FirstOrDefault();
 
         if (current == null)
         {

@@ -80,8 +80,8 @@ public class IceRenderer : SpecJewelLayeredRenderer {
             // The ice goal counter is only animated outside critic levels, and only if the HUD has
             // an ice goal.
             if (SingleBehaviour<GameManager>.Inst.Board.Data.Level.Config.IsCritic == false) {
-                if (SingleBehaviour<Interface>.Inst.GameHud.Goals.Any(g => g.ConditionType == Puzzle.Conditions.ConditionType.Ice)) {
-                    var iceGoal = SingleBehaviour<Interface>.Inst.GameHud.Goals.Find(g => g.ConditionType == Puzzle.Conditions.ConditionType.Ice);
+                if (SingleBehaviour<Interface>.Inst.GameHud.Goals.Any(g => g.ConditionType == Puzzle.Conditions.ConditionType.FreezedCells)) {
+                    var iceGoal = SingleBehaviour<Interface>.Inst.GameHud.Goals.Find(g => g.ConditionType == Puzzle.Conditions.ConditionType.FreezedCells);
                     iceGoal.StartUpdateAnim(index, Transform.position);
                 }
             }

@@ -47,7 +47,7 @@ public class Icons : Bundle
 		/// duplicate Beginner entry and Find returns the first match.
 		/// </summary>
 		[SerializeField]
-		private GameData.Progress.BonusType m_bonusType = GameData.Progress.BonusType.Beginner;
+		private GameData.Progress.BonusType m_bonusType = GameData.Progress.BonusType.OneTypeKiller;
 
 		public Sprite Sprite
 		{

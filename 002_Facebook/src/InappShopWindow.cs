@@ -31,7 +31,7 @@ public class InappShopWindow : Interface.Part
 
 		Reinit();
 
-		Interface.Inst.GenerateShowEvent(GetType().Name);
+		Interface.Inst.GenerateShowEvent(GetType().Name, null);
 	}
 
 	private void Update()

@@ -78,8 +78,8 @@ public class InappShopWindowChildVariant : MonoBehaviour
 						                                              i++;
 					                                              }
 				                                              }
-				                                              if (ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.BeginningBank) ||
-				                                              ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.BeginningStarter))
+				                                              if (ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.SpecialOffer) ||
+				                                              ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.SpecialOffer2))
 				                                              {
 					                                              if (m_specialItem == null)
 					                                              {
@@ -110,7 +110,7 @@ public class InappShopWindowChildVariant : MonoBehaviour
 
 	private void OnMoneyCountChanged(Currency currency, int count)
 	{
-		if (currency == Currency.Money)
+		if (currency == Currency.Coins)
 		{
 		}
 	}

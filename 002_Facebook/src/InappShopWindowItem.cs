@@ -84,8 +84,8 @@ public class InappShopWindowItem : MonoBehaviour
 			m_realGiftVariant.gameObject.SetActive(false);
 			m_simpleVariant.gameObject.SetActive(false);
 			m_bonusVariant.gameObject.SetActive(false);
-			if (ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.BeginningBank) ||
-			ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.BeginningStarter))
+			if (ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.SpecialOffer) ||
+			ProfileWrapper.Inst.PurchasesData.IsActionAvailable(InappActionType.SpecialOffer2))
 			{
 				m_beginnerVariant.gameObject.SetActive(true);
 				m_currentVariant = m_beginnerVariant;
@@ -117,7 +117,7 @@ public class InappShopWindowItem : MonoBehaviour
 				}
 				if (m_simpleVariant != null && m_bonusVariant != null)
 				{
-					var bonusEnabled = ProfileWrapper.GetCurrentPurchaseAction(m_inapp.Key) == InappActionType.BonusActionAvailable;
+					var bonusEnabled = ProfileWrapper.GetCurrentPurchaseAction(m_inapp.Key) == InappActionType.OneTimeEveryInappBonus;
 					if (bonusEnabled)
 					{
 						m_currentVariant = m_bonusVariant;
@@ -206,7 +206,7 @@ public class InappShopWindowItem : MonoBehaviour
 		if (m_isSpecialOffer)
 		{
 				var inapp = BalanceWrapper.Inst.Settings.General.InappsSettings.OfferInapps.First(a => a.Key == ProfileWrapper.Inst.PurchasesData.SpecialOfferType);
-			ProfileWrapper.Inst.Wallet[Currency.Money] += m_inapp.PurchaseAmount;
+			ProfileWrapper.Inst.Wallet[Currency.Coins] += m_inapp.PurchaseAmount;
 			ProfileWrapper.Inst.Lives.AddInvulnerability(inapp.InvulnerabilityDuration.Span.Hours);
 
 			foreach (var pair in inapp.Bonuses.Where(pair => pair.Value > 0))
@@ -234,7 +234,7 @@ public class InappShopWindowItem : MonoBehaviour
 			PuzzleAnalyticsManager.Inst.InappPurchase(m_inapp, m_inappFromServer, orderId, m_bonusMultiplier, action, false);
 			
 			PuzzleAnalyticsManager.Inst.AnalyticsManager.CustomEvent("reception_coins", "itemType", "Currency", "itemID", "Coins", "amount",(m_inapp.PurchaseAmount * m_bonusMultiplier).ToString(), "rewardReason", "inapp",
-	"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Money].ToString(), "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString());
+	"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Coins].ToString(), "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString());
 			MainManager.Inst.SocialManager.Network.InappPurchase(m_inappFromServer, orderId);
 		}
 		else
@@ -242,8 +242,8 @@ public class InappShopWindowItem : MonoBehaviour
 var action = ProfileWrapper.GetCurrentPurchaseAction(m_inapp.Key);
 
 	PuzzleAnalyticsManager.Inst.AnalyticsManager.CustomEvent("reception_coins", "itemType", "Currency", "itemID", "Coins", "amount",(m_inapp.PurchaseAmount * m_bonusMultiplier).ToString(), "rewardReason", "inapp",
-	"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Money].ToString(), "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString());
-  ProfileWrapper.Inst.Wallet[Currency.Money] += (int)(m_inapp.PurchaseAmount * m_bonusMultiplier);
+	"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Coins].ToString(), "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString());
+  ProfileWrapper.Inst.Wallet[Currency.Coins] += (int)(m_inapp.PurchaseAmount * m_bonusMultiplier);
   ProfileWrapper.Inst.Lives.AddInvulnerability(m_inapp.InvulnerabilityDuration.Span.Hours);
 
   ProfileWrapper.Inst.PurchasesData.NewPurchase(m_inapp.Key, m_inapp.Parrots, m_inappFromServer.FloatPrice, m_inappFromServer.CurrencyCode, action);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UserData.Settings;
@@ -81,6 +82,30 @@ public class InappShopWindowItemVariant : MonoBehaviour
 		{
 			m_bonusParticle.gameObject.SetActive(false);
 		}
+	}
+
+	/// <summary>
+	/// The special offer pack: coins, hours of endless lives and one icon per bonus it carries (the
+	/// bonus count beside them); icon slots beyond its bonuses are hidden.
+	/// </summary>
+	public void InitSpecialOffer(OfferInappSettings inapp, InappProduct inappFromServer, int bonusMultiplier, bool buttonEnabled)
+	{
+		var bonuses = inapp.Bonuses.Where(pair => pair.Value > 0).ToList();
+		m_amount.text = (inapp.PurchaseAmount * bonusMultiplier).ToString();
+		m_invurabilityTime.text = inapp.InvulnerabilityDuration.Span.Hours + LocalizationManager.Instance.GetString("hour");
+		m_amountBonuses.text = bonuses.Sum(pair => pair.Value).ToString();
+		for (int i = 0; i < m_specialBonusImage.Count; i++)
+		{
+			m_specialBonusImage[i].gameObject.SetActive(i < bonuses.Count);
+			if (i < bonuses.Count)
+			{
+				m_specialBonusImage[i].sprite = SingleBehaviour<Interface>.Inst.Icons.GetSprite(bonuses[i].Key);
+			}
+		}
+		m_cost.text = inappFromServer.CurrencyCode + " " + inappFromServer.Price;
+		m_title.text = LocalizationManager.Instance.GetString(inapp.Name);
+
+		m_button.interactable = buttonEnabled;
 	}
 
 	public void InitRealGiftItem(InappSettings inapp, InappProduct inappFromServer, int bonusMultiplier, bool buttonEnabled)

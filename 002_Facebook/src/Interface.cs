@@ -551,11 +551,11 @@ public class Interface : SingleBehaviour<Interface>
 		}
 	}
 
-	public RecipeBookNew RecipeBook
+	public RecipeBook RecipeBook
 	{
 		get
 		{
-			return this.GetPart<RecipeBookNew>(true);
+			return this.GetPart<RecipeBook>(true);
 		}
 	}
 

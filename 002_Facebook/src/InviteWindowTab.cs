@@ -285,7 +285,7 @@ public class InviteWindowTab : MonoBehaviour
         // The close is sent shortly after the dialog opens, so the window goes back to the
         // game-friends list or hides.
         StartCoroutine(DefferedCloseCoroutine());
-        MainManager.Inst.SocialManager.InviteFriends(message, title, onlyInvite, count, null);
+        MainManager.Inst.SocialManager.InviteFriends(title, message, onlyInvite, count, null);
     }
 
     private IEnumerator DefferedCloseCoroutine()

@@ -260,7 +260,7 @@ public class LevelGoalPopup : Popup
         {
             switch (goalType)
             {
-                case ConditionType.COLLECT_ITEMS:
+                case ConditionType.Collect:
                     foreach (CollectGoalConfig collectGoal in masterLevelConfig.CollectGoals)
                     {
                         if (collectGoal.count > 0)
@@ -287,7 +287,7 @@ public class LevelGoalPopup : Popup
                         }
                     }
                     break;
-                case ConditionType.VIP_LEVEL:
+                case ConditionType.VipWinCondition:
                     if (m_level.Config.IsCritic)
                     {
                         // Only the first VIP condition sets up the VIP panel; later ones are
@@ -300,7 +300,7 @@ public class LevelGoalPopup : Popup
                         vipGoalsCount++;
                     }
                     break;
-                case ConditionType.COLLECT_SCORE:
+                case ConditionType.Score:
                     break;
                 default:
                     if (m_goals.Count < (goalsCounter + 1))
@@ -362,12 +362,12 @@ public class LevelGoalPopup : Popup
     /// </summary>
     bool GoalToShow(ConditionType conditionType)
     {
-        if (conditionType == ConditionType.COLLECT_MONEY)
+        if (conditionType == ConditionType.CollectMoney)
         {
             return false;
         }
 
-        if (conditionType == ConditionType.COLLECT_SCORE)
+        if (conditionType == ConditionType.Score)
         {
             return false;
         }

@@ -31,30 +31,30 @@ public class LevelProgressItem : MonoBehaviour
         m_levelNotAvaliable.SetActive(false);
         // When the first level is cleared or the last level is not available, only the end pieces
         // are set, and the status-based visuals stay hidden.
-        if (isFirst && l.Status == LevelStatus.CLEARED)
+        if (isFirst && l.Status == LevelStatus.Cleard)
         {
-            m_levelFirst.SetActive(isFirst || !(l.Status == LevelStatus.CLEARED));
+            m_levelFirst.SetActive(isFirst || !(l.Status == LevelStatus.Cleard));
             m_levelLast.SetActive(isLast);
         }
-        else if (isLast && l.Status != LevelStatus.AVAILABLE) {
+        else if (isLast && l.Status != LevelStatus.Available) {
             m_levelLast.SetActive(isLast);
-            m_levelFirst.SetActive(isFirst || !(l.Status == LevelStatus.CLEARED));
+            m_levelFirst.SetActive(isFirst || !(l.Status == LevelStatus.Cleard));
         }
         else
         {
             switch (l.Status)
             {
-                case LevelStatus.LOCKED:
-                case LevelStatus.PREVIEW:
+                case LevelStatus.NotAvailable:
+                case LevelStatus.Visible:
                     m_levelNotAvaliable.SetActive(true);
                     break;
-                case LevelStatus.AVAILABLE:
+                case LevelStatus.Available:
                     m_levelAvaliable.SetActive(true);
                     m_levelNumber.text = l.Config.GetLevelNumber();
                     m_levelAvaliableTube.SetActive(!isFirst);
                     StartCoroutine(PlaceAvaliable(l));
                     break;
-                case LevelStatus.CLEARED:
+                case LevelStatus.Cleard:
                     m_levelCleared.SetActive(true);
                         break;
                 default:

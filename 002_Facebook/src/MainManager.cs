@@ -14,6 +14,9 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UserData;
+using UserData.Progress;
+using UserData.Settings;
+using Debug = UnityEngine.Debug;
 
 [RequireComponent(typeof(ClientManager))]
 [RequireComponent(typeof(DebugGameMenu))]
@@ -279,24 +282,24 @@ public class MainManager : MonoBehaviour
             Log("Tutorial enabled and first tutorial didn't showed");
             if ((ProfileWrapper.Inst.Levels.Current != null)
                 && (ProfileWrapper.Inst.Levels.Current.Config.Number == 1)
-                && (!ProfileWrapper.Inst.Tutorial[TutorialType.Intro]))
+                && (!ProfileWrapper.Inst.Tutorial[TutorialType.StartGame]))
             {
                 Log("Show first tutorial");
-                PopupManager.Inst.ShowPopup<TutorialStartGamePopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.StartGameTutorial, TutorialType.Intro);
+                PopupManager.Inst.ShowPopup<TutorialStartGamePopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.StartGameTutorial, TutorialType.StartGame);
             }
             else
             {
                 Log("Preload fisrt tutorial window");
-                TutorialStartGamePopup popup = PopupManager.Inst.ShowPopup<TutorialStartGamePopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.StartGameTutorial, TutorialType.Intro);
+                TutorialStartGamePopup popup = PopupManager.Inst.ShowPopup<TutorialStartGamePopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.StartGameTutorial, TutorialType.StartGame);
                 popup.HideOk();
                 // With no current level, or a level past the second, the save is treated as an
                 // existing player's, and the intro tutorials are marked as already seen.
                 if ((ProfileWrapper.Inst.Levels.Current == null) || (ProfileWrapper.Inst.Levels.Current.Config.Number > 2))
                 {
                     Log("Found old save");
-                    ProfileWrapper.Inst.Tutorial[TutorialType.TutorialCafe1] = true;
-                    ProfileWrapper.Inst.Tutorial[TutorialType.Intro] = true;
-                    ProfileWrapper.Inst.Tutorial[TutorialType.Beginning] = true;
+                    ProfileWrapper.Inst.Tutorial[TutorialType.StartCafe] = true;
+                    ProfileWrapper.Inst.Tutorial[TutorialType.StartGame] = true;
+                    ProfileWrapper.Inst.Tutorial[TutorialType.StartGame] = true;
 				}
                 Interface.Inst.Loading.Resume();
             }
@@ -306,10 +309,10 @@ public class MainManager : MonoBehaviour
             Log("Tutorial disabled or first tutorial already showed");
             // The start-game popup is still created with its OK button hidden, so it is ready
             // before the game starts.
-            if (!ProfileWrapper.Inst.Tutorial[TutorialType.Beginning])
+            if (!ProfileWrapper.Inst.Tutorial[TutorialType.StartGame])
             {
                 Log("Preload fisrt tutorial window");
-                TutorialStartGamePopup popup = PopupManager.Inst.ShowPopup<TutorialStartGamePopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.StartGameTutorial, TutorialType.Intro);
+                TutorialStartGamePopup popup = PopupManager.Inst.ShowPopup<TutorialStartGamePopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.StartGameTutorial, TutorialType.StartGame);
                 popup.HideOk();
             }
             Interface.Inst.Loading.Resume();
@@ -352,9 +355,9 @@ public class MainManager : MonoBehaviour
                 {
                     // A start level that is locked is raised to Current so it can be played.
                     // Played levels keep their status.
-                    if ((lvl.Status != LevelStatus.Current) && (lvl.Status != LevelStatus.Played))
+                    if ((lvl.Status != LevelStatus.Available) && (lvl.Status != LevelStatus.Cleard))
                     {
-                        lvl.Status = LevelStatus.Current;
+                        lvl.Status = LevelStatus.Available;
                     }
 
                     // First() throws if the profile has no friends.

@@ -428,7 +428,7 @@ public class MusicManager : MonoBehaviour
     {
         if (this.enabled)
         {
-            PlayOneShot(GeneralSoundType.UI_BUTTON_2);
+            PlayOneShot(GeneralSoundType.ButtonClick);
         }
     }
 

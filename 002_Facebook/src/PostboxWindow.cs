@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameData.Progress.Wear;
+using static GameData.Progress.Wear;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -75,7 +75,7 @@ public class PostboxWindow : Interface.Part
 
         // Wear
         i = 0;
-        var groups = ProfileWrapper.Inst.Wear.Received.GroupBy(a => new tk<PrizeType>(a.Type));
+        var groups = ProfileWrapper.Inst.Wear.Received.GroupBy(a => new { a.Type });
         foreach (var group in groups)
         {
             if (i >= m_wearElements.Count)
@@ -107,7 +107,7 @@ public class PostboxWindow : Interface.Part
         // Social Items
         i = 0;
 
-        var messageGroups = ClientManager.Inst.Items.GroupBy(a => new tl<SocialItemType>(a.Type));
+        var messageGroups = ClientManager.Inst.Items.GroupBy(a => new { ItemType = a.Type });
         foreach (var messageGroup in messageGroups)
         {
             // Egg and Overtake items are not grouped. The loop below gives each of them a row of

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Core.Utility;
 using GameData.Progress;
-using GameData.Progress.Wear;
+using static GameData.Progress.Wear;
 using Network.Core;
 using Network.Puzzle;
 using Network.Puzzle.Types;
@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UserData.Progress;
 using UserData.Settings;
-using User = Network.Puzzle.User;
 
 /// <summary>
 /// Компонент области сообщений (в почтовом ящике)
@@ -295,7 +294,7 @@ public class PostboxWindowMessageElement : MonoBehaviour, IPostWindowMessageElem
         switch (m_list[0].Type) {
             case SocialItemType.Life:
             case SocialItemType.LifeThank:
-                ProfileWrapper.Inst.Lives.AddLives(LiveType.Friends, m_list.Count);
+                ProfileWrapper.Inst.Lives.AddLives(LiveType.FromFriend, m_list.Count);
                 Interface.Inst.ReceiveLifeWindow.Init(m_list);
                 break;
             case SocialItemType.LifeRequest:
@@ -303,7 +302,7 @@ public class PostboxWindowMessageElement : MonoBehaviour, IPostWindowMessageElem
                 MainManager.Inst.SocialManager.SendItem(SocialItemType.Life, "Life", string.Empty, m_list.Select(a => a.From).ToArray());
                 break;
             case SocialItemType.AddMoves:
-                ProfileWrapper.Inst.Bonuses.AddBonus(BonusType.NapkiCross, m_list.Count);
+                ProfileWrapper.Inst.Bonuses.AddBonus(BonusType.DestroyRandomJewels, m_list.Count);
                 break;
             case SocialItemType.Egg:
                 RandomBoxConfig randomBoxConfig = RandomBoxHelper.GetConfig();
@@ -311,7 +310,7 @@ public class PostboxWindowMessageElement : MonoBehaviour, IPostWindowMessageElem
                 Interface.Inst.AboutRandomBoxWindow.SetValues(randomBoxConfig);
                 break;
             case SocialItemType.Thanks:
-                ProfileWrapper.Inst.Lives.AddLives(LiveType.Friends, m_list.Count);
+                ProfileWrapper.Inst.Lives.AddLives(LiveType.FromFriend, m_list.Count);
                 break;
             case SocialItemType.Overtake:
                 // First throws if the profile has no level with the number parsed in Init.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core.Utility;
-using GameData.Progress.Wear;
+using static GameData.Progress.Wear;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,19 +55,19 @@ public class PostboxWindowWearMessageElement : MonoBehaviour, IPostWindowMessage
                 m_title.text = LocalizationManager.Instance.GetString("wear_coins_message");
                 m_icon.sprite = m_coinsSprite;
                 break;
-            case PrizeType.Lives:
+            case PrizeType.Life:
                 m_title.text = LocalizationManager.Instance.GetString("wear_lives_message");
                 m_icon.sprite = m_livesSprite;
                 break;
-            case PrizeType.SwapBonus:
+            case PrizeType.ReplaceBonus:
                 m_title.text = LocalizationManager.Instance.GetString("wear_bonus_message");
                 m_icon.sprite = m_replaceSprite;
                 break;
-            case PrizeType.HammerBonus:
+            case PrizeType.HummerBonus:
                 m_title.text = LocalizationManager.Instance.GetString("wear_bonus_message");
                 m_icon.sprite = m_hunmmerSprite;
                 break;
-            case PrizeType.NapkinsBonus:
+            case PrizeType.NapkinBonus:
                 m_title.text = LocalizationManager.Instance.GetString("wear_bonus_message");
                 m_icon.sprite = m_napkinsSprite;
                 break;
@@ -81,25 +81,25 @@ public class PostboxWindowWearMessageElement : MonoBehaviour, IPostWindowMessage
     public void ButtonClick() {
         var count = m_prizes.Sum(a => a.Count);
         switch (m_prizes[0].Type) {
-            case PrizeType.NapkinsBonus:
-                ProfileWrapper.Inst.Bonuses.AddBonus(GameData.Progress.BonusType.NapkiCross, count);
-                PuzzleAnalyticsManager.Inst.RewardGain(GameData.Progress.BonusType.NapkiCross.ToString(), "Bonuses", count, "watch_random_box");
+            case PrizeType.NapkinBonus:
+                ProfileWrapper.Inst.Bonuses.AddBonus(GameData.Progress.BonusType.DestroyRandomJewels, count);
+                PuzzleAnalyticsManager.Inst.RewardGain(GameData.Progress.BonusType.DestroyRandomJewels.ToString(), "Bonuses", count, "watch_random_box");
                 break;
-            case PrizeType.HammerBonus:
-                ProfileWrapper.Inst.Bonuses.AddBonus(GameData.Progress.BonusType.KIK, count);
-                PuzzleAnalyticsManager.Inst.RewardGain(GameData.Progress.BonusType.KIK.ToString(), "Bonuses", count, "watch_random_box");
+            case PrizeType.HummerBonus:
+                ProfileWrapper.Inst.Bonuses.AddBonus(GameData.Progress.BonusType.HummerBonus, count);
+                PuzzleAnalyticsManager.Inst.RewardGain(GameData.Progress.BonusType.HummerBonus.ToString(), "Bonuses", count, "watch_random_box");
                 break;
-            case PrizeType.SwapBonus:
-                ProfileWrapper.Inst.Bonuses.AddBonus(GameData.Progress.BonusType.Miksik, count);
-                PuzzleAnalyticsManager.Inst.RewardGain(GameData.Progress.BonusType.Miksik.ToString(), "Bonuses", count, "watch_random_box");
+            case PrizeType.ReplaceBonus:
+                ProfileWrapper.Inst.Bonuses.AddBonus(GameData.Progress.BonusType.ReplaceBonus, count);
+                PuzzleAnalyticsManager.Inst.RewardGain(GameData.Progress.BonusType.ReplaceBonus.ToString(), "Bonuses", count, "watch_random_box");
                 break;
-            case PrizeType.Lives:
-                // Lives from this source are counted as LiveType.Anniversary.
-                ProfileWrapper.Inst.Lives.AddLives(UserData.Progress.LiveType.Anniversary, count);
+            case PrizeType.Life:
+                // Lives from this source are counted as LiveType.Watch.
+                ProfileWrapper.Inst.Lives.AddLives(UserData.Progress.LiveType.Watch, count);
                 PuzzleAnalyticsManager.Inst.RewardGain("Lives", "Lives", count, "watch_random_box");
                 break;
             case PrizeType.Coins:
-                ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Yellow] += count;
+                ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Coins] += count;
                 PuzzleAnalyticsManager.Inst.RewardGain("Coins", "Currency", count, "watch_random_box");
                 break;
                 

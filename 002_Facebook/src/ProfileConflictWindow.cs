@@ -28,8 +28,8 @@ public class ProfileConflictWindow : SystemUI.Popup
             if (name != null)
                 this.m_name.text = name;
             this.m_saveDate.text = lastSave.ToShortDateString();
-            this.m_coinsCount.text = profile1.Wallet[UserData.Settings.Currency.Coin].ToString();
-            this.m_keysCount.text = profile1.Wallet[UserData.Settings.Currency.Key].ToString();
+            this.m_coinsCount.text = profile1.Wallet[UserData.Settings.Currency.Coins].ToString();
+            this.m_keysCount.text = profile1.Wallet[UserData.Settings.Currency.Keys].ToString();
             // The displayed level is one-based: a CurrentIndex of 0 shows as 1.
             this.m_levelNamber.text = (profile1.Levels.CurrentIndex + 1).ToString();
         }

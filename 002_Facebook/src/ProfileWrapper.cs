@@ -170,10 +170,11 @@ public static class ProfileWrapper
 	
 	public static void Save()
 	{		
-		// Only one background save runs; a newer save aborts the one in progress.
+		// Only one background save runs; a newer save waits for the one in progress (threads
+		// cannot be aborted on .NET).
 		if (s_saveThread != null && s_saveThread.IsAlive)
 		{				
-			s_saveThread.Abort();
+			s_saveThread.Join();
 		}
 		
 		Profile inst = Inst;
@@ -284,27 +285,27 @@ public static class ProfileWrapper
 		InappActionType inappAction = Inst.PurchasesData.GetCurrentAction(key);
 		switch(inappAction)
 		{
-			case InappActionType.payment_bonus:
+			case InappActionType.FirstPurchase:
 				if (MixpanelWrapper.GetTweak<bool>("FirstPurchaseBonusEnable", true) && Inst.RealGiftsData.CurrentRealGiftItem == string.Empty)
 				{
 					return inappAction;
 				}
 				else if (MixpanelWrapper.GetTweak<bool>("EveryTypePurchaseBonusEnable", true) && Inst.RealGiftsData.CurrentPurchasePackage != key)
 				{
-					return InappActionType.word_gift;
+					return InappActionType.OneTimeEveryInappBonus;
 				}
 				else
 				{
-					return InappActionType.nothing;
+					return InappActionType.None;
 				}
-			case InappActionType.word_gift:
+			case InappActionType.OneTimeEveryInappBonus:
 				if (MixpanelWrapper.GetTweak<bool>("EveryTypePurchaseBonusEnable", true) && Inst.RealGiftsData.CurrentPurchasePackage != key)
 				{
 					return inappAction;
 				}
 				else
 				{
-					return InappActionType.nothing;
+					return InappActionType.None;
 				}
 			default:
 				return inappAction;

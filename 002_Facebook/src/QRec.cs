@@ -9,13 +9,13 @@ public class QRec
     {
     }
 
-    public QRec(Settings.Currency type, int count)
+    public QRec(UserData.Settings.Currency type, int count)
     {
         Type = type;
         Count = count;
     }
 
-    public Settings.Currency Type { get; private set; }
+    public UserData.Settings.Currency Type { get; private set; }
 
     public int Count { get; private set; }
 }

@@ -275,10 +275,10 @@ public class RandomBoxDeviceWindow : Interface.Part
             yield return null;
         }
 
-        if (!ProfileWrapper.Inst.Tutorial[TutorialType.RandomboxDevice])
+        if (!ProfileWrapper.Inst.Tutorial[TutorialType.RandomBoxDevice])
         {
             var popup = PopupManager.Inst.ShowPopup<TutorialPopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.RandomboxDeviceTutorial);
-            popup.SetType(TutorialType.RandomboxDevice);
+            popup.SetType(TutorialType.RandomBoxDevice);
         }
     }
 
@@ -606,7 +606,7 @@ public class RandomBoxDeviceWindow : Interface.Part
             PuzzleAnalyticsManager.Inst.InGameSpendings(
                 "RandomBoxMove",
                 "RandomBoxMove",
-                BalanceWrapper.Inst.Settings.General.LivesMax,
+                1,
                 Currency.Coins,
                 m_movePrice);
 
@@ -754,9 +754,8 @@ public class RandomBoxDeviceWindow : Interface.Part
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        // && binds tighter than ||, so a pending m_info is settled on any pause callback,
-        // including resume.
-        if (pauseStatus && m_button.activeInHierarchy || m_info != null)
+        // A pending m_info is settled when the app is paused.
+        if (pauseStatus && (m_button.activeInHierarchy || m_info != null))
         {
             ActionUtility.SafeInvoke(OnItemTakenFromSpot);
             ButtonClick();
@@ -832,17 +831,17 @@ public class RandomBoxDeviceWindow : Interface.Part
 
             switch (type)
             {
-                case BubbleGumContentType.Coins:
+                case BubbleGumContentType.Money:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("coin_shop");
                     break;
-                case BubbleGumContentType.HartsPack:
+                case BubbleGumContentType.Life:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("lives");
                     break;
-                case BubbleGumContentType.InfinityLives:
+                case BubbleGumContentType.Invulnerability:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("infinite_lives");
                     break;
-                case BubbleGumContentType.RandomBox:
-                case BubbleGumContentType.VideoAd:
+                case BubbleGumContentType.Keys:
+                case BubbleGumContentType.FreeAttempt:
                     m_revardDescription.text = "NEED LOCALIZATION FOR IT";
                     break;
                 default:
@@ -858,20 +857,20 @@ public class RandomBoxDeviceWindow : Interface.Part
 
             switch (type)
             {
-                case BonusType.Hammer:
+                case BonusType.HummerBonus:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("bonus_title_molotok");
                     break;
-                case BonusType.Shovel:
+                case BonusType.ReplaceBonus:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("bonus_title_lopatka");
                     break;
-                case BonusType.Napkins:
+                case BonusType.DestroyRandomJewels:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("bonus_title_napkins");
                     break;
-                case BonusType.Dynamite:
+                case BonusType.CandyBoomb:
                     m_revardDescription.text = LocalizationManager.Instance.GetString("bonus_title_candy_boom");
                     break;
-                case BonusType.Coins:
-                case BonusType.Match3:
+                case BonusType.OneTypeKiller:
+                case BonusType.PlusNFriendSteps:
                     m_revardDescription.text = "NEED LOCALIZATION FOR IT";
                     break;
                 default:

@@ -39,7 +39,7 @@ public class RandomBoxDeviceWindowItem : MonoBehaviour
         m_count.text = info.ContentCount.ToString();
 
         // Time prizes get the localized hour suffix after the count.
-        if (info.ContentType == BubbleGumContentType.Time.ToString())
+        if (info.ContentType == BubbleGumContentType.Invulnerability.ToString())
             m_count.text += LocalizationManager.Instance.GetString("hour");
     }
 
@@ -85,10 +85,10 @@ public class RandomBoxDeviceWindowItem : MonoBehaviour
 
     public void Fall(Transform goal, Action<RandomBoxDeviceWindowItem> callback = null)
     {
-        StartCoroutine(FallCoroutine(goal));
+        StartCoroutine(FallCoroutine(goal, callback));
     }
 
-    private IEnumerator FallCoroutine(Transform goal)
+    private IEnumerator FallCoroutine(Transform goal, Action<RandomBoxDeviceWindowItem> callback)
     {
         // Being the last sibling draws the item above the other slots while it falls.
         transform.SetAsLastSibling();
@@ -121,6 +121,7 @@ public class RandomBoxDeviceWindowItem : MonoBehaviour
 
         // Listeners are notified once the show clip starts, not when it ends.
         OnFall.SafeInvoke(this);
+        callback.SafeInvoke(this);
     }
 
     private IEnumerator PlaySoundForAppear()

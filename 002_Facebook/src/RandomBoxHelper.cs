@@ -32,7 +32,7 @@ internal class RandomBoxHelper
     public static RandomBoxConfig GetConfig()
     {
         var cfgs = BalanceWrapper.Inst.GetConfigs<RandomBoxConfig>();
-        if (ProfileWrapper.Inst.RealGiftsData.ForceRealGift && ProfileWrapper.Inst.Tutorial[TutorialType.OpenEggPopup])
+        if (ProfileWrapper.Inst.RealGiftsData.ForceRealGift && ProfileWrapper.Inst.Tutorial[TutorialType.EggGained])
         {
             return cfgs.First(a => a.RealGiftCoupon);
         }

@@ -171,7 +171,7 @@ public class RecipeBook : Interface.Part
         var posX = Mathf.Clamp(x, -400.0f, 400.0f);
 
         this.contentAll.GetComponent<RectTransform>().anchoredPosition =
-            new Vector2(posX, this.contentAll.transform.position.y);
+            new Vector2(posX, this.contentAll.GetComponent<RectTransform>().anchoredPosition.y);
 
         this.startPos = this.destPos;
     }
@@ -315,14 +315,14 @@ public class RecipeBook : Interface.Part
 
     private void TutorialCheckArrow()
     {
-        if (ProfileWrapper.Inst.Tutorial[TutorialType.FirstCoffeeCooking] &&
+        if (ProfileWrapper.Inst.Tutorial[TutorialType.FirstLevel] &&
             recipe == ProfileWrapper.Inst.Recipes.Current)
         {
             var recipeId = BalanceWrapper.Inst.Settings.RecipeOder[1];
             var recipeConfig = ProfileWrapper.Inst.Recipes[recipeId].Config;
             var levelId = recipeConfig.Levels[0];
             var currentLevel = ProfileWrapper.Inst.Levels[levelId];
-            if (currentLevel.Status == LevelStatus.Passed)
+            if (currentLevel.Status == LevelStatus.Cleard)
             {
                 m_arrow.SetActive(true);
             }

@@ -256,7 +256,7 @@ using UserData.Settings;
                                                                                     // Posting, the analytics event, the achievement and
                                                                                     // the share animation happen only after a successful
                                                                                     // social login.
-                                                                                    if( res == SocialLoginResult .Ok ) {
+                                                                                    if( res == SocialLoginResult .Success ) {
                                                                                         var
                                                                                             url =
                                                                                                 BalanceWrapper.Inst.Settings.Platforms[MainManager.Inst.SocialManager.Network.PlatformType].RecipesUrls[m_recipe.Config];

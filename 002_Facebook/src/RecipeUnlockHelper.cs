@@ -16,7 +16,7 @@ using UserData.Progress;
            }
 
            Item item = ProfileWrapper.Inst.Items[recipe.Config.DeviceIdToUnlock];
-           var hasDevice = item != null && ( item.Config.Bought || item.Status == ItemStatus.Active );
+           var hasDevice = item != null && ( item.Config.Bought || item.Status == ItemStatus.Bought );
            if( !hasDevice ) {
                return;
            }
@@ -28,8 +28,8 @@ using UserData.Progress;
 
            // The first level is raised to Available from either Locked or Unlocked; higher
            // statuses are left untouched.
-           if( profile.Levels[levelId].Status == LevelStatus.Locked ||
-               profile.Levels[levelId].Status == LevelStatus.Unlocked ) {
+           if( profile.Levels[levelId].Status == LevelStatus.NotAvailable ||
+               profile.Levels[levelId].Status == LevelStatus.Visible ) {
                profile.Levels[levelId].Status = LevelStatus.Available;
            }
 
@@ -37,8 +37,8 @@ using UserData.Progress;
                levelId = config.Levels[i];
                Level level = profile.Levels[levelId];
                // Later levels go only from Locked to Unlocked, never straight to Available.
-               if( level.Status == LevelStatus.Locked ) {
-                   level.Status = LevelStatus.Unlocked;
+               if( level.Status == LevelStatus.NotAvailable ) {
+                   level.Status = LevelStatus.Visible;
                }
            }
        }

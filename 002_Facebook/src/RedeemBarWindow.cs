@@ -27,9 +27,9 @@ public class RedeemBarWindow : Popup
     {
         base.Show();
 
-        m_cost = new Money(Currency.Diamonds);
+        m_cost = new Money(Currency.Dimonds);
         m_cost.Count = BalanceWrapper.Inst.Settings.General.Board.FiveMovesCost;
-        m_moneyIcon.sprite = InterfaceHelper.GetSprite(Currency.Diamonds);
+        m_moneyIcon.sprite = InterfaceHelper.GetSprite(Currency.Dimonds);
         m_costLabel.text = m_cost.Count.ToString();
         // Affordability is checked once, when the window is shown, so a balance change while it is
         // open is not reflected in the button.

@@ -251,8 +251,8 @@ public class ResultScreen : Interface.Part
             StartCoroutine(ActivateAnna());
         }
 
-        // Any result other than None is treated as a loss. None means the level was won.
-        if (result != GameResult.None)
+        // Any result other than Victory is treated as a loss.
+        if (result != GameResult.Victory)
         {
             m_win.SetActive(false);
             m_lose.SetActive(true);
@@ -352,7 +352,7 @@ public class ResultScreen : Interface.Part
             // because ThirdStar is still false from earlier runs.
             if (board.Game.Progress.Score >= board.Data.Level.Config.ThirdStar && !board.Data.Level.ThirdStar)
             {
-                ProfileWrapper.Inst.AchievementsData.Increment(AchievementType.NumberTerfect, 1);
+                ProfileWrapper.Inst.AchievementsData.Increment(AchievementType.GoldLevels, 1);
             }
 
             // ShowScore sets m_canShowButton to true on its first step. Line 334 then sets it back
@@ -508,7 +508,7 @@ public class ResultScreen : Interface.Part
         {
             MainManager.Inst.SocialManager.Login(false, isLoggedIn =>
             {
-                if (isLoggedIn == SocialLoginResult.LoggedIn)
+                if (isLoggedIn == SocialLoginResult.Success)
                 {
                     string header = LocalizationManager.Instance.GetString("invite_friends");
                     string text = "...";
@@ -900,12 +900,13 @@ public class ResultScreen : Interface.Part
     }
 
 
+    private Coroutine m_fillFriendsBestResults;
+
     private void FillFriendsBestResults()
     {
-        // StopCoroutine is given a fresh enumerator that was never started, so a fill already in
-        // progress keeps running alongside the new one.
-        StopCoroutine(FillFriendsBestResultsCoroutine());
-        StartCoroutine(FillFriendsBestResultsCoroutine());
+        if (m_fillFriendsBestResults != null)
+            StopCoroutine(m_fillFriendsBestResults);
+        m_fillFriendsBestResults = StartCoroutine(FillFriendsBestResultsCoroutine());
     }
 
     private IEnumerator FillFriendsBestResultsCoroutine()
@@ -918,14 +919,14 @@ public class ResultScreen : Interface.Part
             {
                 // Only friends with the app installed and a record for this level are listed.
                 // Single on the next lines assumes one record per level and throws on duplicates.
-                if (friendConfig.AppInstalled == false || friendConfig.Levels.Any(c => c.ConfigId == m_level.ConfigId) == false)
+                if (friendConfig.AppInstalled == false || friendConfig.Levels.Any(c => c.LevelId == m_level.ConfigId) == false)
                 {
                     continue;
                 }
                 
                 friendsWithScores.Add(friendConfig);
 
-                int bestScore = friendConfig.Levels.Single(c => c.ConfigId == m_level.ConfigId).BestScore;
+                int bestScore = friendConfig.Levels.Single(c => c.LevelId == m_level.ConfigId).Score;
 
                 if (friendConfigsToBestScores.ContainsKey(friendConfig) == false)
                 {
@@ -947,7 +948,7 @@ public class ResultScreen : Interface.Part
 
             foreach (KeyValuePair<FriendConfig, int> kv in sortedFriendConfigsToBestScores)
             {
-                if ((kv.Key).AppInstalled == false || (kv.Key).Levels.Any(c => c.ConfigId == m_level.ConfigId) == false)
+                if ((kv.Key).AppInstalled == false || (kv.Key).Levels.Any(c => c.LevelId == m_level.ConfigId) == false)
                 {
                     continue;
                 }

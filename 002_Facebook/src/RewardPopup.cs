@@ -53,16 +53,16 @@ public class RewardPopup : Popup
     {
         // The wallet is credited before the events below so their balance fields show the new
         // totals.
-        ProfileWrapper.Inst.Wallet[Currency.Coin] += reward.RewardInformation.Coins;
-        ProfileWrapper.Inst.Wallet[Currency.Key] += reward.RewardInformation.Keys;
-        ProfileWrapper.Inst.Wallet[Currency.Diamond] += reward.RewardInformation.Diamonds;
+        ProfileWrapper.Inst.Wallet[Currency.Coins] += reward.RewardInformation.Coins;
+        ProfileWrapper.Inst.Wallet[Currency.Keys] += reward.RewardInformation.Keys;
+        ProfileWrapper.Inst.Wallet[Currency.Dimonds] += reward.RewardInformation.Diamonds;
 
         PuzzleAnalyticsManager.Inst.AnalyticsManager.CustomEvent("reception_coins",
             "itemType", "Currency",
             "itemID", "Coins",
             "amount", reward.RewardInformation.Coins.ToString(),
             "rewardReason", "reward_popup",
-            "coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Coin].ToString(),
+            "coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Coins].ToString(),
             "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString()
         );
 
@@ -71,7 +71,7 @@ public class RewardPopup : Popup
             "itemID", "Medals",
             "amount", reward.RewardInformation.Keys.ToString(),
             "rewardReason", "reward_popup",
-            "coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Key].ToString(),
+            "coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Keys].ToString(),
             "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString()
         );
 
@@ -80,14 +80,14 @@ public class RewardPopup : Popup
             "itemID", "Diamonds",
             "amount", reward.RewardInformation.Diamonds.ToString(),
             "rewardReason", "reward_popup",
-            "coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Diamond].ToString(),
+            "coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Dimonds].ToString(),
             "level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString()
         );
 
         // Bonus counts go straight into the profile and are not sent to analytics.
         ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.CandyBoomb].Count += reward.RewardInformation.CandyBoomb;
         ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.DestroyRandomJewels].Count += reward.RewardInformation.DestroyRandomJewels;
-        ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.Hummer].Count += reward.RewardInformation.HummerBonus;
+        ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.HummerBonus].Count += reward.RewardInformation.HummerBonus;
     }
 
     private void EnableRewardsGameObject(Reward reward)

@@ -118,7 +118,7 @@ public class SendBonusesWindow : Interface.Part
         // friends below it get a life instead.
         foreach (string id in m_ids)
         {
-            if (ProfileWrapper.Inst.Friends[id].Profile.CurrentIndex >= BalanceWrapper.Inst.Settings.General.BonusesSettings[BonusType.Moves].AvailableFrom)
+            if (ProfileWrapper.Inst.Friends[id].Profile.CurrentIndex >= BalanceWrapper.Inst.Settings.General.BonusesSettings[BonusType.PlusNFriendSteps].AvailableFrom)
             {
                 friendsForAddMoves.Add(id);
             }

@@ -50,14 +50,14 @@ public class ShareEggWindow : Interface.Part
             {
                 switch (types[i])
                 {
-                    case RandomBoxContentType.Medals:
-                        m_icon[index].sprite = Interface.Inst.Icons.GetSprite(Currency.Medals);
+                    case RandomBoxContentType.Keys:
+                        m_icon[index].sprite = Interface.Inst.Icons.GetSprite(Currency.Keys);
                         break;
-                    case RandomBoxContentType.Lifes:
+                    case RandomBoxContentType.Life:
                         m_icon[index].sprite = Interface.Inst.Icons.LifeSprite;
                         break;
-                    case RandomBoxContentType.Coins:
-                        m_icon[index].sprite = Interface.Inst.Icons.GetSprite(Currency.Donuts);
+                    case RandomBoxContentType.Money:
+                        m_icon[index].sprite = Interface.Inst.Icons.GetSprite(Currency.Coins);
                         break;
                 }
                 m_description[index].text = config.Contents[i].ToString();
@@ -106,16 +106,16 @@ public class ShareEggWindow : Interface.Part
             {
                 switch (types[i])
                 {
-                    case RandomBoxContentType.Medals:
-                        ProfileWrapper.Inst.Wallet[Currency.Medals] += m_config.Contents[i];
+                    case RandomBoxContentType.Keys:
+                        ProfileWrapper.Inst.Wallet[Currency.Keys] += m_config.Contents[i];
                         PuzzleAnalyticsManager.Inst.RewardGain("Medals", "Currency", m_config.Contents[i], "Egg");
                         break;
-                    case RandomBoxContentType.Lifes:
-                        ProfileWrapper.Inst.Lives.AddLives(Progress.LiveType.FreshLife, m_config.Contents[i]);
+                    case RandomBoxContentType.Life:
+                        ProfileWrapper.Inst.Lives.AddLives(UserData.Progress.LiveType.FromEgg, m_config.Contents[i]);
                         PuzzleAnalyticsManager.Inst.RewardGain("Lives", "Lives", m_config.Contents[i], "Egg");
                         break;
-                    case RandomBoxContentType.Coins:
-                        ProfileWrapper.Inst.Wallet[Currency.Donuts] += m_config.Contents[i];
+                    case RandomBoxContentType.Money:
+                        ProfileWrapper.Inst.Wallet[Currency.Coins] += m_config.Contents[i];
                         PuzzleAnalyticsManager.Inst.RewardGain("Coins", "Currency", m_config.Contents[i], "Egg");
                         break;
                 }

@@ -45,7 +45,7 @@ public class ShopItemBonus : ShopItem
                     m_buyButton.gameObject.SetActive(false);
                     m_closeDescription.gameObject.SetActive(true);
                     // The Pepper bonus gets its own unavailable text instead of the level hint.
-                    if (config.BonusType == BonusType.Pepper)
+                    if (config.BonusType == BonusType.ReplaceBonus)
                     {
                         m_closeDescription.text =
                             LocalizationManager.Instance.GetString("game_shop_switch_not_avaliable");

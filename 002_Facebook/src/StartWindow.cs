@@ -246,7 +246,7 @@ public partial class StartWindow : Interface.Part
 
                 MainManager.Inst.SocialManager.Login(false, (o) =>
                     {
-                        if (o == SocialLoginResult.LoggedIn)
+                        if (o == SocialLoginResult.Success)
                         {
                             string title = LocalizationManager.Instance.GetString("invite_friends");
                             string message = "...";
@@ -297,10 +297,13 @@ public partial class StartWindow : Interface.Part
 		m_friendList.Clear();
 	}
 
+	private Coroutine m_loadFriends;
+
 	public void LoadFriends()
 	{
-		StopCoroutine(LoadFriendsCoroutine());
-		StartCoroutine(LoadFriendsCoroutine());
+		if (m_loadFriends != null)
+			StopCoroutine(m_loadFriends);
+		m_loadFriends = StartCoroutine(LoadFriendsCoroutine());
 	}
 
 	IEnumerator LoadFriendsCoroutine()
@@ -330,22 +333,22 @@ public partial class StartWindow : Interface.Part
 				if (!friendList[i].Embedded && !MainManager.Inst.SocialManager.Network.IsLoggedIn)
 					continue;
 
-				if (i >= m_friendList.Count)
+				if (index >= m_friendList.Count)
 					CreateFriend();
 
-				m_friendList[i].gameObject.SetActive(true);
+				m_friendList[index].gameObject.SetActive(true);
 				if (friendList[i].Embedded)
 				{
 					// The embedded friend becomes the default id that InitCoroutine preselects on
 					// levels with a Friend goal.
-					m_friendList[i].Init(friendList[i], (int)MessageType.first, config.Goals.Contains(ConditionType.Friend));
+					m_friendList[index].Init(friendList[i], (int)MessageType.first, config.Goals.Contains(ConditionType.Friend));
 					m_defaultId = friendList[i].Id;
 				}
 				else
 				{
 					// The message type for real friends is shifted by their star count from
 					// withStars.
-					m_friendList[i].Init(friendList[i], (int)(MessageType.withStars + friendList[i].Star), false);
+					m_friendList[index].Init(friendList[i], (int)(MessageType.withStars + friendList[i].Star), false);
 				}
 				index++;
 			}
@@ -367,7 +370,7 @@ public partial class StartWindow : Interface.Part
 			m_inited = true;
 		}
 
-		m_friendList.ForEach(c => c.OnFriendClick += OnSelectFriendHandler);
+		m_friendList.ForEach(c => { c.OnFriendClick -= OnSelectFriendHandler; c.OnFriendClick += OnSelectFriendHandler; });
 
 		yield return null;
 	}
@@ -553,7 +556,7 @@ public partial class StartWindow : Interface.Part
 
         // The tutorial arrow stays until the level numbered 2 is completed.
         m_arrow.SetActive(MainManager.Inst.EnableTutorial
-            && ProfileWrapper.Inst.Levels.All.Find(c => c.Config.Number == 2).Status != LevelStatus.Completed);
+            && ProfileWrapper.Inst.Levels.All.Find(c => c.Config.Number == 2).Status != LevelStatus.Cleard);
 
         if (m_friendList == null)
             m_friendList = new List<FriendInfo>();
@@ -585,7 +588,7 @@ public partial class StartWindow : Interface.Part
 		OnShowFinish -= ShowTutorialInviteFriends;
 		TutorialPopup tut = PopupManager.Inst.ShowPopup<TutorialPopup> (BalanceWrapper.Inst.Settings.General.
 			PopupSettings.FriendInviteTutorial, null);
-		tut.SetType (TutorialType.FriendInviting);
+		tut.SetType (TutorialType.FriendInvite);
 		m_playButton.enabled = true;
 	}
 	#endregion
@@ -599,13 +602,13 @@ public partial class StartWindow : Interface.Part
 
         int goalItemIndex = 0;
         // Friend, Score, PerfectAvocados and Collectible goals are filtered out by GoalToShow. An
-        // Amount goal expands into one item per collect goal that has a count above zero.
+        // Collect goal expands into one item per collect goal that has a count above zero.
         foreach (ConditionType item in config.Goals)
         {
             if (!GoalToShow(item))
                 continue;
 
-            if (item == ConditionType.Amount)
+            if (item == ConditionType.Collect)
             {
                 foreach (var collectGoal in config.CollectGoals)
                 {
@@ -693,8 +696,9 @@ public partial class StartWindow : Interface.Part
 
 	private void FillFriendsBestResults()
 	{
-		StopCoroutine(FillFriendsBestResultsCoroutine());
-		StartCoroutine(FillFriendsBestResultsCoroutine());
+		if (m_fillFriendsBestResults != null)
+			StopCoroutine(m_fillFriendsBestResults);
+		m_fillFriendsBestResults = StartCoroutine(FillFriendsBestResultsCoroutine());
 	}
 
 	[SerializeField] List<FriendBestScoreInfo>          m_friendBestScoreInfos;

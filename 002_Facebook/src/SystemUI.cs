@@ -59,7 +59,7 @@ public class SystemUI : Bundle
     [SerializeField]
     private List<Popup> m_popups = new List<Popup>();
 
-    public T Show<T>(Action<bool> calback)
+    public T Show<T>(Action<bool> calback = null)
         where T : Popup
     {
         // Exactly one popup of type T must be listed; zero or several throw.

@@ -85,7 +85,7 @@ public class VipGameHud : Interface.Part
 	[SerializeField]
 	private float m_goalFlyTime = 0.55f;
 
-    private GameResult m_gameResult = GameResult.DRAW;
+    private GameResult m_gameResult = GameResult.None;
 
     /// <summary>
     /// Список целей для победы.
@@ -249,9 +249,9 @@ public class VipGameHud : Interface.Part
 		m_dish.enabled = false;
 
 		//! bonuses
-		m_bonusHB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.ConvertBomb, this.m_level.Config.Number, this.m_level.Config is FairLevelConfig));
-		m_bonusDRJ.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.Bomb, this.m_level.Config.Number, this.m_level.Config is FairLevelConfig));
-		m_bonusCB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.KillJewel, this.m_level.Config.Number, this.m_level.Config is FairLevelConfig));
+		m_bonusHB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.HummerBonus, this.m_level.Config.Number, this.m_level.Config is FairLevelConfig));
+		m_bonusDRJ.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.DestroyRandomJewels, this.m_level.Config.Number, this.m_level.Config is FairLevelConfig));
+		m_bonusCB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.CandyBoomb, this.m_level.Config.Number, this.m_level.Config is FairLevelConfig));
 	}
 
 	public void DisplayVisitor(Visitor visitor)
@@ -401,9 +401,9 @@ public class VipGameHud : Interface.Part
             }
         }
 
-        // The fail bar moves only while the stored result is WIN or DRAW. DRAW is the starting
+        // The fail bar moves only while the stored result is Victory or None. None is the starting
         // value, so it moves during play.
-        if (m_gameResult == GameResult.WIN || m_gameResult == GameResult.DRAW)
+        if (m_gameResult == GameResult.Victory || m_gameResult == GameResult.None)
         {
             failCounter = Mathf.Min(failCounter, this.m_board.Data.Settings.GoalsSettings.VipFailCollectGoal.Count);
             this.m_failProgress.Value = failCounter;
@@ -435,7 +435,7 @@ public class VipGameHud : Interface.Part
 			}
 		}
 
-		if (m_gameResult == GameResult.WIN || m_gameResult == GameResult.DRAW)
+		if (m_gameResult == GameResult.Victory || m_gameResult == GameResult.None)
 		{
 			this.m_failProgress.Value = failCounter;
 			this.m_failText.SetValue(failCounter);
@@ -445,7 +445,7 @@ public class VipGameHud : Interface.Part
 	public void StartGoalAnimation(Sprite sprite, Core.Index2D index, Vector3 pos, int id)
 	{
 		//Если окно завершения игры уже отображается а условие завершения игры - победа, то анимация не будет отображаться.
-		if ((m_gameResult != GameResult.WIN && m_board.Data.Settings.GoalsSettings.VipWinCollectGoals.ConfigIds.Contains(id)) || (m_board.Game.State != GameState.INIT && m_board.Data.Settings.GoalsSettings.VipFailCollectGoal.ConfigIds.Contains(id)))
+		if ((m_gameResult != GameResult.Victory && m_board.Data.Settings.GoalsSettings.VipWinCollectGoals.ConfigIds.Contains(id)) || (m_board.Game.State != Puzzle.GameState.None && m_board.Data.Settings.GoalsSettings.VipFailCollectGoal.ConfigIds.Contains(id)))
 		{
 			StartCoroutine(UpdateGoalAnim(sprite, index, pos, m_board.Data.Settings.GoalsSettings.VipFailCollectGoal.ConfigIds.Contains(id)));
 		}

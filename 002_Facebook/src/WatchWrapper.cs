@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UserData.Progress;
-using GameData.Progress.Wear;
+using static GameData.Progress.Wear;
 using UserData.Settings;
 
 public partial class WatchWrapper : MonoBehaviour
@@ -116,7 +116,7 @@ public partial class WatchWrapper : MonoBehaviour
 		// Assumes the random box is owned; GetBought is not checked for null here.
 		randomBox.WatchJustPlayed(time);
 
-		ProfileWrapper.Inst.Wear.AddPrize(Device.RandomBox, bonus, count);
+		ProfileWrapper.Inst.Wear.AddPrize(Device.Randombox, bonus, count);
 	}
 
 	void HandleMoneyMashine(Dictionary<string, object> data)
@@ -132,7 +132,7 @@ public partial class WatchWrapper : MonoBehaviour
 		MoneyMachine moneyMachine = GetBought<MoneyMachineConfig, MoneyMachine>();
 		moneyMachine.WatchMoneyGot(time);
 
-		ProfileWrapper.Inst.Wear.AddPrize(Device.MoneyMachine, PrizeType.Soft, count);
+		ProfileWrapper.Inst.Wear.AddPrize(Device.Cashbox, PrizeType.Coins, count);
 	}
 
 	void HandleWatchVoice(object data)
@@ -144,7 +144,7 @@ public partial class WatchWrapper : MonoBehaviour
 
 		Log("count=" + count);
 
-		ProfileWrapper.Inst.Wear.AddPrize(Device.Voice, PrizeType.Soft, count);
+		ProfileWrapper.Inst.Wear.AddPrize(Device.Voice, PrizeType.Coins, count);
 	}
 
 	void Log(string message)

@@ -13,5 +13,6 @@ public enum CellType
     Ice,
     Jelly,
     DownJewel,
-    DownJewelTarget
+    DownJewelTarget,
+    UnderJellyObject
 }

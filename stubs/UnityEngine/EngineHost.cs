@@ -80,6 +80,20 @@ namespace UnityEngine
             }
         }
 
+        // The player leaves the app (true) or comes back to it (false): OnApplicationPause to every behaviour.
+        public static void Pause(bool paused)
+        {
+            foreach (MonoBehaviour behaviour in Behaviours())
+                if (behaviour.m_awoken) Send(behaviour, "OnApplicationPause", paused);
+        }
+
+        // The app closes: OnApplicationQuit to every behaviour.
+        public static void Quit()
+        {
+            foreach (MonoBehaviour behaviour in Behaviours())
+                if (behaviour.m_awoken) Send(behaviour, "OnApplicationQuit");
+        }
+
         public static int RunFrames(int maxFrames, Func<bool> until = null)
         {
             int frames = 0;
@@ -126,7 +140,7 @@ namespace UnityEngine
         internal static GameObject LoadPrefab(string path)
         {
             GameObject prefab;
-            return s_prefabs.TryGetValue(path, out prefab) ? prefab : null;
+            return path != null && s_prefabs.TryGetValue(path, out prefab) ? prefab : null;
         }
 
         internal static void AddToScene(GameObject go) { s_objects.Add(go); }

@@ -24,6 +24,8 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
+            // A path the scene never filled in names nothing.
+            if (path == null) return null;
             GameObject prefab = EngineHost.LoadPrefab(path);
             if (prefab != null && systemTypeInstance.IsInstanceOfType(prefab)) return prefab;
             if (prefab != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return prefab.GetComponent(systemTypeInstance);

@@ -1,4 +1,4 @@
-// Stands in for the Facebook SDK's FB facade: it starts, but nobody ever logs in (a login comes back cancelled, Graph calls and requests answer "not logged in"); app events and purchases are kept for tests.
+// Stands in for the Facebook SDK's FB facade: it starts, but nobody ever logs in (a login comes back cancelled, Graph calls and requests answer "not logged in"); app events, purchases and requests are kept for tests.
 namespace Facebook.Unity
 {
     using System.Collections.Generic;
@@ -11,6 +11,8 @@ namespace Facebook.Unity
             new List<(string Name, float? ValueToSum, Dictionary<string, object> Parameters)>();
 
         public static readonly List<(float Amount, string Currency)> Purchases = new List<(float Amount, string Currency)>();
+
+        public static readonly List<(string Data, List<string> To)> AppRequests = new List<(string Data, List<string> To)>();
 
         public static bool IsInitialized { get; private set; }
 
@@ -52,6 +54,7 @@ namespace Facebook.Unity
         public static void AppRequest(string message, IEnumerable<string> to, IEnumerable<object> filters, IEnumerable<string> excludeIds,
             int? maxRecipients, string data, string title, FacebookDelegate<IAppRequestResult> callback)
         {
+            AppRequests.Add((data, to == null ? null : new List<string>(to)));
             if (callback != null)
                 callback(new AppRequestResult(NotLoggedIn));
         }

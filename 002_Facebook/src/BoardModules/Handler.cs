@@ -61,10 +61,9 @@ namespace BoardModules
 		public bool SpawnStartBoard { get { return m_spawnStartBoard; } }
 
 		/// <summary>
-		/// Runs steps strictly in order. Game steps are handled inline. Every other step type is
-		/// sent by reflection to a public method named "Process" on the step's own type, invoked
-		/// with this handler as the target, so each such step type must expose one that returns an
-		/// IEnumerator.
+		/// Runs steps strictly in order. A game step first plays its boosters inline, then its own
+		/// coroutine and what it cleared, and reports its score and destroyed jewels. Every other
+		/// step goes to the coroutine of its type through Process.
 		/// </summary>
 		public IEnumerator ProcessSteps(IEnumerable<Step> steps)
 		{
@@ -115,7 +114,7 @@ namespace BoardModules
 
 						// Activations start together, each after its own small random delay, and
 						// are all awaited before destroyed boosters are removed.
-						tasks.Add(WaitAndActivate(activator, (IBoosterCell)gameStep.StartGrid[activator], destroyed));
+						tasks.Add(new Task(WaitAndActivate(activator, (IBoosterCell)gameStep.StartGrid[activator], destroyed), true));
 					}
 
 					yield return TaskExt.WaitForAll(tasks);
@@ -135,11 +134,129 @@ namespace BoardModules
 						m_data.Jewels[index] = null;
 						m_data.Cells[index].SetJewel(null, true);
 					}
+
+					// A match clears its cells before it makes its boosters in them; other game
+					// steps play their own animation (rockets, candy sweeps) before their pieces go.
+					if (step is MatchStep)
+					{
+						yield return StartCoroutine(Clear(gameStep));
+						yield return StartCoroutine(Process(step));
+					}
+					else
+					{
+						yield return StartCoroutine(Process(step));
+						yield return StartCoroutine(Clear(gameStep));
+					}
+
+					ActionUtility.SafeInvoke(OnAddScore, gameStep.Score);
+					ActionUtility.SafeInvoke(OnJewelsDestroyed, gameStep.DestroyedJewels);
+					ActionUtility.SafeInvoke(OnGameStep, gameStep);
+					ActionUtility.SafeInvoke(OnSpawnScoreTime, gameStep);
 				}
 				else
 				{
-					yield return StartCoroutine((IEnumerator)step.GetType().GetMethod("Process").Invoke(this, new[] { step }));
+					yield return StartCoroutine(Process(step));
 				}
+			}
+		}
+
+		/// <summary>
+		/// Plays one step with the coroutine of its type below and raises the events that step
+		/// feeds. A step type with nothing of its own to show plays nothing.
+		/// </summary>
+		private IEnumerator Process(Step step)
+		{
+			switch (step)
+			{
+				case StartTurnStep s:
+					m_matchCombo = 0;
+					yield return StartCoroutine(StartTurn(s));
+					break;
+				case StartGameStep s:
+					yield return StartCoroutine(StartGame(s));
+					ActionUtility.SafeInvoke(OnStartGame, s);
+					break;
+				case MatchStep s:
+					yield return StartCoroutine(Match(s, ++m_matchCombo));
+					ActionUtility.SafeInvoke(OnMatchStep, s);
+					break;
+				case ActivateCandyStep s:
+					yield return StartCoroutine(ActivateCandies(s));
+					break;
+				case ActivateBoosterAndCandyStep s:
+					yield return StartCoroutine(ActivateBoosters(s));
+					yield return StartCoroutine(ActivateCandies(s));
+					break;
+				case ActivateBoostersStep s:
+					yield return StartCoroutine(ActivateBoosters(s));
+					break;
+				case ActivateRocketsStep s:
+					yield return StartCoroutine(ActivateRockets(s));
+					break;
+				case DestroyJewelsStep s:
+					yield return StartCoroutine(DestroyJewels(s));
+					break;
+				case ActivateBoomBonusStep s:
+					yield return StartCoroutine(ActivateBoomBonus(s));
+					break;
+				case DiagonalFillStep s:
+					yield return StartCoroutine(DiagonalFill(s));
+					break;
+				case ShuffleStep s:
+					yield return StartCoroutine(Shuffle(s));
+					break;
+				case ChangeJewelStep s:
+					yield return StartCoroutine(ChangeJewel(s));
+					break;
+				case ReplaceJewelStep s:
+					yield return StartCoroutine(ReplaceJewels(s));
+					break;
+				case ChocoCaptureStep s:
+					yield return StartCoroutine(ChocoCapture(s));
+					ActionUtility.SafeInvoke(OnChocoStep, s);
+					break;
+				case CandyWithBoosterCombineStep s:
+					yield return StartCoroutine(CombineToConverter(s));
+					break;
+				case CombineStep s:
+					yield return StartCoroutine(CombineTo(s));
+					break;
+				case WinStep s:
+					yield return StartCoroutine(WinStep(s));
+					break;
+				case ConvertToBoosterStep s:
+					yield return StartCoroutine(ConvertToBooster(s));
+					break;
+				case ConvertFriendBonusToScoreStep s:
+					yield return StartCoroutine(ConvertFriendBonus(s));
+					break;
+				case EndGameStep s:
+					yield return StartCoroutine(GameEnd(s));
+					break;
+			}
+		}
+
+		/// <summary>
+		/// Plays what a game step cleared, all at once: layers lost and ice broken, pieces gone
+		/// (jewels, down jewels, opened boxes, chocolate), jelly worn or gone and the under-jelly
+		/// objects it uncovered.
+		/// </summary>
+		private IEnumerator Clear(GameStep step)
+		{
+			var gone = step.Destroyed.Concat(step.DestroyedWithoutScore).Concat(step.Unboxed).Concat(step.RandomBoxesUnboxed).Concat(step.Unchoco).Distinct().ToList();
+			var coroutines = new List<Coroutine>
+			{
+				StartCoroutine(UnlayerJewels(step.Unlayered, step.StartGrid)),
+				StartCoroutine(UnfreezeJewels(step.Unfreezed, step.Activated)),
+				StartCoroutine(Destroy(gone)),
+				StartCoroutine(UnlayerJellyJewels(step.UnlayeredJelly, step.StartGrid)),
+				StartCoroutine(DestroyBackJewels(step.Unjelled)),
+				StartCoroutine(DestroyUnderJelly(step.UnUnderJelled))
+			};
+
+			foreach (var coroutine in coroutines)
+			{
+				yield return coroutine;
 			}
 		}
 
@@ -911,7 +1028,7 @@ namespace BoardModules
 		/// </summary>
 		private IEnumerator WinStep(WinStep step)
 		{
-			PuzzleAnalyticsManager.Inst.LogNumberCombinations(GameResult.Win);
+			PuzzleAnalyticsManager.Inst.LogNumberCombinations(GameResult.Victory);
 			ActionUtility.SafeInvoke(OnWinStep);
 			while (m_board.ExclamText != null && m_board.ExclamText.IsShown)
 			{
@@ -974,6 +1091,7 @@ namespace BoardModules
 				ActionUtility.SafeInvoke(OnNextTurn);
 				totalScore += score;
 
+				ActionUtility.SafeInvoke(OnAddScore, score);
 				ActionUtility.SafeInvoke(OnWinJewelConvert, index, score);
 			}
 
@@ -1381,13 +1499,13 @@ namespace BoardModules
 		}
 
 		/// <summary>
-		/// End-of-game flow. Continue is the one branch that may resume play: it shows the
-		/// add-moves or redeem popup and waits for the pause to clear. A fail result is logged to
+		/// End-of-game flow. Defeat (out of moves) is the one branch that may resume play: it shows
+		/// the add-moves or redeem popup and waits for the pause to clear. An interrupt is logged to
 		/// analytics here, while a win is logged in WinStep.
 		/// </summary>
 		private IEnumerator GameEnd(EndGameStep step)
 		{
-			if (step.Result == GameResult.Fail)
+			if (step.Result == GameResult.Interrupt)
 			{
 				PuzzleAnalyticsManager.Inst.LogNumberCombinations(step.Result);
 			}
@@ -1399,13 +1517,13 @@ namespace BoardModules
 
 			switch (step.Result)
 			{
-				case GameResult.Win:
+				case GameResult.Victory:
 					ActionUtility.SafeInvoke(OnGameEnded, step.Result);
 					MusicManager.Inst.PlayOneShot(ChuzzleSoundType.GameWin);
 					MusicManager.Inst.PlayOneShot(ChuzzleSoundType.LevelWinVoice,ChuzzleSoundType.LevelWinVoice1);
 					yield return null;
 					break;
-				case GameResult.Continue:
+				case GameResult.Defeat:
 					Pause = true;
 					Resume = false;
 					if (m_board.Game.GameData.Fail.ForceDone)
@@ -1459,7 +1577,7 @@ namespace BoardModules
 						}
 					}
 					break;
-				case GameResult.Fail:
+				case GameResult.Interrupt:
 					m_currentRound = 0;
 					ActionUtility.SafeInvoke(OnGameEnded, step.Result);
 					MusicManager.Inst.PlayOneShot(ChuzzleSoundType.GameFail);
@@ -1708,7 +1826,7 @@ namespace BoardModules
 					((DestroyerBoosterRenderer)m_board.Data.Cells[activator].Jewel.Booster).SetStep(step);
 				}
 
-				tasks.Add(WaitAndActivate(activator, (IBoosterCell)step.StartGrid[activator], destroyed));
+				tasks.Add(new Task(WaitAndActivate(activator, (IBoosterCell)step.StartGrid[activator], destroyed), true));
 			}
 
 			yield return TaskExt.WaitForAll(tasks);
@@ -1733,12 +1851,13 @@ namespace BoardModules
 		/// </summary>
 		private IEnumerator ConvertFriendBonus(ConvertFriendBonusToScoreStep step)
 		{
-			while (ProfileWrapper.Inst.Bonuses[BonusType.Friend].Count > 0)
+			while (ProfileWrapper.Inst.Bonuses[BonusType.PlusNFriendSteps].Count > 0)
 			{
-				var bs = BalanceWrapper.Inst.Settings.General.BonusesSettings.Bonuses.First(a => a.BonusType == BonusType.Friend);
+				var bs = BalanceWrapper.Inst.Settings.General.BonusesSettings.Bonuses.First(a => a.BonusType == BonusType.PlusNFriendSteps);
 
 				m_board.Game.Progress.Score += ((FriendBonusSettings)bs).ScoreByStep;
-				ProfileWrapper.Inst.Bonuses[BonusType.Friend].Count--;
+				ActionUtility.SafeInvoke(OnAddScore, ((FriendBonusSettings)bs).ScoreByStep);
+				ProfileWrapper.Inst.Bonuses[BonusType.PlusNFriendSteps].Count--;
 				ActionUtility.SafeInvoke(OnConvertFriendBonus, m_board.Game.Progress.Score);
 				yield return new WaitForSeconds(0.2f);
 			}

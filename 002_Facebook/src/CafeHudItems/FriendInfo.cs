@@ -79,7 +79,7 @@ namespace CafeHudItems
             if (ProfileWrapper.Inst.Tutorial.FriendChoiseLevel <= ProfileWrapper.Inst.Levels.CurrentIndex + 1)
                 OnClick();
             else
-                ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.Friend].Count = 0;
+                ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.PlusNFriendSteps].Count = 0;
         }
 
         public void Init(FriendConfig config, int level, bool isSelect)
@@ -100,7 +100,7 @@ namespace CafeHudItems
                 if (ProfileWrapper.Inst.Tutorial.FriendChoiseLevel <= ProfileWrapper.Inst.Levels.CurrentIndex + 1)
                     OnClick();
                 else
-                    ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.Friend].Count = 0;
+                    ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.PlusNFriendSteps].Count = 0;
             }
 
             if (config.Cooldown > DateTime.UtcNow)

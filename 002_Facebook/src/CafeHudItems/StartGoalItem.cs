@@ -26,7 +26,7 @@ namespace CafeHudItems
         }
 
         //------------------------------------------------------------------
-        public void Init(Conditions.ConditionType conditionType, Level level, bool isZeroScale = false)
+        public void Init(Puzzle.Conditions.ConditionType conditionType, Level level, bool isZeroScale = false)
         {
             LevelConfig config = level.Config;
             int masterLevel = level.MasterLevel;
@@ -40,11 +40,11 @@ namespace CafeHudItems
             m_recipe = BalanceWrapper.Inst.GetConfigs<RecipeConfig>().First(a => a.Levels.Contains(config.Id));
             switch (conditionType)
             {
-                case Conditions.ConditionType.Box:
+                case Puzzle.Conditions.ConditionType.BoxCells:
                     {
                         // The cell id is looked up by name in the special-jewel map, then its guid
                         // picks the icon bundle.
-                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Cells.Box.Name).Key;
+                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Puzzle.Cells.Box.Name).Key;
                         m_guid = BalanceWrapper.Inst.GetConfig<Config>(m_cellId).Guid;
                         // Box, chocolate, freeze and jelly goals count the matching selected
                         // cells; down-jewel and under-jelly goals take the size of their own goal
@@ -53,41 +53,41 @@ namespace CafeHudItems
                         LoadGoalIcon();
                     }
                     break;
-                case Conditions.ConditionType.ChocolateCell:
+                case Puzzle.Conditions.ConditionType.ChocolateCells:
                     {
-                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Cells.ChocolateCell.Name).Key;
+                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Puzzle.Cells.ChocolateCell.Name).Key;
                         m_guid = BalanceWrapper.Inst.GetConfig<Config>(m_cellId).Guid;
-                        m_count = mLevel.Selected.Count(a => a == CellType.Chocolate);
+                        m_count = mLevel.Selected.Count(a => a == CellType.Chocolade);
                         LoadGoalIcon();
                     }
                     break;
-                case Conditions.ConditionType.DownJewelCell:
+                case Puzzle.Conditions.ConditionType.DownJewel:
                     {
-                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Cells.DownJewelCell.Name).Key;
+                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Puzzle.Cells.DownJewelCell.Name).Key;
                         m_guid = BalanceWrapper.Inst.GetConfig<Config>(m_cellId).Guid;
                         m_count = mLevel.DownJewelGoal.Count;
                         LoadGoalIcon();
                     }
                     break;
-                case Conditions.ConditionType.Freeze:
+                case Puzzle.Conditions.ConditionType.FreezedCells:
                     {
-                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Cells.FreezedCell.Name).Key;
+                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Puzzle.Cells.FreezedCell.Name).Key;
                         m_guid = BalanceWrapper.Inst.GetConfig<Config>(m_cellId).Guid;
-                        m_count = mLevel.Selected.Count(a => a == CellType.Freeze);
+                        m_count = mLevel.Selected.Count(a => a == CellType.Ice);
                         LoadGoalIcon();
                     }
                     break;
-                case Conditions.ConditionType.JellyCell:
+                case Puzzle.Conditions.ConditionType.JellyCells:
                     {
-                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Cells.JellyCell.Name).Key;
+                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Puzzle.Cells.JellyCell.Name).Key;
                         m_guid = BalanceWrapper.Inst.GetConfig<Config>(m_cellId).Guid;
                         m_count = mLevel.Selected.Count(a => a == CellType.Jelly);
                         LoadGoalIcon();
                     }
                     break;
-                case Conditions.ConditionType.UnderJellyCell:
+                case Puzzle.Conditions.ConditionType.UnderJellyCondition:
                     {
-                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Cells.UnderJellyObject.Name).Key;
+                        m_cellId = JewelContainer.SpecJewelsIdMap.First(a => a.Value == Puzzle.Cells.UnderJellyObject.Name).Key;
                         m_guid = BalanceWrapper.Inst.GetConfig<Config>(m_cellId).Guid;
                         m_count = mLevel.UnderJellyGoals.Count;
                         LoadGoalIcon();

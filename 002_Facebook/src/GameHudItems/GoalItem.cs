@@ -62,7 +62,7 @@ namespace GameHudItems {
 
         /// <summary>
         /// Returns how many goal units remain. Grid-based goals count what is still on the board,
-        /// while DownCount and Collect subtract progress from the starting m_count; a value of zero
+        /// while DownJewel and Collect subtract progress from the starting m_count; a value of zero
         /// or less means the goal is done.
         /// </summary>
         private int GoalCount(CellGrid grid, Progress progress) {
@@ -109,7 +109,7 @@ namespace GameHudItems {
                     }
                     return num;
                 }
-                case ConditionType.DownCount:
+                case ConditionType.DownJewel:
                     // Can go negative once more down jewels finish than the goal asks for; callers
                     // treat any value of zero or less as done.
                     return this.m_count - progress.CompletedDownJewels;
@@ -149,7 +149,7 @@ namespace GameHudItems {
                     }
                     return (this.m_count - num);
 
-                case ConditionType.UnderJelly:
+                case ConditionType.UnderJellyCondition:
                     return grid.UnderJellyLayer.Count;
             }
             return num;
@@ -223,7 +223,7 @@ namespace GameHudItems {
                     this.m_guid = string.Empty;
                     break;
 
-                case ConditionType.DownCount:
+                case ConditionType.DownJewel:
                     this.m_cellId = board.Data.Settings.JewelsSettings.GetId(DownJewelCell.Name);
                     this.m_count = board.Data.Settings.GoalsSettings.DownJewelGoal.Count;
                     // CellId already holds the value set on the line above, so the guid lookup
@@ -255,7 +255,7 @@ namespace GameHudItems {
                     this.m_guid = BalanceWrapper.Inst.GetConfig<UserData.Settings.Config>(this.CellId).Guid;
                     break;
 
-                case ConditionType.UnderJelly:
+                case ConditionType.UnderJellyCondition:
                     this.m_cellId = board.Data.Settings.JewelsSettings.GetId(UnderJellyObject.Name);
                     this.m_count = board.Data.Settings.JewelsSettings.UnderJellyObjects.Count();
                     this.m_guid = BalanceWrapper.Inst.GetConfig<UserData.Settings.Config>(this.CellId).Guid;

@@ -31,11 +31,11 @@ namespace World
 		
 		public int Collected { get; private set; }
 		
-		public QRec RqToOpen = new QRec(Currency.Medals, 50);
+		public QRec RqToOpen = new QRec(Currency.Keys, 50);
 		
 		public List<QRec> Rewards = new List<QRec>() { new QRec(Currency.Coins, 80), 
-			new QRec(Currency.Diamonds, 5), 
-			new QRec(Currency.Medals, 20) };
+			new QRec(Currency.Dimonds, 5), 
+			new QRec(Currency.Keys, 20) };
 		
 		public string RqText { 
 			get { 
@@ -109,7 +109,7 @@ namespace World
 					"itemID", "Medals",
 					"amount", rew.Count.ToString(),
 					"rewardReason", "daily_bonus",
-					"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Medals].ToString(),
+					"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Keys].ToString(),
 					"level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString()
 				);
 			}
@@ -121,7 +121,7 @@ namespace World
 					"itemID", "Diamonds",
 					"amount", rew.Count.ToString(),
 					"rewardReason", "daily_bonus",
-					"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Medals].ToString(),
+					"coinsBalance", ProfileWrapper.Inst.Wallet[Currency.Keys].ToString(),
 					"level_unlock", (ProfileWrapper.Inst.Levels.Available != null ? ProfileWrapper.Inst.Levels.Available.Config.Number : -1).ToString()
 				);	
 			}

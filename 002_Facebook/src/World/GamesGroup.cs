@@ -93,11 +93,11 @@ namespace World
 					StarNumber = 0
 				}, 
 				new GameState(l[1]) { 
-					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Medals, 5)},
+					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Keys, 5)},
 					StarNumber = 1
 				}, 
 				new GameState(l[2]) { 
-					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Medals, 20)},
+					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Keys, 20)},
 					StarNumber = 2
 				} 
 			};

@@ -57,6 +57,8 @@ public class GlobalMap : MonoBehaviour
 				continue;
 			}
 			Cafe c = cafes[cafe_key];
+			// A café opened for a time shows locked again once its time is up.
+			c.InnerCheck();
 			if (c.Locked)
 			{
 				CafeGroups[child.name].SetActive(false);
@@ -71,7 +73,7 @@ public class GlobalMap : MonoBehaviour
 		SetUnlock();
 
 	    DiamondsLbl = GameObject.Find("Canvas (1)/HUD/back_progress/LBL").GetComponent<Text>();
-	    DiamondsLbl.text = ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Diamonds].ToString();
+	    DiamondsLbl.text = ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Dimonds].ToString();
 
 		Transform camera = transform.FindChild("Main Camera");
 		// Throws if the map has no CAFE_1 child, since the drag setup needs that button.
@@ -224,9 +226,8 @@ public class GlobalMap : MonoBehaviour
 			amount = 30;
 			break;
 		}
-		// The check reads Global.Dimonds, which Default() copies from the profile wallet once,
-		// while the HUD label shows the wallet itself.
-		if (Global.Dimonds < amount)
+		// The price is paid from the profile wallet, which the HUD label shows.
+		if (!ProfileWrapper.TryResRem(UserData.Settings.Currency.Dimonds, amount))
 		{
 			ShowShop();
 			return;
@@ -242,9 +243,8 @@ public class GlobalMap : MonoBehaviour
 		}
 		else
 		{
-		    // The duration is computed as days * 24 * 3600 * 60 seconds; for 7 days that is
-		    // 36,288,000, and TimeSpan(0, 0, seconds) takes it as a second count.
-		    Global.GetCurrentCity.Cafes[key].TimeOpen(days * 24 * 3600 * 60);
+		    // The duration is in seconds: 604,800 for 7 days.
+		    Global.GetCurrentCity.Cafes[key].TimeOpen(days * 24 * 3600);
 		}
 		CafeGroups[key].SetActive(true);
 		Global.Save();
@@ -307,7 +307,7 @@ public class GlobalMap : MonoBehaviour
 	{
 	    Global.Save();
         
-        DiamondsLbl.text = string.Empty + ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Diamonds];
+        DiamondsLbl.text = string.Empty + ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Dimonds];
     }
 
     /* fly between citys*/
@@ -435,7 +435,7 @@ public class GlobalStatus
 		    {
 				try
 				{
-					instance = Core.Serialization.Serializer.LoadFromFile<GlobalStatus>(path);
+					instance = Core.Serialization.Serializer.LoadFromFile<GlobalStatus>(path) ?? throw new FormatException(path);
 				}
 				catch (Exception)
 				{
@@ -460,7 +460,7 @@ public class GlobalStatus
             {"york", new City("york", 7)},
 			{"vegas", new City("vegas", 4)}
 	    };
-	    Dimonds = ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Diamonds];
+	    Dimonds = ProfileWrapper.Inst.Wallet[UserData.Settings.Currency.Dimonds];
 		CurrentCityKey = "york";
 	}
     
@@ -552,6 +552,7 @@ public class Cafe
     public Dictionary<int, CriticRq> CriticList { get; set; }
     public CriticRq CurrentCritic { get; set; }
 
+    [FullSerializer.fsProperty]
     private CoolDown TempTimer { get; set; }
     public State CState { get; private set; }
     public void Open()
@@ -562,6 +563,7 @@ public class Cafe
 	{
 		CState = State.TimeOpened;
 	    TempTimer = new CoolDown(new TimeSpan(0, 0, seconds));
+	    TempTimer.Start();
 	}
 
 	public void InnerCheck()
@@ -572,6 +574,11 @@ public class Cafe
 			return;
 		}
 		TempTimer.Check();
+		// When the time is up the café locks again.
+		if (TempTimer.Ready)
+		{
+			CState = State.Locked;
+		}
 	}
 
 	/// <summary>
@@ -579,6 +586,7 @@ public class Cafe
 	/// </summary>
 	public void Update(float dTime)
     {        
+        CashDevice.Update(dTime);
         DBonus.Update(dTime);
         Games.Update(dTime);
         Bonuses.Update(dTime);
@@ -1122,17 +1130,17 @@ public class BonusStatus : CoolDown
                 {
 					// Idle goes back to true only when the window calls back, so the bonus cannot
 					// be started again before that.
-					DeviceCtrl.I.ShowGetBonusWindow (GameData.Progress.BonusType.Chuzzle, () => Idle = true);
+					DeviceCtrl.I.ShowGetBonusWindow (GameData.Progress.BonusType.OneTypeKiller, () => Idle = true);
                     break;
                 }
             case "BONUS_2":
                 {
-				    DeviceCtrl.I.ShowGetBonusWindow (GameData.Progress.BonusType.Perfect, () => Idle = true);
+				    DeviceCtrl.I.ShowGetBonusWindow (GameData.Progress.BonusType.ReplaceBonus, () => Idle = true);
                     break;
                 }
             case "BONUS_3":
                 {
-				    DeviceCtrl.I.ShowGetBonusWindow (GameData.Progress.BonusType.Explode3X3, () => Idle = true);
+				    DeviceCtrl.I.ShowGetBonusWindow (GameData.Progress.BonusType.HummerBonus, () => Idle = true);
                     break;
                 }
             default:

@@ -15,6 +15,16 @@ namespace Puzzle.Conditions
         JellyCells,
         UnderJellyCondition,
         VipWinCondition,
-        VipFailCondition
+        VipFailCondition,
+
+        // Goal kinds the game's screens know and the engine does not play: they only decide what
+        // the goal lists show.
+        Friend,
+        PerfectAvocados,
+        Collectible,
+        Cocoon,
+        CollectRandom,
+        SpendCriticals,
+        CollectMoney
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Core.Utility;
 
@@ -6,8 +7,9 @@ namespace Core.Collections
 {
   /// <summary>
   /// Rectangular grid addressed as [i, j], with column i in 0..Columns-1 and line j in 0..Lines-1.
+  /// Enumerates its items in Indices() order.
   /// </summary>
-  public class Grid<T>
+  public class Grid<T> : IEnumerable<T>
   {
     public int Columns
     {
@@ -180,6 +182,19 @@ namespace Core.Collections
         toShow += "\n";
       }
       return toShow;
+    }
+
+    public IEnumerator<T> GetEnumerator()
+    {
+      foreach (Index2D index in m_indices)
+      {
+        yield return this[index];
+      }
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+      return GetEnumerator();
     }
 
     protected virtual T GetDefaultValue()

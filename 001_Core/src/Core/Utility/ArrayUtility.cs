@@ -19,6 +19,19 @@ namespace Core.Utility
       }
     }
 
+    public static void Shuffle<T>(this IList<T> list)
+    {
+      list.Shuffle(new Random());
+    }
+
+    public static void ForEach<T>(this T[] array, Action<T> action)
+    {
+      foreach (T item in array)
+      {
+        action(item);
+      }
+    }
+
     public static T Random<T>(this IList<T> list, Random random)
     {
       return list[random.Next(list.Count)];

@@ -559,6 +559,11 @@ namespace GameData.Progress
             CurrentIndex = source.Levels.CurrentIndex;
         }
 
+        public List<UserData.Settings.FriendLevelResult> Levels
+        {
+            get { return m_levelsScores.Select(a => new UserData.Settings.FriendLevelResult(a.Key, a.Value)).ToList(); }
+        }
+
         public int GetScore(int levelId)
         {
             // Levels not in the snapshot score 0.

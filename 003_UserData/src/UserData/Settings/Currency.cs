@@ -8,6 +8,10 @@ namespace UserData.Settings
     {
         Coins,
         Keys,
-        Dimonds
+        Dimonds,
+        /// <summary>
+        /// The café exchange trades coins for energy and back.
+        /// </summary>
+        Energy
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using FullSerializer;
 using GameData.Progress;
@@ -64,6 +65,22 @@ namespace UserData.Settings
 		{
 			get;
 			set;
+		}
+
+		/// <summary>
+		/// A friend the server sent a profile preview for has played, so has the game installed.
+		/// </summary>
+		public bool AppInstalled
+		{
+			get { return Profile != null; }
+		}
+
+		/// <summary>
+		/// The friend's best score per level, from the preview; none without one.
+		/// </summary>
+		public List<FriendLevelResult> Levels
+		{
+			get { return Profile != null ? Profile.Levels : new List<FriendLevelResult>(); }
 		}
 
 		/// <summary>

@@ -1,0 +1,6 @@
+/// <summary>
+/// The window shown when the fair event is won.
+/// </summary>
+public class FairVictoryWindow : Interface.Part
+{
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Client.Managers
+{
+    [Collection("Engine")]
+    public class SocialManagerTests
+    {
+        [Fact]
+        public void ACancelledLoginFailsAndLeavesNobodyLoggedIn()
+        {
+            EngineHost.Reset();
+            var social = new GameObject("MainManager").AddComponent<SocialManager>();
+            social.Init();
+            bool loggedIn = false;
+            social.OnLogin += () => loggedIn = true;
+            SocialLoginResult? result = null;
+
+            social.Login(false, r => result = r);
+
+            Assert.Equal(SocialLoginResult.Failed, result);
+            Assert.False(loggedIn);
+            Assert.False(social.Network.IsLoggedIn);
+            Assert.Empty(social.Network.Friends);
+            Assert.NotNull(social.Network.Me);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Core.Types;
+using Network.Puzzle.Packets;
+using Network.Puzzle.Packets.Gifts;
+using PuzzleServer;
+using Tests.Network;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests.Client.Windows
+{
+    [Collection("Engine")]
+    public class PostboxWindowTests : IDisposable
+    {
+        private readonly Server m_server = Program.Start(0);
+
+        public void Dispose()
+        {
+            m_server.Stop();
+        }
+
+        [Fact]
+        public void ALifeFromAFriendAddsALifeAndIsDeletedOnTheServer()
+        {
+            EngineHost.Reset();
+            BalanceWrapper.Reload();
+            ProfileWrapper.LoadNew();
+            Widgets.Camera();
+            MainManager main = Widgets.Main(m_server.Port);
+            main.SocialManager.Network.LogIn(new List<User> { new User { Id = "me" }, new User { Id = "ann" } });
+            // The café HUD's postbox button, the postbox with its message row and the received-life window.
+            CafeHud hud = EngineHost.RegisterPrefab("ui/windows/CafeHud", typeof(CafeHud)).GetComponent<CafeHud>();
+            PostboxButton button = Widgets.Prefab<PostboxButton>("test/postbox");
+            button.transform.SetParent(hud.transform, false);
+            Widgets.Set(hud, typeof(CafeHud), "m_postboxButton", button);
+            PostboxWindowMessageElement row = Widgets.Prefab<PostboxWindowMessageElement>("test/message");
+            Widgets.Set(row, typeof(PostboxWindowMessageElement), "m_friendAvatars",
+                Enumerable.Range(0, 5).Select(i => Widgets.Prefab<Image>("test/avatar" + i)).ToList());
+            Widgets.Set(Widgets.Prefab<PostboxWindow>("ui/windows/PostboxWindow"), typeof(PostboxWindow), "m_messagePrefab", row.gameObject);
+            Widgets.Prefab<ReceiveLifeWindow>("ui/windows/ReceiveLifeWindow");
+            using (var ann = new TestClient(m_server.Port))
+            {
+                ann.Ask<EmptyServerPacket>(new SendItemRequest { Platform = PlatformType.Facebook, From = "ann", To = new[] { "me" }, Type = "Life", Message = "" });
+            }
+            int lives = ProfileWrapper.Inst.Lives.CurrectNumber;
+
+            ClientManager.Inst.UpdateItemList();
+            Run(() => ClientManager.Inst.Items.Count == 1);
+            Interface.Inst.PostboxWindow.Show();
+            Run(() => Object.FindObjectOfType<PostboxWindowMessageElement>() != null);
+            Object.FindObjectOfType<PostboxWindowMessageElement>().OkButtonClick();
+
+            Assert.Equal(lives + 1, ProfileWrapper.Inst.Lives.CurrectNumber);
+            Assert.Empty(ClientManager.Inst.Items);
+            Run(() => m_server.Storage.Items.Count == 0);
+        }
+
+        private static void Run(Func<bool> done)
+        {
+            EngineHost.RunFrames(600, () =>
+            {
+                Thread.Sleep(5);
+                return done();
+            });
+            Assert.True(done());
+        }
+    }
+}
