@@ -110,7 +110,7 @@ public class MainManager : MonoBehaviour
     
     public bool InputEnabled
     {
-        get { return this.m_eventSystem.enabled; }
+        get { return this.m_eventSystem.currentInputModule.enabled; }
     }
     #endregion
 

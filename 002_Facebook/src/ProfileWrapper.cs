@@ -225,9 +225,9 @@ public static class ProfileWrapper
 	{
 		if (!string.IsNullOrEmpty(s_compressedCopy))
 		{
-			return Serializer.Serialize(Inst, true);
+			return s_compressedCopy;
 		}
-		return s_compressedCopy;
+		return Serializer.Serialize(Inst, true);
 	}
 	
 	/// <summary>

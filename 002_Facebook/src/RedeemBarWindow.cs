@@ -40,9 +40,9 @@ public class RedeemBarWindow : Popup
     {
         MusicManager.Inst.ButtonClick();
 
-        // This path checks the balance but deducts nothing before resuming.
         if (ProfileWrapper.Inst.Wallet.HasMoneyForPrice(m_cost))
         {
+            ProfileWrapper.Inst.Wallet[Currency.Dimonds] -= m_cost.Count;
             HideOk();
             GameManager.Inst.EndGameUnpause(true);
         }

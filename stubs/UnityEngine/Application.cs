@@ -87,13 +87,11 @@ namespace UnityEngine
     public static class Input
     {
         public static Touch[] touches => new Touch[0];
-        public static int touchCount => 0;
         public static Vector3 mousePosition => Vector3.zero;
         public static bool anyKeyDown => false;
         public static bool GetMouseButton(int button) { return false; }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
     }
 

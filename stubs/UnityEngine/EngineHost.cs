@@ -76,7 +76,6 @@ namespace UnityEngine
             {
                 s_inFrame = s_inEndOfFrame = false;
                 Time.s_time += FrameStep * Time.timeScale;
-                Time.s_unscaledTime += FrameStep;
             }
         }
 
@@ -128,7 +127,7 @@ namespace UnityEngine
             s_laterDestroys.Clear();
             s_pendingDetach.Clear();
             PlayerPrefs.s_values = null;
-            Time.s_time = Time.s_unscaledTime = 0;
+            Time.s_time = 0;
             Time.s_frameCount = 0;
             Time.timeScale = 1f;
             FrameStep = DefaultFrameStep;

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's PlayerPrefs: int, float and string values by key, kept in a JSON file in Application.persistentDataPath (written on every change).
+// Stands in for the Unity engine's PlayerPrefs: int and string values by key, kept in a JSON file in Application.persistentDataPath (written on every change).
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -10,7 +10,6 @@ namespace UnityEngine
         internal sealed class Values
         {
             public Dictionary<string, int> Int { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Float { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> String { get; set; } = new Dictionary<string, string>();
         }
 
@@ -37,23 +36,12 @@ namespace UnityEngine
         static void Remove(string key)
         {
             Current.Int.Remove(key);
-            Current.Float.Remove(key);
             Current.String.Remove(key);
         }
 
         public static void SetInt(string key, int value) { Set(Current.Int, key, value); }
-        public static void SetFloat(string key, float value) { Set(Current.Float, key, value); }
         public static void SetString(string key, string value) { Set(Current.String, key, value); }
-        public static int GetInt(string key, int defaultValue = 0) { int value; return Current.Int.TryGetValue(key, out value) ? value : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { float value; return Current.Float.TryGetValue(key, out value) ? value : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { string value; return Current.String.TryGetValue(key, out value) ? value : defaultValue; }
-        public static bool HasKey(string key) { return Current.Int.ContainsKey(key) || Current.Float.ContainsKey(key) || Current.String.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Save();
-        }
 
         public static void DeleteAll()
         {

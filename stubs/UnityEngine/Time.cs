@@ -3,14 +3,12 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double s_time, s_unscaledTime;
+        internal static double s_time;
         internal static int s_frameCount;
 
         public static float time => (float)s_time;
         public static float deltaTime => EngineHost.FrameStep * timeScale;
-        public static float unscaledDeltaTime => EngineHost.FrameStep;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => s_frameCount;
-        public static float realtimeSinceStartup => (float)s_unscaledTime;
     }
 }

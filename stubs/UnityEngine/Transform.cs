@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
         public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-        public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
         public Vector3 position { get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); } set { m_localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); } }
         public Quaternion rotation { get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; } set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
@@ -61,14 +60,12 @@ namespace UnityEngine
         }
 
         List<Transform> Siblings => m_parent?.m_children;
-        public int GetSiblingIndex() { return Siblings?.IndexOf(this) ?? EngineHost.SceneObjects().Where(go => go.transform.m_parent == null).ToList().IndexOf(m_gameObject); }
         public void SetSiblingIndex(int index)
         {
             if (Siblings == null) return;
             Siblings.Remove(this);
             Siblings.Insert(Math.Max(0, Math.Min(index, Siblings.Count)), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         // "a/b/c" walks down the children by name.

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -13,16 +14,33 @@ namespace Tests.Host
     /// The game's start, run through Host's start scene as `dotnet run --project Host` runs it.
     /// </summary>
     [Collection("Engine")]
-    public class StartTests
+    public class StartTests : IDisposable
     {
-        private static readonly string BalanceCopy = Path.Combine(Application.persistentDataPath, "balance.json");
+        private static readonly string Data = Path.Combine(Path.GetTempPath(), "puzzle-cafe-start-tests");
 
         public StartTests()
         {
             EngineHost.Reset();
-            File.Delete(ProfileWrapper.FilePath);
-            File.Delete(ProfileWrapper.FilePathRsv);
-            File.Delete(BalanceCopy);
+            EngineHost.PersistentDataPath = Data;
+            DeleteFiles();
+        }
+
+        public void Dispose()
+        {
+            DeleteFiles();
+            EngineHost.PersistentDataPath = null;
+        }
+
+        // The profile's path is fixed when ProfileWrapper is first used, so its files are named.
+        private static void DeleteFiles()
+        {
+            foreach (string file in new[] { ProfileWrapper.FilePath, ProfileWrapper.FilePathRsv, Path.Combine(Data, "balance.json") })
+            {
+                if (File.Exists(file))
+                {
+                    File.Delete(file);
+                }
+            }
         }
 
         private static bool Start(string server)
@@ -82,11 +100,11 @@ namespace Tests.Host
         [Fact]
         public void ABalanceNeedingANewerBuildStopsAtTheUpdateWindow()
         {
-            File.WriteAllText(BalanceCopy, Resources.Load<TextAsset>("Balance").text.Replace("\"MinBundle\": \"00.00.00\"", "\"MinBundle\": \"99.99.99\""));
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, "balance.json"), Resources.Load<TextAsset>("Balance").text.Replace("\"MinBundle\": \"00.00.00\"", "\"MinBundle\": \"99.99.99\""));
 
             Assert.True(Start(NoServer()));
 
-            Assert.NotNull(Object.FindObjectOfType<UpdateGameWindow>());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<UpdateGameWindow>());
             Assert.Equal(GameState.None, GameManager.Inst.State);
         }
     }
