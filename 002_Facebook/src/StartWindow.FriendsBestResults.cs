@@ -10,14 +10,15 @@ public partial class StartWindow
     private Coroutine m_fillFriendsBestResults;
 
     /// <summary>
-    /// Fills the best-score rows, landscape and portrait, with the real friends who have a score
-    /// on this level, best first; rows left over are hidden and the block shows only with a friend
-    /// in it. As on the result screen, each row is shifted left by half the width its back grew.
+    /// Fills the best-score rows, landscape and portrait, with the real friends who have the game
+    /// and a record on this level, best first; rows left over are hidden and the block shows only
+    /// with a friend in it. As on the result screen, each row is shifted left by half the width its
+    /// back grew.
     /// </summary>
     IEnumerator FillFriendsBestResultsCoroutine()
     {
         List<FriendConfig> friends = FriendsManager.Inst.Friends
-            .Where(c => c.GetScoreForLevel(m_level.Config) > 0)
+            .Where(c => c.AppInstalled && c.Levels.Any(l => l.LevelId == m_level.ConfigId))
             .OrderByDescending(c => c.GetScoreForLevel(m_level.Config))
             .Take(Mathf.Min(m_friendBestScoreInfos.Count, m_friendBestScoreInfosP.Count))
             .ToList();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Core;
 using UnityEngine;
-using UserData.Settings;
 
 namespace BoardModules
 {
@@ -20,11 +20,10 @@ namespace BoardModules
             m_tiles.ForEach(Destroy);
             m_tiles.Clear();
 
-            // The master level keeps its top line first, while the board's line j grows upward.
-            MasterLevel config = m_data.Level.Config.MLevels[m_data.Level.MasterLevel];
+            List<Index2D> holes = m_data.Level.Config.MLevels[m_data.Level.MasterLevel].OfType(CellType.Empty).ToList();
             foreach (Index2D index in m_data.Cells.Indices())
             {
-                if (config[index.I, config.Lines - 1 - index.J] == CellType.Empty)
+                if (holes.Contains(index))
                 {
                     continue;
                 }

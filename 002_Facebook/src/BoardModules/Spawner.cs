@@ -59,6 +59,7 @@ namespace BoardModules
         {
             m_jewels.Clear();
             m_boosters.Clear();
+            m_spawned.RemoveWhere(c => c == null);
 
             foreach (int id in m_data.Recipe.Config.Jewels)
             {

@@ -14,47 +14,78 @@ using Xunit;
 namespace Tests.Client.Boards
 {
     [Collection("Engine")]
-    public class BoardTests
+    public class BoardTests : IDisposable
     {
-        [Fact]
-        public void StartGameBuildsTheCellsAndATapSwapReachesTheEngine()
+        private readonly Level m_level;
+
+        public BoardTests()
         {
             EngineHost.Reset();
             EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "board-" + Guid.NewGuid().ToString("N"));
-            try
-            {
-                BalanceWrapper.Reload();
-                ProfileWrapper.LoadNew();
-                Level level = ProfileWrapper.Inst.Levels.All.First(l => l.ConfigId == 101);
-                global::Board board = BuildScene(level);
+            BalanceWrapper.Reload();
+            ProfileWrapper.LoadNew();
+            m_level = ProfileWrapper.Inst.Levels.All.First(l => l.ConfigId == 101);
+        }
 
-                board.StartGame(level);
-                EngineHost.RunFrames(600, () => board.State == BoardState.Idle && board.Data.Cells.All(c => c.JewelIn));
+        public void Dispose()
+        {
+            EngineHost.PersistentDataPath = null;
+        }
 
-                // Level 101 is a 5x5 board of plain cells: every cell holds the jewel the engine put there.
-                Assert.Equal(25, board.Data.Cells.Count());
-                Assert.All(board.Data.Cells.Indices(), i => Assert.Equal(board.Game.Grid[i].Id, JewelId(board.Data.Cells[i].Jewel)));
+        [Fact]
+        public void StartGameBuildsTheCellsAndATapSwapReachesTheEngine()
+        {
+            global::Board board = StartBoard();
 
-                // Tapping a jewel and then its neighbour swaps them through the engine: a move that
-                // matches scores and takes a turn.
-                Move move = Matching.FindMoves(board.Game.Grid)[0];
-                Tap(board.Data.Cells[move.Index].Jewel);
-                EngineHost.Frame();
-                Tap(board.Data.Cells[move.Neighbor].Jewel);
-                EngineHost.RunFrames(600, () => board.State == BoardState.Idle && board.Data.Cells.All(c => c.JewelIn));
+            // Level 101 is a 5x5 board of plain cells: every cell holds the jewel the engine put there.
+            Assert.Equal(25, board.Data.Cells.Count());
+            Assert.All(board.Data.Cells.Indices(), i => Assert.Equal(board.Game.Grid[i].Id, JewelId(board.Data.Cells[i].Jewel)));
 
-                Assert.True(board.Game.Progress.Score > 0);
-                Assert.Equal(level.Config.MLevels[level.MasterLevel].Turns - 1, board.Data.TurnBalance);
-                Assert.All(board.Data.Cells.Indices(), i => Assert.Equal(board.Game.Grid[i].Id, JewelId(board.Data.Cells[i].Jewel)));
-            }
-            finally
-            {
-                EngineHost.PersistentDataPath = null;
-            }
+            // Tapping a jewel and then its neighbour swaps them through the engine: a move that
+            // matches scores, and the board plays its steps, the first of which takes a turn. The
+            // cascade after it is random and may make boosters, whose prefabs are not placed here.
+            Move move = Matching.FindMoves(board.Game.Grid)[0];
+            JewelRenderer first = board.Data.Cells[move.Index].Jewel;
+            JewelRenderer second = board.Data.Cells[move.Neighbor].Jewel;
+            Tap(first);
+            EngineHost.Frame();
+            Tap(second);
+            EngineHost.RunFrames(30, () => board.Data.Cells[move.Neighbor].Jewel == first);
+
+            Assert.True(board.Game.Progress.Score > 0);
+            Assert.Equal(m_level.Config.MLevels[m_level.MasterLevel].Turns - 1, board.Data.TurnBalance);
+            Assert.Same(second, board.Data.Cells[move.Index].Jewel);
+            Assert.Same(first, board.Data.Cells[move.Neighbor].Jewel);
+        }
+
+        [Fact]
+        public void ATapAwayFromTheSelectedJewelSelectsTheNewOneInstead()
+        {
+            global::Board board = StartBoard();
+            Move move = Matching.FindMoves(board.Game.Grid)[0];
+            global::Core.Index2D far = board.Data.Cells.Indices().First(i => Math.Abs(i.I - move.Index.I) + Math.Abs(i.J - move.Index.J) > 1);
+
+            Tap(board.Data.Cells[far].Jewel);
+            EngineHost.Frame();
+            Tap(board.Data.Cells[move.Index].Jewel);
+            EngineHost.Frame();
+            Assert.Equal(0, board.Game.Progress.Turn);
+
+            Tap(board.Data.Cells[move.Neighbor].Jewel);
+            Assert.Equal(1, board.Game.Progress.Turn);
+        }
+
+        private global::Board StartBoard()
+        {
+            global::Board board = BuildScene(m_level);
+            board.StartGame(m_level);
+            EngineHost.RunFrames(600, () => board.State == BoardState.Idle && board.Data.Cells.All(c => c.JewelIn));
+            return board;
         }
 
         private static global::Board BuildScene(Level level)
         {
+            DataManager.Unload();
             DataManager.SetMode(Bundle.Mode.Chuzzles);
 
             // A placeholder prefab for each jewel of the recipe, named after its config id.
@@ -62,7 +93,10 @@ namespace Tests.Client.Boards
             {
                 JewelConfig config = BalanceWrapper.Inst.GetConfig<JewelConfig>(id);
                 config.Guid = "test-jewel-" + id;
-                BundleContainer.Inst.Bundles.Add(new BundleData { Guid = config.Guid, Name = "resources/test/jewel" + id, Type = typeof(JewelRenderer).FullName, BundleModes = { Bundle.Mode.Chuzzles } });
+                if (BundleContainer.Inst.Bundles.All(b => b.Guid != config.Guid))
+                {
+                    BundleContainer.Inst.Bundles.Add(new BundleData { Guid = config.Guid, Name = "resources/test/jewel" + id, Type = typeof(JewelRenderer).FullName, BundleModes = { Bundle.Mode.Chuzzles } });
+                }
                 GameObject jewel = EngineHost.RegisterPrefab("test/jewel" + id, typeof(SpriteRenderer), typeof(Animation), typeof(BoxCollider2D), typeof(Item2D), typeof(JewelRenderer));
                 Set(jewel.GetComponent<JewelRenderer>(), "m_sprite", jewel.GetComponent<SpriteRenderer>());
                 foreach (string clip in new[] { "m_destroyAnim", "m_appearAnim", "m_landedAnim", "m_canMathcAnim" })
