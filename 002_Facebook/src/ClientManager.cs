@@ -989,6 +989,7 @@ public class ClientManager : MonoBehaviour
 
 	private void Log(string message)
 	{
+		Debug.Log(message);
 	}
 
 	#endregion

@@ -422,6 +422,7 @@ public class MainManager : MonoBehaviour
 
     private void Log(string message)
     {
+        Debug.Log(message);
     }
     /// <summary>
     /// Holds the time scale from before the pause. Negative means nothing has been saved yet. Only
