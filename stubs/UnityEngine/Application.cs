@@ -7,16 +7,10 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Text;
 
-// Tests read what OpenURL and Quit recorded.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace UnityEngine
 {
     public static class Application
     {
-        internal static readonly List<string> s_openedUrls = new List<string>();
-        internal static bool s_quitRequested;
-
         public static string persistentDataPath => EngineHost.PersistentDataPath;
         // Loading a scene only records its name.
         public static string loadedLevelName { get; private set; } = "";
@@ -39,25 +33,21 @@ namespace UnityEngine
             }
         }
 
-        // No browser here: the URL is recorded and printed.
+        // No browser here: the URL is printed.
         public static void OpenURL(string url)
         {
-            s_openedUrls.Add(url);
             Debug.Log("Application.OpenURL: " + url);
         }
 
-        // The host decides when to stop: the request is recorded and printed.
+        // The host decides when to stop: the request is printed.
         public static void Quit()
         {
-            s_quitRequested = true;
             Debug.Log("Application.Quit");
         }
 
         internal static void Reset()
         {
             loadedLevelName = "";
-            s_openedUrls.Clear();
-            s_quitRequested = false;
         }
     }
 
