@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
+using Core.Serialization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -19,11 +21,7 @@ namespace Host
 
         public static void Build(string server)
         {
-            foreach (BundleData bundle in BundleContainer.Inst.Bundles)
-            {
-                Type type = typeof(MainManager).Assembly.GetType(bundle.Type);
-                EngineHost.RegisterPrefab(bundle.Name.Replace("resources/", ""), type != null ? new[] { type } : new Type[0]);
-            }
+            RegisterBundles();
             // The system window's prefab holds the popups it shows as inactive children.
             GameObject systemUi = Resources.Load<GameObject>("ui/SystemUI");
             var popups = new List<SystemUI.Popup>();
@@ -68,6 +66,26 @@ namespace Host
         }
 
         /// <summary>
+        /// A blank placeholder for each bundle of the list: an object carrying the component the
+        /// entry names and the engine components its "Components" name, which the code reads from
+        /// that object.
+        /// </summary>
+        public static void RegisterBundles()
+        {
+            var components = Serializer.Deserialize<BundleComponents>(Resources.Load<TextAsset>("Bundles").text).Bundles.ToDictionary(b => b.Name, b => b.Components);
+            foreach (BundleData bundle in BundleContainer.Inst.Bundles)
+            {
+                var types = new List<Type> { typeof(MainManager).Assembly.GetType(bundle.Type) };
+                List<string> names;
+                if (components.TryGetValue(bundle.Name, out names) && names != null)
+                {
+                    types.AddRange(names.Select(name => typeof(GameObject).Assembly.GetType("UnityEngine." + name)));
+                }
+                EngineHost.RegisterPrefab(bundle.Name.Replace("resources/", ""), types.Where(type => type != null).ToArray());
+            }
+        }
+
+        /// <summary>
         /// Runs frames in real time until the start has handed over to the first screen (a game
         /// state, or the update window that stops an outdated build) or maxFrames have run.
         /// </summary>
@@ -100,6 +118,18 @@ namespace Host
         public static bool Reached()
         {
             return (GameManager.Inst != null && GameManager.Inst.State != GameState.None && GameManager.Inst.State != GameState.Loading) || UnityEngine.Object.FindObjectOfType<UpdateGameWindow>() != null;
+        }
+
+        private class BundleComponents
+        {
+            public List<BundleEntry> Bundles = new List<BundleEntry>();
+        }
+
+        private class BundleEntry
+        {
+            public string Name;
+
+            public List<string> Components;
         }
 
         private static void Set(object target, string field, object value)

@@ -104,13 +104,65 @@ namespace UnityEngine
             return frames;
         }
 
-        // A blank placeholder asset named after the path's last segment; it gets no messages until Instantiate copies it into the scene.
+        // A blank placeholder asset named after the path's last segment, its serialized references filled as a loaded prefab's are; it gets no messages until Instantiate copies it into the scene.
         public static GameObject RegisterPrefab(string resourcesPath, params Type[] components)
         {
             var prefab = new GameObject(resourcesPath.Split('/').Last(), true);
             foreach (Type type in components) prefab.AddComponent(type);
+            foreach (Component component in prefab.m_components.ToArray()) Fill(prefab, component, 0);
             s_prefabs[resourcesPath] = prefab;
             return prefab;
+        }
+
+        const int FillDepth = 4;
+
+        // Unity loads no prefab with an empty serialized reference: each points at one of the prefab's own objects, an asset or an instance of a [Serializable] class.
+        // So each unset public or [SerializeField] field gets a blank child object (a UI object under a UI object, carrying the field's component, filled alike), a blank asset, or a filled instance; lists and arrays stay.
+        static void Fill(GameObject owner, object target, int depth)
+        {
+            for (Type type = target.GetType(); type != null && type != typeof(object); type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false))) continue;
+                    object value = field.GetValue(target);
+                    if (value is Object asset ? asset != null : value != null)
+                    {
+                        if (IsPlainSerializable(value.GetType()) && depth < FillDepth) Fill(owner, value, depth + 1);
+                        continue;
+                    }
+                    value = Blank(owner, field.FieldType, field.Name, depth);
+                    if (value != null) field.SetValue(target, value);
+                }
+        }
+
+        static bool IsPlainSerializable(Type type)
+        {
+            return type.IsClass && !type.IsArray && type.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
+        }
+
+        static object Blank(GameObject owner, Type type, string name, int depth)
+        {
+            if (type.IsAbstract || depth >= FillDepth) return null;
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var child = new GameObject(name, true);
+                child.transform.SetParent(owner.transform, false);
+                if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
+                if (type == typeof(GameObject)) return child;
+                Component component = child.AddComponent(type);
+                foreach (Component part in child.m_components.ToArray()) Fill(child, part, depth + 1);
+                return component;
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                var blank = (Object)NewInstance(type);
+                blank.name = name;
+                return blank;
+            }
+            if (!IsPlainSerializable(type)) return null;
+            object instance = NewInstance(type);
+            Fill(owner, instance, depth + 1);
+            return instance;
         }
 
         public static void Reset()

@@ -279,6 +279,7 @@ namespace UnityEngine
     {
         Keyframe[] m_keys;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         public Keyframe[] keys

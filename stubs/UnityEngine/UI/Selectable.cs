@@ -40,7 +40,8 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public RectTransform content { get; set; }
+        [SerializeField] RectTransform m_Content;
+        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public bool horizontal { get; set; } = true;
         public bool inertia { get; set; } = true;
         public float horizontalNormalizedPosition { get; set; }

@@ -3,10 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BoardModules;
-using GameHudItems;
+using Host;
+using Tests.Client.Cafe;
+using Tests.Client.Windows;
 using Puzzle;
 using UnityEngine;
-using UnityEngine.UI;
 using UserData.Progress;
 using UserData.Settings;
 using Xunit;
@@ -88,7 +89,9 @@ namespace Tests.Client.Boards
             DataManager.Unload();
             DataManager.SetMode(Bundle.Mode.Chuzzles);
 
-            // A placeholder prefab for each jewel of the recipe, named after its config id.
+            // The bundle list's placeholders as the host registers them, and one for each jewel of
+            // the recipe, named after its config id.
+            StartScene.RegisterBundles();
             foreach (int id in ProfileWrapper.Inst.Recipes[level].Config.Jewels)
             {
                 JewelConfig config = BalanceWrapper.Inst.GetConfig<JewelConfig>(id);
@@ -97,48 +100,15 @@ namespace Tests.Client.Boards
                 {
                     BundleContainer.Inst.Bundles.Add(new BundleData { Guid = config.Guid, Name = "resources/test/jewel" + id, Type = typeof(JewelRenderer).FullName, BundleModes = { Bundle.Mode.Chuzzles } });
                 }
-                GameObject jewel = EngineHost.RegisterPrefab("test/jewel" + id, typeof(SpriteRenderer), typeof(Animation), typeof(BoxCollider2D), typeof(Item2D), typeof(JewelRenderer));
-                Set(jewel.GetComponent<JewelRenderer>(), "m_sprite", jewel.GetComponent<SpriteRenderer>());
-                foreach (string clip in new[] { "m_destroyAnim", "m_appearAnim", "m_landedAnim", "m_canMathcAnim" })
-                {
-                    Set(jewel.GetComponent<JewelRenderer>(), clip, new AnimationClip { name = clip, length = 0.2f });
-                }
+                EngineHost.RegisterPrefab("test/jewel" + id, typeof(SpriteRenderer), typeof(Animation), typeof(BoxCollider2D), typeof(Item2D), typeof(JewelRenderer));
             }
 
-            GameObject music = EngineHost.RegisterPrefab("test/music", typeof(AudioSource), typeof(MusicManager));
-            Set(music.GetComponent<MusicManager>(), "m_sfxPlayer", music.GetComponent<AudioSource>());
-            Set(music.GetComponent<MusicManager>(), "m_musicPlayer", music.GetComponent<AudioSource>());
-            UnityEngine.Object.Instantiate(music);
-
-            new GameObject("camera", typeof(Camera), typeof(DragTarget));
-            EngineHost.RegisterPrefab("ui/Loading", typeof(Canvas), typeof(Loading));
-            EngineHost.RegisterPrefab("ui/Icons", typeof(Icons));
-            GameObject analytics = EngineHost.RegisterPrefab("test/analytics", typeof(AnalyticsManager), typeof(PuzzleAnalyticsManager));
-            Set(analytics.GetComponent<AnalyticsManager>(), "m_googleAnaliticsPrefab", EngineHost.RegisterPrefab("test/google analytics"));
-            UnityEngine.Object.Instantiate(analytics).GetComponent<PuzzleAnalyticsManager>().Init();
-
-            // The HUD shows the level's only goal, the score.
-            GameObject hud = EngineHost.RegisterPrefab("ui/windows/GameHud", typeof(Canvas), typeof(GameHud));
-            GameObject scoreGoal = new GameObject("score goal", typeof(RectTransform), typeof(GoalItem));
-            Set(scoreGoal.GetComponent<GoalItem>(), "m_text", new GameObject("text", typeof(Text)).GetComponent<Text>());
-            Set(hud.GetComponent<GameHud>(), "m_scoreGoal", scoreGoal.GetComponent<GoalItem>());
+            Widgets.Scene();
+            CafeScene.Analytics();
             Set(Interface.Inst.GameHud, "m_level", level);
 
-            GameObject root = new GameObject("board");
-            global::Board board = root.AddComponent<global::Board>();
+            global::Board board = UnityEngine.Object.Instantiate(DataManager.GetBundleByType<global::Board>());
             typeof(GameManager).GetProperty("Board").SetValue(GameManager.Inst, board);
-            Set(board, "m_field", new GameObject("field"));
-            Set(board, "m_background", new GameObject("background"));
-            Set(board, "m_boosterCombineEffect", new GameObject("combine effect"));
-            Set(board, "m_oneTypeKillerBonus", new GameObject("mortar", typeof(Animation), typeof(OneTypeKillerRenderer)).GetComponent<OneTypeKillerRenderer>());
-
-            board.Data.Grid = new GameObject("grid", typeof(Bundle)).GetComponent<Bundle>();
-            board.Data.Handler = root.AddComponent<Handler>();
-            board.Data.Spawner = root.AddComponent<Spawner>();
-            Set(board.Data.Spawner, "m_spawnBackground", new GameObject("spawn background"));
-            board.Data.Input = root.AddComponent<BoardModules.Input>();
-            board.Data.Mask = root.AddComponent<Mask>();
-            board.Data.FieldGenerator = root.AddComponent<FieldGenerator>();
             return board;
         }
 

@@ -64,13 +64,12 @@ namespace Tests.Client.Cafe
         }
 
         /// <summary>
-        /// The analytics components the main object carries, with the prefab the scene sets.
+        /// The analytics components the main object carries.
         /// </summary>
         public static void Analytics()
         {
-            var analytics = new GameObject("Analytics");
-            SetField(analytics.AddComponent<AnalyticsManager>(), "m_googleAnaliticsPrefab", new GameObject("GoogleAnalytics"));
-            analytics.AddComponent<PuzzleAnalyticsManager>().Init();
+            GameObject analytics = EngineHost.RegisterPrefab("test/analytics", typeof(AnalyticsManager), typeof(PuzzleAnalyticsManager));
+            UnityEngine.Object.Instantiate(analytics).GetComponent<PuzzleAnalyticsManager>().Init();
         }
 
         public static void Canvas()

@@ -34,13 +34,11 @@ namespace Tests.Client.Cafe
             RandomBoxConfig egg = Enumerable.Range(0, 300).Select(i => RandomBoxHelper.GetConfig()).First(c => c.BonusContents.Any(n => n > 0));
 
             // The window's prefab with its three slots, and the interface's loading screen and icons.
-            Widgets.Camera();
+            Widgets.Scene();
             CafeScene.Analytics();
-            AboutRandomBoxWindow prefab = Widgets.Prefab<AboutRandomBoxWindow>("ui/windows/AboutRandomBoxWindow");
+            AboutRandomBoxWindow prefab = Widgets.Bundle<AboutRandomBoxWindow>("ui/windows/AboutRandomBoxWindow");
             Widgets.Set(prefab, typeof(AboutRandomBoxWindow), "m_description", Enumerable.Range(0, 3).Select(i => Widgets.Prefab<Text>("test/description" + i)).ToArray());
             Widgets.Set(prefab, typeof(AboutRandomBoxWindow), "m_icon", Enumerable.Range(0, 3).Select(i => Widgets.Prefab<Image>("test/icon" + i)).ToArray());
-            EngineHost.RegisterPrefab("ui/Loading", typeof(Canvas), typeof(Loading));
-            EngineHost.RegisterPrefab("ui/Icons", typeof(Icons));
             // DataManager keeps the prefabs it loaded across tests, so the interface's own copy is filled.
             Icons icons = Interface.Inst.Icons;
             Icon(icons, "m_currencyIcons", "CurrencyIcon", "m_currency", Currency.Coins);

@@ -14,8 +14,9 @@ namespace Tests.Client.Windows
             EngineHost.Reset();
             BalanceWrapper.Reload();
             ProfileWrapper.LoadNew();
-            Widgets.Camera();
-            Widgets.Prefab<BonusShopWindow>("ui/windows/BonusShopWindow");
+            Widgets.Scene();
+            Widgets.Main();
+            Widgets.Bundle<BonusShopWindow>("ui/windows/BonusShopWindow");
             BundleContainer.Inst.Bundles.Add(new BundleData { Guid = "test-hammer", Name = "resources/test/hammer", Type = "BonusBundle", BundleModes = { Bundle.Mode.Global } });
             EngineHost.RegisterPrefab("test/hammer", typeof(BonusBundle));
             BalanceWrapper.Inst.Settings.General.ShopSettings.Bonuses.Add(
@@ -28,6 +29,7 @@ namespace Tests.Client.Windows
             window.Show(BonusType.HummerBonus);
             Assert.True(window.IsShown);
             window.BuyClick();
+            EngineHost.RunFrames(60, () => !window.IsShown);
 
             Assert.Equal(10, profile.Wallet[Currency.Coins]);
             Assert.Equal(hammers + 3, profile.Bonuses[BonusType.HummerBonus].Count);

@@ -30,19 +30,15 @@ namespace Tests.Client.Windows
             EngineHost.Reset();
             BalanceWrapper.Reload();
             ProfileWrapper.LoadNew();
-            Widgets.Camera();
+            Widgets.Scene();
             MainManager main = Widgets.Main(m_server.Port);
             main.SocialManager.Network.LogIn(new List<User> { new User { Id = "me" }, new User { Id = "ann" } });
             // The café HUD's postbox button, the postbox with its message row and the received-life window.
-            CafeHud hud = EngineHost.RegisterPrefab("ui/windows/CafeHud", typeof(CafeHud)).GetComponent<CafeHud>();
-            PostboxButton button = Widgets.Prefab<PostboxButton>("test/postbox");
-            button.transform.SetParent(hud.transform, false);
-            Widgets.Set(hud, typeof(CafeHud), "m_postboxButton", button);
+            PostboxWindow postbox = Widgets.Bundle<PostboxWindow>("ui/windows/PostboxWindow");
             PostboxWindowMessageElement row = Widgets.Prefab<PostboxWindowMessageElement>("test/message");
             Widgets.Set(row, typeof(PostboxWindowMessageElement), "m_friendAvatars",
                 Enumerable.Range(0, 5).Select(i => Widgets.Prefab<Image>("test/avatar" + i)).ToList());
-            Widgets.Set(Widgets.Prefab<PostboxWindow>("ui/windows/PostboxWindow"), typeof(PostboxWindow), "m_messagePrefab", row.gameObject);
-            Widgets.Prefab<ReceiveLifeWindow>("ui/windows/ReceiveLifeWindow");
+            Widgets.Set(postbox, typeof(PostboxWindow), "m_messagePrefab", row.gameObject);
             using (var ann = new TestClient(m_server.Port))
             {
                 ann.Ask<EmptyServerPacket>(new SendItemRequest { Platform = PlatformType.Facebook, From = "ann", To = new[] { "me" }, Type = "Life", Message = "" });

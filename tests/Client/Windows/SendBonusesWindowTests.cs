@@ -16,7 +16,7 @@ namespace Tests.Client.Windows
             EngineHost.Reset();
             BalanceWrapper.Reload();
             ProfileWrapper.LoadNew();
-            Widgets.Camera();
+            Widgets.Scene();
             MainManager main = Widgets.Main();
             BalanceWrapper.Inst.Settings.General.BonusesSettings.Bonuses.Add(
                 new BonusSettings { BonusType = BonusType.PlusNFriendSteps, AvailableFrom = 2 });
@@ -37,6 +37,7 @@ namespace Tests.Client.Windows
             window.Init(SocialItemType.AddMoves);
             window.Show();
             window.SendButtonClick();
+            EngineHost.RunFrames(60, () => !window.IsShown);
 
             Assert.Equal(2, FB.AppRequests.Count);
             Assert.Contains(FB.AppRequests, r => r.Data == "AddMoves" && r.To.Count == 1 && r.To[0] == "bob");

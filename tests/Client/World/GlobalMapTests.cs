@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Tests.Client.Cafe;
+using Tests.Client.Windows;
 using UnityEngine;
 using UnityEngine.UI;
 using UserData.Settings;
@@ -39,12 +40,7 @@ namespace Tests.Client.World
             CafeScene.Add(root.transform, "Main Camera", typeof(Camera), typeof(AutomaticDrag));
             CafeScene.Add(null, "Canvas (1)/HUD/back_progress/LBL", typeof(Text));
 
-            var music = new GameObject("MusicManager");
-            music.SetActive(false);
-            MusicManager musicManager = music.AddComponent<MusicManager>();
-            CafeScene.SetField(musicManager, "m_musicPlayer", music.AddComponent<AudioSource>());
-            CafeScene.SetField(musicManager, "m_sfxPlayer", music.AddComponent<AudioSource>());
-            music.SetActive(true);
+            Widgets.Add<MusicManager>();
 
             GlobalMap map = root.AddComponent<GlobalMap>();
             CafeScene.SetField(map, "m_unlockWindow", CafeScene.Add(root.transform, "UNLOCK", typeof(UnlockWindow)).GetComponent<UnlockWindow>());
