@@ -20,6 +20,7 @@ public class AboutRandomBoxWindow : Interface.Part
 	public void SetValues(RandomBoxConfig config)
 	{
         m_config = config;
+        m_getAll = true;
         
 		// One slot counter runs through both loops, so the positive entries in Contents and
 		// BonusContents together must fit the three icon and text slots, or indexing throws.
@@ -79,7 +80,7 @@ public class AboutRandomBoxWindow : Interface.Part
 
     public void Close()
     {
-        // The flag limits the payout to once per instance, so Hide after an explicit Close credits
+        // The flag limits the payout to once per egg shown, so Hide after an explicit Close credits
         // nothing more.
         if (m_getAll)
         {

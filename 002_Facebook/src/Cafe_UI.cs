@@ -422,6 +422,11 @@ public class Cafe_UI
 			Btn.gameObject.SetActive(false);
 		}
 
+		public void Unblock()
+		{
+			Btn.gameObject.SetActive(true);
+		}
+
 		/// <summary>
 		/// Idle shows the fixed price for the bonus key; an unknown key leaves the text empty. The
 		/// button turns gray while another bonus is in progress.

@@ -720,8 +720,10 @@ public class ClientManager : MonoBehaviour
 				if (MainManager.Inst.SocialManager.Network.Friends.Any(c => c.Id == i.From))
 				{
 					// Items are appended to the list without clearing it first. Entries from
-					// earlier fetches stay, and the grouping below runs over all of them.
-					Items.Add(i);
+					// earlier fetches stay and are not listed again (same Id), and the grouping
+					// below runs over all of them.
+					if (Items.All(c => c.Id != i.Id))
+						Items.Add(i);
 				}
 				else
 				{

@@ -130,6 +130,10 @@ public class DeviceCtrl : MonoBehaviour
                     UI.ShowNewRes(new QRec(Currency.Coins, 1));
                 }
                 break;
+            case "REPAIR_WND":
+                cafe.CashDevice.Repair();
+                UI.RepairWnd.SetActive(false);
+                break;
             case "music_device":
                 UI.PlayWnd.SetActive(true);
                 break;
@@ -192,6 +196,10 @@ public class DeviceCtrl : MonoBehaviour
                 if (i > cafe.Bonuses.Level.Current)
                 {
                     m_ui.BGroup[i].Block();
+                }
+                else
+                {
+                    m_ui.BGroup[i].Unblock();
                 }
             }
         }

@@ -137,8 +137,9 @@ public class GameManager : SingleBehaviour<GameManager>, IGameConnector
         ProfileWrapper.Inst.StartSession(level);
         Board = Instantiate(DataManager.GetBundleByType<Board>().gameObject).GetComponent<Board>();
         Board.OnGameEnded += OnGameEndedHandler;
-        Board.StartGame(level);
 
+        // The HUD listens to the board and knows the level before the game starts: the start
+        // raises the HUD's handlers and shows its goals.
         if (level.Config.IsCritic)
         {
             Interface.Inst.VipGameHud.Listen(Board, friend);
@@ -153,6 +154,7 @@ public class GameManager : SingleBehaviour<GameManager>, IGameConnector
             Interface.Inst.GameHud.OnCompleteScoreCounting += OnCompleteScoreCountingHandler;
             Interface.Inst.GameHud.Show();
         }
+        Board.StartGame(level);
         State = GameState.Chuzzles;
     }
 

@@ -127,6 +127,12 @@ namespace Tests.Puzzle
             Assert.Equal(new[] { false, true }, steps.OfType<ReplaceJewelStep>().Select(s => s.Valid));
             Assert.Equal(13, m_game.Grid[0, 4].Id);
             Assert.Equal(0, m_game.Progress.Turn);
+
+            // A chain of three plain 3-matches: each step adds the increment (0.5) to the modifier.
+            Start(102, 24);
+            steps = m_game.Move(Matching.FindMoves(m_game.Grid)[0]);
+
+            Assert.Equal(new[] { 30, 45, 60 }, steps.OfType<MatchStep>().Select(s => s.Score));
         }
 
         [Fact]

@@ -37,6 +37,8 @@ namespace Tests.UserData
             // The bought table seats the current level's visitor and the next one's.
             Assert.Equal(new[] { 101, 102 }, profile.Visitors.All.Select(v => v.Level.ConfigId));
             Assert.All(profile.Visitors.All, v => Assert.Same(profile.Items[1], v.Table));
+            // Levels start with the first friend: the balance's embedded one.
+            Assert.True(profile.Friends.All.First().Embedded);
         }
 
         [Fact]

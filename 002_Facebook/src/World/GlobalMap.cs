@@ -1008,10 +1008,12 @@ public class CashBox : CoolDown
     }
 
     /// <summary>
-    /// Repair restores full durability and restarts the cooldown in one step.
+    /// Repair restores full durability, so the box works again, and restarts the cooldown in one
+    /// step.
     /// </summary>
     public void Repair ()
     {
+        Damaged = false;
         Durability = DURABILITY_MAX;
         Start();
     }

@@ -213,11 +213,11 @@ namespace Puzzle.Steps
                 GameStep userStep = step as GameStep;
                 if (userStep != null)
                 {
-                    // The modifier multiplies once per game step for at most MaxModifierSteps + 1
+                    // The increment is added once per game step for at most MaxModifierSteps + 1
                     // steps and then stays flat. ActivateAllCandiesAndBoosters resets it.
                     if (m_scoreModifierStep <= m_data.Settings.Container.ScoreSettings.MaxModifierSteps + 1)
                     {
-                        m_scoreModifier *= m_data.Settings.Container.ScoreSettings.ModifierIncrement;
+                        m_scoreModifier += m_data.Settings.Container.ScoreSettings.ModifierIncrement;
                     }
                     ++m_scoreModifierStep;
 

@@ -34,7 +34,7 @@ namespace Tests.Client.Cafe
         }
 
         [Fact]
-        public void CashBoxPaysACoinPerUseAndAsksForRepairAfterTwo()
+        public void CashBoxPaysACoinPerUseAndIsRepairedAfterTwo()
         {
             global::World.Cafe cafe = Open();
             int coins = Wallet[Currency.Coins];
@@ -48,6 +48,12 @@ namespace Tests.Client.Cafe
             Assert.Equal(coins + 2, Wallet[Currency.Coins]);
             Assert.True(cafe.CashDevice.Damaged);
             Assert.NotNull(GameObject.Find("Canvas/REPAIR_WND"));
+
+            DeviceCtrl.I.Interaction("REPAIR_WND");
+            DeviceCtrl.I.Interaction("cashbox");
+
+            Assert.False(cafe.CashDevice.Damaged);
+            Assert.Null(GameObject.Find("Canvas/REPAIR_WND"));
         }
 
         [Fact]
@@ -72,12 +78,16 @@ namespace Tests.Client.Cafe
         }
 
         [Fact]
-        public void BonusOvenTakesItsPriceOnceAndBakes()
+        public void BonusOvenTakesItsPriceOnceAndBakesAndAnUpgradeOpensTheNextSlot()
         {
             global::World.Cafe cafe = Open();
-            Wallet[Currency.Coins] = 100;
+            Wallet[Currency.Coins] = 800;
 
             DeviceCtrl.I.Interaction("coffee_mashine");
+            Assert.Null(GameObject.Find("Canvas/BONUS_WND/BONUS_2/BTN"));
+            DeviceCtrl.I.Interaction("NEW_BT_ADD");
+            Assert.NotNull(GameObject.Find("Canvas/BONUS_WND/BONUS_2/BTN"));
+            Assert.Null(GameObject.Find("Canvas/BONUS_WND/BONUS_3/BTN"));
             DeviceCtrl.I.Interaction("BONUS_1");
             DeviceCtrl.I.Interaction("BONUS_1");
 

@@ -56,6 +56,14 @@ namespace Tests.Client.Cafe
 
             Assert.Equal(coins + egg.Contents[(int)RandomBoxContentType.Money], ProfileWrapper.Inst.Wallet[Currency.Coins]);
             Assert.Equal(hammers + egg.BonusContents[(int)BonusType.HummerBonus], ProfileWrapper.Inst.Bonuses[BonusType.HummerBonus].Count);
+
+            // The same window shows the next egg, which pays too.
+            EngineHost.RunFrames(60, () => !window.IsShown);
+            window.Show();
+            window.SetValues(egg);
+            window.Hide();
+
+            Assert.Equal(coins + 2 * egg.Contents[(int)RandomBoxContentType.Money], ProfileWrapper.Inst.Wallet[Currency.Coins]);
         }
 
         private static void Icon(Icons icons, string list, string type, string key, object value)

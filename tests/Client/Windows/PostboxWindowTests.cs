@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Core.Types;
 using Network.Puzzle.Packets;
@@ -45,8 +47,11 @@ namespace Tests.Client.Windows
             }
             int lives = ProfileWrapper.Inst.Lives.CurrectNumber;
 
+            // Fetched twice, as a profile upload fetches again: the life is listed once.
             ClientManager.Inst.UpdateItemList();
-            Run(() => ClientManager.Inst.Items.Count == 1);
+            ClientManager.Inst.UpdateItemList();
+            Run(Idle);
+            Assert.Single(ClientManager.Inst.Items);
             Interface.Inst.PostboxWindow.Show();
             Run(() => Object.FindObjectOfType<PostboxWindowMessageElement>() != null);
             Object.FindObjectOfType<PostboxWindowMessageElement>().OkButtonClick();
@@ -54,6 +59,16 @@ namespace Tests.Client.Windows
             Assert.Equal(lives + 1, ProfileWrapper.Inst.Lives.CurrectNumber);
             Assert.Empty(ClientManager.Inst.Items);
             Run(() => m_server.Storage.Items.Count == 0);
+        }
+
+        /// <summary>
+        /// The client's calls run one at a time: none is queued or running.
+        /// </summary>
+        private static bool Idle()
+        {
+            const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+            return !(bool)typeof(ClientManager).GetField("m_inProgress", Private).GetValue(ClientManager.Inst)
+                && ((IList)typeof(ClientManager).GetField("m_calls", Private).GetValue(ClientManager.Inst)).Count == 0;
         }
 
         private static void Run(Func<bool> done)
