@@ -22,17 +22,6 @@ namespace Host
         public static void Build(string server)
         {
             RegisterBundles();
-            // The system window's prefab holds the popups it shows as inactive children.
-            GameObject systemUi = Resources.Load<GameObject>("ui/SystemUI");
-            var popups = new List<SystemUI.Popup>();
-            foreach (Type type in new[] { typeof(UpdateGameWindow), typeof(ProfileConflictWindow), typeof(NewProfileWindow), typeof(AddCoinsWindow) })
-            {
-                GameObject popup = EngineHost.RegisterPrefab("ui/SystemUI/" + type.Name, type);
-                popup.transform.SetParent(systemUi.transform);
-                popup.SetActive(false);
-                popups.Add((SystemUI.Popup)popup.GetComponent(type));
-            }
-            Set(systemUi.GetComponent<SystemUI>(), "m_popups", popups);
             GameObject analytics = EngineHost.RegisterPrefab("GoogleAnalytics");
 
             GameObject eventSystem = new GameObject("EventSystem");
@@ -83,6 +72,17 @@ namespace Host
                 }
                 EngineHost.RegisterPrefab(bundle.Name.Replace("resources/", ""), types.Where(type => type != null).ToArray());
             }
+            // The system window's prefab holds the popups it shows as inactive children.
+            GameObject systemUi = Resources.Load<GameObject>("ui/SystemUI");
+            var popups = new List<SystemUI.Popup>();
+            foreach (Type type in new[] { typeof(UpdateGameWindow), typeof(ProfileConflictWindow), typeof(NewProfileWindow), typeof(AddCoinsWindow) })
+            {
+                GameObject popup = EngineHost.RegisterPrefab("ui/SystemUI/" + type.Name, type);
+                popup.transform.SetParent(systemUi.transform);
+                popup.SetActive(false);
+                popups.Add((SystemUI.Popup)popup.GetComponent(type));
+            }
+            Set(systemUi.GetComponent<SystemUI>(), "m_popups", popups);
         }
 
         /// <summary>

@@ -810,7 +810,7 @@ public class Board : Bundle
                     UnselectBonuses(BonusType.PlusNFriendSteps);
                     break;
                 case BonusType.DestroyRandomJewels:
-                    // Napkin needs no target tap. It starts straight away and uses one charge.
+                    // The random-jewels bonus (the napkin) needs no target tap. It starts straight away and uses one charge.
                     StartCoroutine(ProcessSteps(m_game.DestroyRandomJewels(BalanceWrapper.Inst.Settings.General.RandomJewelsCount)));
                     PuzzleAnalyticsManager.Inst.BonusUsage(m_bonusType);
                     ProfileWrapper.Inst.Bonuses[m_bonusType].Count--;

@@ -179,7 +179,7 @@ public class Cafe : Bundle
     
 	private void OnItemStatusChangedHandler(Item item, ItemStatus old)
     {
-        // An item leaving New is prepared hidden, so PlaceItemAnimation can reveal it.
+        // An item leaving Available is prepared hidden, so PlaceItemAnimation can reveal it.
         PrepareRendererByStatus(item, old == ItemStatus.Available);
     }
 
@@ -570,7 +570,7 @@ public class Cafe : Bundle
 
     private void OnApplicationPause(bool pauseStatus)
     {
-        // Plays hello on resume, but only after the CafeEnter tutorial flag is set.
+        // Plays hello on resume, but only after the StartCafe tutorial flag is set.
         if (!pauseStatus && EnableHello && ProfileWrapper.Inst.Tutorial[TutorialType.StartCafe])
         {
 			StartCoroutine(PlayAnimation("hello"));

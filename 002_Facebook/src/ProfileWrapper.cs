@@ -170,8 +170,7 @@ public static class ProfileWrapper
 	
 	public static void Save()
 	{		
-		// Only one background save runs; a newer save waits for the one in progress (threads
-		// cannot be aborted on .NET).
+		// Only one background save runs; a newer save waits for the one in progress.
 		if (s_saveThread != null && s_saveThread.IsAlive)
 		{				
 			s_saveThread.Join();

@@ -44,7 +44,7 @@ public class ShopItemBonus : ShopItem
                 case false:
                     m_buyButton.gameObject.SetActive(false);
                     m_closeDescription.gameObject.SetActive(true);
-                    // The Pepper bonus gets its own unavailable text instead of the level hint.
+                    // The replace bonus (the pepper) gets its own unavailable text instead of the level hint.
                     if (config.BonusType == BonusType.ReplaceBonus)
                     {
                         m_closeDescription.text =

@@ -1,11 +1,7 @@
-// Stands in for the device's local notifications: no notification is scheduled; the pauses and resumes it is told of are kept for tests.
-using System.Collections.Generic;
-
+// Stands in for the device's local notifications: no notification is scheduled; it knows whether the game is paused.
 public class LocalNotificationWrapper
 {
     private static readonly LocalNotificationWrapper s_instance = new LocalNotificationWrapper();
-
-    private readonly List<bool> m_pauses = new List<bool>();
 
     public static LocalNotificationWrapper Instance
     {
@@ -15,14 +11,6 @@ public class LocalNotificationWrapper
     public bool Initialized { get; private set; }
 
     public bool Paused { get; private set; }
-
-    /// <summary>
-    /// Every ApplicationPauseHandler call: true for a pause, false for a resume.
-    /// </summary>
-    public List<bool> Pauses
-    {
-        get { return m_pauses; }
-    }
 
     public void Init()
     {
@@ -36,6 +24,5 @@ public class LocalNotificationWrapper
     public void ApplicationPauseHandler(bool paused)
     {
         Paused = paused;
-        m_pauses.Add(paused);
     }
 }

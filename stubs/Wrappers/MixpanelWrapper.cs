@@ -1,4 +1,4 @@
-// Stands in for the Mixpanel SDK's facade: keeps the events, charges and properties for tests; a tweak answers the value a test set for its key, else the default given.
+// Stands in for the Mixpanel SDK's facade: keeps the events, charges and properties; a tweak answers the default given, as with no A/B test running.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,8 +12,6 @@ public static class MixpanelWrapper
     public static readonly Dictionary<string, object> SuperProperties = new Dictionary<string, object>();
 
     public static readonly Dictionary<string, object> PeopleProperties = new Dictionary<string, object>();
-
-    private static readonly Dictionary<string, object> s_tweaks = new Dictionary<string, object>();
 
     public static string Token { get; private set; }
 
@@ -48,20 +46,9 @@ public static class MixpanelWrapper
     {
     }
 
-    /// <summary>
-    /// For tests only: the value GetTweak answers for name.
-    /// </summary>
-    public static void SetTweak(string name, object value)
-    {
-        s_tweaks[name] = value;
-    }
-
     public static T GetTweak<T>(string name, T defaultValue)
     {
-        object value;
-        if (!s_tweaks.TryGetValue(name, out value))
-            return defaultValue;
-        return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+        return defaultValue;
     }
 
     public static void SendEvent(string eventName, Dictionary<string, object> properties)

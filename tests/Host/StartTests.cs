@@ -16,25 +16,21 @@ namespace Tests.Host
     [Collection("Engine")]
     public class StartTests : IDisposable
     {
-        private static readonly string Data = Path.Combine(Path.GetTempPath(), "puzzle-cafe-start-tests");
-
         public StartTests()
         {
             EngineHost.Reset();
-            EngineHost.PersistentDataPath = Data;
             DeleteFiles();
         }
 
         public void Dispose()
         {
             DeleteFiles();
-            EngineHost.PersistentDataPath = null;
         }
 
         // The profile's path is fixed when ProfileWrapper is first used, so its files are named.
         private static void DeleteFiles()
         {
-            foreach (string file in new[] { ProfileWrapper.FilePath, ProfileWrapper.FilePathRsv, Path.Combine(Data, "balance.json") })
+            foreach (string file in new[] { ProfileWrapper.FilePath, ProfileWrapper.FilePathRsv, Path.Combine(Application.persistentDataPath, "balance.json") })
             {
                 if (File.Exists(file))
                 {

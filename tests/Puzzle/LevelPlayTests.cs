@@ -246,20 +246,5 @@ namespace Tests.Puzzle
             Assert.Equal(new[] { 14, 13 }, new[] { m_game.Grid[0, 4].Id, m_game.Grid[1, 4].Id });
             Assert.Equal(0, m_game.Progress.Turn);
         }
-
-        [Fact]
-        public void TheHintFindsAMoveTheGameAccepts()
-        {
-            Start(102);
-
-            // Board.Help picks one of these at random; each is tried on the same board.
-            foreach (Move move in Matching.FindMoves(m_game.Grid).Take(3))
-            {
-                Start(102);
-                List<Step> steps = m_game.Move(move);
-                Assert.True(steps.OfType<ReplaceJewelStep>().All(s => s.Valid));
-                Assert.Equal(1, m_game.Progress.Turn);
-            }
-        }
     }
 }

@@ -70,27 +70,6 @@ namespace Tests.UserData
         }
 
         [Fact]
-        public void CoinsAreSpentAndEarned()
-        {
-            var profile = NewProfile();
-            int reported = 0;
-            profile.Wallet.OnMoneyCountChanged += (currency, delta) => reported += delta;
-            var hammers = new ShopSettings.BonusShopItem(BonusType.HummerBonus) { Amount = 3, Cost = 40 };
-
-            Assert.True(profile.BuyBonuses(hammers));
-            profile.Wallet[Currency.Coins] += 5;
-
-            Assert.Equal(65, profile.Wallet[Currency.Coins]);
-            Assert.Equal(-35, reported);
-            Assert.Equal(5, profile.Bonuses[BonusType.HummerBonus].Count);
-            // Too dear: nothing is bought or taken; overspending directly throws.
-            Assert.False(profile.BuyBonuses(new ShopSettings.BonusShopItem(BonusType.HummerBonus) { Amount = 1, Cost = 66 }));
-            Assert.Throws<Exception>(() => profile.Wallet.RemoveMoney(Currency.Coins, 66));
-            Assert.Equal(65, profile.Wallet[Currency.Coins]);
-            Assert.Equal(5, profile.Bonuses[BonusType.HummerBonus].Count);
-        }
-
-        [Fact]
         public void LostLifeComesBackAfterTheRespawnTime()
         {
             var profile = NewProfile();

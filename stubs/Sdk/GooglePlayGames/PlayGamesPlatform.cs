@@ -1,8 +1,7 @@
-// Stands in for the Google Play Games plugin: nobody ever signs in; achievement reports are refused and kept for tests.
+// Stands in for the Google Play Games plugin: nobody ever signs in; achievement reports are refused.
 namespace GooglePlayGames
 {
     using System;
-    using System.Collections.Generic;
     using GooglePlayGames.BasicApi;
     using GooglePlayGames.BasicApi.Events;
 
@@ -11,7 +10,6 @@ namespace GooglePlayGames
         private static readonly PlayGamesPlatform s_instance = new PlayGamesPlatform();
 
         private readonly EventsClient m_events = new EventsClient();
-        private readonly List<KeyValuePair<string, double>> m_reports = new List<KeyValuePair<string, double>>();
 
         public static PlayGamesPlatform Instance
         {
@@ -21,14 +19,6 @@ namespace GooglePlayGames
         public EventsClient Events
         {
             get { return m_events; }
-        }
-
-        /// <summary>
-        /// Every ReportProgress call: achievement id and percent.
-        /// </summary>
-        public List<KeyValuePair<string, double>> Reports
-        {
-            get { return m_reports; }
         }
 
         /// <summary>
@@ -60,7 +50,6 @@ namespace GooglePlayGames
 
         public void ReportProgress(string achievementId, double progress, Action<bool> callback)
         {
-            m_reports.Add(new KeyValuePair<string, double>(achievementId, progress));
             if (callback != null)
                 callback(false);
         }

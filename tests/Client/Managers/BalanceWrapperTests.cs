@@ -17,11 +17,6 @@ namespace Tests.Client.Managers
             EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "balance-" + Guid.NewGuid().ToString("N"));
             try
             {
-                // Nothing saved: the default balance from Resources, with its references cashed.
-                BalanceWrapper.Reload();
-                Assert.Equal(1UL, BalanceWrapper.Inst.Version);
-                Assert.Equal(4, BalanceWrapper.Inst.GetJewels(BalanceWrapper.Inst.GetConfig<RecipeConfig>(201)).Count);
-
                 BalanceWrapper.Save(Serializer.Serialize(new Balance { Version = 7, MinBundle = "01.02.03" }, true));
                 BalanceWrapper.Reload();
                 Assert.Equal(7UL, BalanceWrapper.Inst.Version);

@@ -1,3 +1,4 @@
+using System;
 using GameData.Progress;
 using UnityEngine;
 using UserData.Settings;
@@ -24,6 +25,8 @@ namespace Tests.Client.Windows
             Profile profile = ProfileWrapper.Inst;
             profile.Wallet[Currency.Coins] = 50;
             int hammers = profile.Bonuses[BonusType.HummerBonus].Count;
+            int reported = 0;
+            profile.Wallet.OnMoneyCountChanged += (currency, delta) => reported += delta;
 
             BonusShopWindow window = Interface.Inst.BonusShopWindow;
             window.Show(BonusType.HummerBonus);
@@ -32,6 +35,7 @@ namespace Tests.Client.Windows
             EngineHost.RunFrames(60, () => !window.IsShown);
 
             Assert.Equal(10, profile.Wallet[Currency.Coins]);
+            Assert.Equal(-40, reported);
             Assert.Equal(hammers + 3, profile.Bonuses[BonusType.HummerBonus].Count);
             Assert.False(window.IsShown);
 
@@ -42,6 +46,8 @@ namespace Tests.Client.Windows
             Assert.Equal(10, profile.Wallet[Currency.Coins]);
             Assert.Equal(hammers + 3, profile.Bonuses[BonusType.HummerBonus].Count);
             Assert.True(window.IsShown);
+            // Overspending the wallet directly throws.
+            Assert.Throws<Exception>(() => profile.Wallet.RemoveMoney(Currency.Coins, 11));
         }
     }
 }
