@@ -122,14 +122,14 @@ namespace Host
 
         private class BundleComponents
         {
-            public List<BundleEntry> Bundles = new List<BundleEntry>();
+            public List<BundleEntry> Bundles { get; set; }
         }
 
         private class BundleEntry
         {
-            public string Name;
+            public string Name { get; set; }
 
-            public List<string> Components;
+            public List<string> Components { get; set; }
         }
 
         private static void Set(object target, string field, object value)
