@@ -49,7 +49,7 @@ public class AppsFlyerWrapper : MonoBehaviour
             string keyStr = (string)key;
             if(!keyStr.Contains("af_"))
                 keyStr=keyStr.Insert(0, "af_");
-            CallbackData.Add(keyStr, (string)odict[key]);
+            CallbackData[keyStr] = Convert.ToString(odict[key], System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
