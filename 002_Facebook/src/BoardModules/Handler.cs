@@ -98,7 +98,7 @@ namespace BoardModules
 							{
 								for (int j = 0; j < gameStep.EndGrid.Columns; j++)
 								{
-									var a = new Index2D(i, j);
+									var a = new Index2D(j, i);
 									if (gameStep.EndGrid.HasCell(a) && gameStep.StartGrid[a].Id == gameStep.StartGrid[gameStep.Destroyed[0]].Id && !destroyed.Contains(a) && !(m_data.Jewels[a].Booster is DestroyerBoosterRenderer) && !gameStep.Activated.Contains(a) && !gameStep.Unfreezed.Contains(a) && !gameStep.Unlayered.Contains(a))
 									{
 										destroyed.Add(a);
@@ -653,9 +653,9 @@ namespace BoardModules
 
 							switch (anotherStep.State)
 							{
-								// NotExist falls through to the Spawn check. Its Spawn field is a
-								// default value, so it is compared as it stands.
+								// NotExist has no position yet, so it adds no blocker.
 								case IterType.NotExist:
+									break;
 								case IterType.Spawn:
 									if (anotherStep.Spawn.Index == currentIndex)
 									{
@@ -1811,7 +1811,7 @@ namespace BoardModules
 					{
 						for (int j = 0; j < step.EndGrid.Columns; j++)
 						{
-							var a = new Index2D(i, j);
+							var a = new Index2D(j, i);
 							if (step.EndGrid.HasCell(a) && step.StartGrid[a].Id == step.StartGrid[step.Destroyed[0]].Id && !destroyed.Contains(a) &&
 								!(m_data.Jewels[a].Booster is DestroyerBoosterRenderer) && !step.Activated.Contains(a) && !step.Unfreezed.Contains(a) && !step.Unlayered.Contains(a) )
 							{
