@@ -336,7 +336,7 @@ public class Cafe : Bundle
 		{
 			point += balance.Settings.General.Board.PointsPerStar;
 
-			if(!profile.Levels.PrevLevelCoinsRewardWasPayed)
+			if(!profile.Levels.PrevLevelKeysRewardWasPayed)
 			{
 				sendTokens = true;
 				i++;
