@@ -70,11 +70,11 @@ namespace CafeHudItems
                this.m_parent = parent;
                Vector3 localScale = this.transform.lossyScale;
                // A mirrored parent (negative world x scale) would flip the icon, so the icon's
-               // local x scale is negated to undo it. A mirrored icon flips back on each repeated
-               // show.
+               // local x scale is set negative to undo it. Repeated shows keep the same icon
+               // orientation.
                if( ( double ) localScale.x < 0.0 ) {
                    localScale = this.m_dishIcon.transform.localScale;
-                   localScale.x *= -1f;
+                   localScale.x = -Mathf.Abs( localScale.x );
                    this.m_dishIcon.transform.localScale = localScale;
                }
            }
