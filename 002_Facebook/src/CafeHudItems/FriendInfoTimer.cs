@@ -18,20 +18,17 @@ namespace CafeHudItems
         }
 
         /// <summary>
-        /// The remaining time is FriendBonusCD minus (cooldown minus local now); the loop refreshes
-        /// the label once a second until that reaches zero.
+        /// The cooldown is the UTC time the bonus is free again; the loop refreshes the remaining
+        /// time once a second until it reaches zero.
         /// </summary>
         private IEnumerator StartTimer(DateTime cooldown)
         {
-            var currTimer =
-                (Duration)BalanceWrapper.Inst.Settings.General.FriendBonusCD.Span.Subtract(cooldown - DateTime.Now);
+            var currTimer = (Duration)(cooldown - DateTime.UtcNow);
             while (currTimer > TimeSpan.Zero)
             {
                 m_text.text = currTimer.ToSimpleString();
                 yield return new WaitForSeconds(1f);
-                currTimer =
-                    (Duration)
-                        BalanceWrapper.Inst.Settings.General.FriendBonusCD.Span.Subtract(cooldown - DateTime.Now);
+                currTimer = (Duration)(cooldown - DateTime.UtcNow);
             }
             // Deactivating the timer is what makes the owning card clickable again.
             gameObject.SetActive(false);
