@@ -638,6 +638,7 @@ public class DebugGameMenu : MonoBehaviour
 				if (Input.GetMouseButtonUp(0))
 				{
 					m_board.UnLock();
+					m_selected = -1;
 					m_state = State.WaitId;
 				}
 				break;
