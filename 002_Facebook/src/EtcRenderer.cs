@@ -20,7 +20,7 @@ public abstract class EtcRenderer : MonoBehaviour
     protected virtual void Awake()
     {
         m_default = Material;
-        Destroy(this);
+        UpdateMaterial();
     }
 
     void Update()
