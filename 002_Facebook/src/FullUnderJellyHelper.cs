@@ -16,6 +16,7 @@ public static class FullUnderJellyHelper
 
     public static List<List<UnderJellyObjectInfo>> FindPlaces(LevelConfig levelConfig, bool onlyCheck = false)
     {
+        s_checked = 0;
 		int masterLevelIndex = SingleBehaviour<GameManager>.Inst.Board.Data.Level.MasterLevel;
 		MasterLevel level = levelConfig.MLevels[masterLevelIndex];
         // Objects with the same size form one group, placed together so that equal objects are not
