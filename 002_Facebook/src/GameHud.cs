@@ -406,7 +406,8 @@ public class GameHud : Interface.Part
         m_result = result;
 
         // The end result is reported only after the score counter finishes its animation. The
-        // handler is added each time the game ends.
+        // handler is added each time the game ends, replacing any earlier subscription.
+        m_score.OnCompleteCount -= OnCompleteCountHandler;
         m_score.OnCompleteCount += OnCompleteCountHandler;
         m_score.WaitEndCallback();
     }
