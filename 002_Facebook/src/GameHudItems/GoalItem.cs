@@ -199,9 +199,9 @@ namespace GameHudItems {
             lgg.gameObject.SetActive(false);
             lgg.localScale = Vector3.one;
             lgg.SetParent(parent);
-            // startPos was a world position; here it is written back as a local position under
+            // startPos was a world position; here it is written back as a world position under
             // parent.
-            lgg.localPosition = startPos;
+            lgg.position = startPos;
             this.m_animation.clip = this.m_goalUpdate;
             this.m_animation.Play();
             // Waits 2 s before showing lgg again, which keeps the update clip visible while the
