@@ -91,6 +91,7 @@ public class GetItemPopup : Popup
         m_icon.enabled = false;
 
         StartCoroutine(StopParticle());
+		bool firstDismissal = !m_placeItemCoroutineStarted;
 		// Guards against starting the placement animation twice when dismissal repeats.
 		if(!m_placeItemCoroutineStarted)
 		{
@@ -100,9 +101,12 @@ public class GetItemPopup : Popup
 		}
         HideOk();
 
-        // The reward is granted on every call; only the placement animation is guarded.
-        GeneralRewardExtension.GetReward(m_item.Config.Reward);
-        DeviceCtrl.I.ShowGetRewardWindow(m_item.Config.Reward, "buy_device");
+        // The reward is granted only on the first call, like the placement animation.
+        if (firstDismissal)
+        {
+            GeneralRewardExtension.GetReward(m_item.Config.Reward);
+            DeviceCtrl.I.ShowGetRewardWindow(m_item.Config.Reward, "buy_device");
+        }
     }
 
     public void FacebookToggleClick(bool on)
