@@ -76,6 +76,7 @@ public class IceRenderer : SpecJewelLayeredRenderer {
             gameObject.GetComponent<Animation>().enabled = false;
             m_animator.enabled = true;
             m_animator.Play("ice_destroy", 0, 0f);
+            m_animator.Update(0f);
             waitFor = m_animator.GetCurrentAnimatorStateInfo(0).length;
             // The ice goal counter is only animated outside critic levels, and only if the HUD has
             // an ice goal.

@@ -42,6 +42,9 @@ namespace UnityEngine
             m_state = name;
         }
 
+        // Play takes effect at once here, so there is nothing left to evaluate.
+        public void Update(float deltaTime) { }
+
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(m_state.GetHashCode()); }
 
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(m_transition); }
