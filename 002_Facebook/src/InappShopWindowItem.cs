@@ -53,7 +53,6 @@ public class InappShopWindowItem : MonoBehaviour
 	public void Init(InappSettings inapp, InappProduct inappFromServer, Sprite sprite, bool buttonEnabled, bool isSpecialOffer=false)
 	{
 		m_bonusVariant = m_simpleVariant;
-		m_realGiftVariant = m_simpleVariant;
 		m_beginnerVariant = m_simpleVariant;
 
 		m_inappFromServer = inappFromServer;
