@@ -731,6 +731,11 @@ public class Interface : SingleBehaviour<Interface>
 		Dictionary<Type, Bundle> dictionary = new Dictionary<Type, Bundle>();
 		foreach (Bundle current in this.m_opened.Values)
 		{
+			Part part = current as Part;
+			if (part != null && part.IsMoved)
+			{
+				MainManager.Inst.EnableEventSystem();
+			}
 			UnityEngine.Object.Destroy(current.gameObject);
 		}
 		this.m_opened.Clear();
