@@ -34,8 +34,10 @@ public class InviteWindowUserElement : MonoBehaviour
 
             if (gameObject.activeInHierarchy == true)
             {
+                User requested = m_user;
                 m_user.AvatarRequest(tex => 
                 {
+                    if (m_user != requested) return;
                     m_icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(1, 1)); 
                 });
             }
@@ -54,7 +56,8 @@ public class InviteWindowUserElement : MonoBehaviour
     {
         if (m_icon.sprite == null && m_inited == true)
         {
-            m_user.AvatarRequest(tex => { m_icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(1, 1)); });
+            User requested = m_user;
+            m_user.AvatarRequest(tex => { if (m_user == requested) m_icon.sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(1, 1)); });
         }
     }
 
