@@ -13,6 +13,7 @@ using UnityEngine.UI;
 public class LevelGoalPopup : Popup
 {
     private ScreenOrientation curOrientation;
+    private float m_contentBaseX = float.NaN;
 
     [SerializeField]
     List<CafeHudItems.StartGoalItem> m_goals;
@@ -208,9 +209,9 @@ public class LevelGoalPopup : Popup
         RectTransform rt = newGoals.GetComponent <RectTransform>();
         rt.localScale = new Vector3(newSize, newSize);
         rt = transform.FindChild("content").gameObject.GetComponent<RectTransform>();
-        // Each call adds the camera x to the current position, so repeated switches accumulate the
-        // shift.
-        rt.position = new Vector3(rt.position.x + Camera.main.transform.position.x, rt.position.y, rt.position.z);
+        // Each call places the content at its first recorded x plus the camera x.
+        if (float.IsNaN(m_contentBaseX)) m_contentBaseX = rt.position.x;
+        rt.position = new Vector3(m_contentBaseX + Camera.main.transform.position.x, rt.position.y, rt.position.z);
     }
 
     private void OnPortrait()
@@ -223,7 +224,8 @@ public class LevelGoalPopup : Popup
         RectTransform rt = newGoals.GetComponent<RectTransform>();
         rt.localScale = new Vector3(newSize, newSize);
         rt = transform.FindChild("content").gameObject.GetComponent<RectTransform>();
-        rt.position = new Vector3(rt.position.x + Camera.main.transform.position.x, rt.position.y, rt.position.z);
+        if (float.IsNaN(m_contentBaseX)) m_contentBaseX = rt.position.x;
+        rt.position = new Vector3(m_contentBaseX + Camera.main.transform.position.x, rt.position.y, rt.position.z);
     }
 
     private void InitGoals()
@@ -252,6 +254,7 @@ public class LevelGoalPopup : Popup
             return;
         }
 
+        m_goalItem.transform.parent.gameObject.SetActive(true);
         int goalsCounter = 0;
         int vipGoalsCount = 0;
 
