@@ -158,7 +158,7 @@ public class MainManager : MonoBehaviour
         SplashScreen splashScreen = FindObjectOfType<SplashScreen>();
         // The splash screen waits on its last page until loading is done. It is released below,
         // and startup then waits for it to finish hiding.
-        splashScreen.IdleOnLastPage = true;
+        if (splashScreen != null) splashScreen.IdleOnLastPage = true;
 
         if (!this.m_workOffline)
         {
@@ -260,11 +260,11 @@ public class MainManager : MonoBehaviour
         AdWrapper.Init();
         LocalNotificationWrapper.Instance.Init();
 
-        splashScreen.IdleOnLastPage = false;
+        if (splashScreen != null) splashScreen.IdleOnLastPage = false;
         Log("Hide splash screen");
         // Polls each frame until the splash screen is no longer active, so the tutorial popups and
         // loading resume appear after it.
-        while (splashScreen.Active)
+        while (splashScreen != null && splashScreen.Active)
         {
             yield return null;
         }
@@ -319,7 +319,7 @@ public class MainManager : MonoBehaviour
         }
 
         Log("Destroy splash screen");
-        if (splashScreen.gameObject != null)
+        if (splashScreen != null && splashScreen.gameObject != null)
         {
             Destroy(splashScreen.gameObject);
         }
