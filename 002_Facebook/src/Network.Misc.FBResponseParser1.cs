@@ -148,8 +148,8 @@ public class FBResponseParser
     } else {
       you.Age = string.Empty;
     }
-    // With no picture the walk stops early and can return a parent object, not a URL.
-    you.AvatarUrl = (string)GetObjectFromJson ("picture.data.url", obj);
+    // With no picture the walk stops early and can return a parent object, which reads as no URL.
+    you.AvatarUrl = GetObjectFromJson ("picture.data.url", obj) as string;
 
     users.Add (you);
 
@@ -162,7 +162,7 @@ public class FBResponseParser
         user.FirstName = GetObjectFromJson ("first_name", friend) as string;
         user.LastName = GetObjectFromJson ("last_name", friend) as string;
         user.Gender = GetObjectFromJson ("gender", friend) as string;
-        user.AvatarUrl = (string)GetObjectFromJson ("picture.data.url", friend);
+        user.AvatarUrl = GetObjectFromJson ("picture.data.url", friend) as string;
 
         users.Add (user);
       }
@@ -177,7 +177,7 @@ public class FBResponseParser
     List<string> friends = new List<string> ();
     object obj = Facebook.MiniJSON.Json.Deserialize (json);
     // Each entry in "data" adds one id to the list.
-    List<object> list = (List<object>)GetObjectFromJson ("data", obj);
+    List<object> list = GetObjectFromJson ("data", obj) as List<object> ?? new List<object> ();
     foreach (object friendObj in list) {
       string id = (string)GetObjectFromJson ("id", friendObj);
       friends.Add (id);
@@ -190,13 +190,13 @@ public class FBResponseParser
     List<User> friends = new List<User> ();
     object obj = Facebook.MiniJSON.Json.Deserialize (json);
 
-    List<object> list = (List<object>)GetObjectFromJson ("invitable_friends.data", obj);
+    List<object> list = GetObjectFromJson ("invitable_friends.data", obj) as List<object> ?? new List<object> ();
     foreach (object friendObj in list) {
       User user = new User ();
       user.Id = (string)GetObjectFromJson ("id", friendObj);
-      user.FirstName = (string)GetObjectFromJson ("first_name", friendObj);
-      user.LastName = (string)GetObjectFromJson ("last_name", friendObj);
-      user.AvatarUrl = (string)GetObjectFromJson ("picture.data.url", friendObj);
+      user.FirstName = GetObjectFromJson ("first_name", friendObj) as string;
+      user.LastName = GetObjectFromJson ("last_name", friendObj) as string;
+      user.AvatarUrl = GetObjectFromJson ("picture.data.url", friendObj) as string;
 
       friends.Add (user);
     }
