@@ -220,10 +220,11 @@ public class PostboxWindowMessageElement : MonoBehaviour, IPostWindowMessageElem
 
             Image newAvatar = m_friendAvatars[id];
             newAvatar.gameObject.SetActive(true);
-            // First throws if the sender is not in the friends list.
-            User friend = MainManager.Inst.SocialManager.Network.Friends.First(a => a.Id == list[i].From);
+            // The sender may be missing from the friends list; then no avatar is requested.
+            User friend = MainManager.Inst.SocialManager.Network.Friends.FirstOrDefault(a => a.Id == list[i].From);
             // The avatar arrives through a callback, and the closure keeps this slot's image so
             // each reply fills the right slot.
+            if (friend != null)
             friend.AvatarRequest(
                 (tex) => {
                     newAvatar.sprite = Sprite.Create(tex, new Rect(0.0f, 0.0f, tex.width, tex.height), new Vector2(0.5f, 0.5f)); ;
