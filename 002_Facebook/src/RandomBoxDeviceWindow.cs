@@ -416,7 +416,7 @@ public class RandomBoxDeviceWindow : Interface.Part
         {
             // Splits the ascending list into at most five groups, and the last group takes all
             // that remain. For 12 entries: 12/5=2, 10/4=2, 8/3=2, 6/2=3, 3/1=3.
-            var count = otherContent.Count / (5 - grouppedOtherContents.Count);
+            var count = Math.Max(1, otherContent.Count / (5 - grouppedOtherContents.Count));
 
             grouppedOtherContents.Add(new List<RandomBoxDeviceContentConfigValue>());
 
@@ -436,7 +436,7 @@ public class RandomBoxDeviceWindow : Interface.Part
             {
                 while (true)
                 {
-                    var selectedContentTemp = grouppedOtherContents[jj++].Random(new System.Random());
+                    var selectedContentTemp = grouppedOtherContents[jj++ % grouppedOtherContents.Count].Random(new System.Random());
 
                     if (gumTypes.Contains(selectedContentTemp.ContentType))
                     {
