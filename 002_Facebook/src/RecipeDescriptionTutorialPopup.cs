@@ -16,15 +16,18 @@ public class RecipeDescriptionTutorialPopup : TutorialPopup
     public override void Show()
     {
         // Restarting stops any scroll in progress, so two coroutines never drive the scroll at
-        // once.
+        // once; the stopped one's input lock is released.
         if (m_scrollCoroutine != null)
+        {
             StopCoroutine(m_scrollCoroutine);
+            MainManager.Inst.EnableEventSystem();
+        }
         m_scrollCoroutine = StartCoroutine(Scroll());
     }
 
     private IEnumerator Scroll()
     {
-        // If the coroutine is stopped by Hide before the end, EnableEventSystem is never reached.
+        // If the coroutine is stopped by Hide before the end, Hide re-enables the event system.
         MainManager.Inst.DisabeleEventSystem();
         RecipeDescriptionNew des = Interface.Inst.RecipeDescription;
         des.ScrollSetPos(0);
@@ -41,6 +44,7 @@ public class RecipeDescriptionTutorialPopup : TutorialPopup
         yield return null;
         // Sets exactly 1 because the last step can stop short of or overshoot the end.
         des.ScrollSetPos(1f);
+        m_scrollCoroutine = null;
         base.Show();
         MainManager.Inst.EnableEventSystem();
     }
@@ -48,7 +52,11 @@ public class RecipeDescriptionTutorialPopup : TutorialPopup
     public override void Hide()
     {
         if (m_scrollCoroutine != null)
+        {
             StopCoroutine(m_scrollCoroutine);
+            m_scrollCoroutine = null;
+            MainManager.Inst.EnableEventSystem();
+        }
         base.Hide();
     }
 }
