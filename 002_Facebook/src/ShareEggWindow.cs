@@ -87,6 +87,12 @@ public class ShareEggWindow : Interface.Part
 
 
 
+        for (; index < m_icon.Length; index++)
+        {
+            m_description[index].text = string.Empty;
+            m_icon[index].gameObject.SetActive(false);
+        }
+
         // Resets sharing to on each time so the buttons match the toggle, even when the toggle was
         // already on and raises no change event.
         m_toggle.isOn = true;
