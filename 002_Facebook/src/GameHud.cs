@@ -166,6 +166,10 @@ public class GameHud : Interface.Part
 
     public void Listen(Board whom, UserData.Settings.FriendConfig friend)
     {
+        if (m_board != null)
+        {
+            Bonuses.ForEach(c => c.OnClickBonus -= m_board.ActivateBonus);
+        }
         m_board = whom;
         Friend = friend;
 

@@ -190,6 +190,10 @@ public class VipGameHud : Interface.Part
 
 	public void Listen(Board whom, FriendConfig friend)
 	{
+		if (this.m_board != null)
+		{
+			this.m_bonuses.ForEach(c => c.OnClickBonus -= this.m_board.ActivateBonus);
+		}
 		this.m_board = whom;
 		this.Friend = friend;
 		// These five subscriptions match the five removals in OnDestroy. Keep the two lists in
@@ -277,6 +281,8 @@ public class VipGameHud : Interface.Part
 
 	public void DisplayGoals(Board board)
 	{
+		m_winGoals.ForEach(g => GameObject.Destroy(g));
+		m_failGoals.ForEach(g => GameObject.Destroy(g));
 		m_winGoals.Clear();
 		m_failGoals.Clear();
 		this.m_winProgress.MaxValue = board.Data.Settings.GoalsSettings.VipWinCollectGoals.Count;
@@ -361,7 +367,7 @@ public class VipGameHud : Interface.Part
 		target.localScale = Vector3.one * 0.8f;
 		lgg.gameObject.SetActive(false);
 		lgg.SetParent(parent);
-		lgg.localPosition = startPos;
+		lgg.position = startPos;
 	    lgg.localScale = Vector3.one;
 		yield return new WaitForSeconds(2f);
 		lgg.gameObject.SetActive(true);
