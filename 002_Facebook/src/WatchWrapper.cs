@@ -26,7 +26,10 @@ public partial class WatchWrapper : MonoBehaviour
 	private void Start()
 	{
 		// m_watch stays unset until Start runs.
-		m_watch = new AndroidWear();
+		if (Application.platform == RuntimePlatform.Android)
+			m_watch = new AndroidWear();
+		else
+			m_watch = new EmptyWatch();
 	}
 
 	public void Reset()
