@@ -238,7 +238,7 @@ namespace GameData.Progress
         /// <summary>
         /// Calls BonsesAccess with isFair true, which throws for bonus types with no level or
         /// settings. Flags are only set when access is currently refused. OneTypeKiller and
-        /// PlusNFriendSteps reach the default case and throw when they get here.
+        /// PlusNFriendSteps have no tutorial flags, so only their availability flag is set.
         /// </summary>
         public void SetBonusesAvaliable(BonusType type)
         {
@@ -262,6 +262,10 @@ namespace GameData.Progress
                     case BonusType.CandyBoomb:
                         Tutorial[TutorialType.CandyBonusAppear] = true;
                         Tutorial[TutorialType.CandyBonusDescription] = true;
+                        break;
+                    case BonusType.OneTypeKiller:
+                    case BonusType.PlusNFriendSteps:
+                        //no tutorial for it
                         break;
                     default:
                         throw new ArgumentOutOfRangeException("type", type, null);
@@ -614,6 +618,10 @@ namespace GameData.Progress
                 {
                     CurrentStar++;
                     GetNewStar = true;
+                    if (CurrentStar == m_balance.Settings.Stars.Count)
+                    {
+                        GetAllStar = true;
+                    }
                 }
                 else
                 {
