@@ -237,11 +237,11 @@ namespace UserData.Progress {
 								&& !m_profile.Visitors.All.Any (b => b.Level == a);
 						}).ToList();
 						if(starsFiltered.Count > 0) {
-							stars.Sort((x, y) => {
+							starsFiltered.Sort((x, y) => {
 								var result = x.Config.Number.CompareTo(y.Config.Number);
 								return result;
 							});
-							level = stars[0];
+							level = starsFiltered[0];
 						}
 						else {
 							// No friend-beaten level is free, so any level is picked at random,
@@ -343,6 +343,7 @@ namespace UserData.Progress {
 					//в ресторане не хватает для всех уровней
 					int max = visitors.FindAll(v => v.Level.Status == LevelStatus.NotAvailable).Max(v => v.Level.Config.Number);
 					profile.Visitors.Remove(visitors.Find(v => v.Level.Config.Number == max));
+					visitors.Remove(visitors.Find(v => v.Level.Config.Number == max));
 				}
 
 				var notAq = visitors.FindAll(v => v.Level.Status == LevelStatus.NotAvailable);
