@@ -76,14 +76,17 @@ namespace UserData.Progress
 			m_profile.Items.OnItemStatusChanged += OnItemStatusChangedHandler;
 			SpendLastInChuzzels = false;
 
-			// Sums the redeem time of every bought device on load, while the status handler keeps
-			// only the largest single one.
+			// Keeps the largest redeem time of any bought device on load, as the status handler
+			// does.
 			m_redeemTime = new Duration();
 			var items = m_profile.Items.All.FindAll(c => c.Config is LiveRespawnDeviceConfig && c.Status == ItemStatus.Bought);
 			foreach (var item in items)
 			{
 				var config = item.Config as LiveRespawnDeviceConfig;
-				m_redeemTime.Total += config.TimeRedeem.Total;
+				if (m_redeemTime.Span < config.TimeRedeem.Span)
+				{
+					m_redeemTime = config.TimeRedeem;
+				}
 			}
 
 
