@@ -101,7 +101,7 @@ namespace UserData.Progress
 
           // Count is recomputed from elapsed time, not added to. For example, 30% of the duration
           // with Capacity 50 gives 15 coins.
-          Count = (int)(perc * Config.Capacity);	// количество монет на момент последнего обсчета
+          Count = (int)(Math.Min(perc, 1d) * Config.Capacity);	// количество монет на момент последнего обсчета
         }
       }
     }
