@@ -113,9 +113,11 @@ namespace UserData.Settings
 
         public object Clone()
         {
-            // Shallow copy: the clone shares the same MLevels list and MasterLevel objects as the
-            // original.
-            return MemberwiseClone();
+            // The clone gets its own MLevels list and MasterLevel objects, copied through the
+            // serializer.
+            var clone = (LevelConfig)MemberwiseClone();
+            clone.MLevels = Serializer.Deserialize<List<MasterLevel>>(Serializer.Serialize(MLevels));
+            return clone;
         }
 
         #endregion
