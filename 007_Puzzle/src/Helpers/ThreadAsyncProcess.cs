@@ -16,6 +16,10 @@ namespace Puzzle.Helpers
         /// after Stop, Abort does nothing.
         /// </summary>
         private Thread m_calcThread = null;
+        /// <summary>
+        /// The most recently started worker, kept after Stop so Run can wait for it to finish.
+        /// </summary>
+        private Thread m_lastThread = null;
         private AsyncState m_asyncState = AsyncState.Off;
         /// <summary>
         /// Read and written from both the caller and the worker thread with no lock or volatile, so
@@ -33,6 +37,13 @@ namespace Puzzle.Helpers
 
         public void Run(System.Action startFrame, System.Action updateFrame, System.Action endFrame)
         {
+            // Wait for a stopping worker to finish its end step before starting a new one
+            Thread previous = m_lastThread;
+            if (previous != null && previous != Thread.CurrentThread && this.AsyncState == AsyncState.Ending)
+            {
+                previous.Join();
+            }
+
             // 開始時の設定
             m_startFrame = startFrame;
             m_updateFrame = updateFrame;
@@ -42,6 +53,7 @@ namespace Puzzle.Helpers
 
             this.AsyncState = AsyncState.Run;
             m_calcThread = new Thread(new ThreadStart(Process));
+            m_lastThread = m_calcThread;
 
             // 走り始める
             m_calcThread.Start();
