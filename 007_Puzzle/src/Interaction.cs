@@ -26,7 +26,18 @@ namespace Puzzle
                     return 0;
                 }
                 
-                return x.IsThis(y) ? -1 : 1;
+                int order = Specificity(y).CompareTo(Specificity(x));
+                return order != 0 ? order : string.CompareOrdinal(x.FullName, y.FullName);
+            }
+
+            private static int Specificity(Type t)
+            {
+                int n = t.GetInterfaces().Length;
+                for (Type b = t.BaseType; b != null; b = b.BaseType)
+                {
+                    n++;
+                }
+                return n;
             }
         }
 
