@@ -51,16 +51,16 @@ namespace Puzzle
 
         #region Algorithmic methods
         /// <summary>
-        /// The hash uses only Side and Index, so the two equal forms of one swap can hash
-        /// differently.
+        /// The hash combines Index and Neighbor symmetrically, so the two equal forms of one
+        /// swap hash alike.
         /// </summary>
         public override int GetHashCode()
         {
             unchecked
             {
-                var hash = (int) Side;
-                hash = (hash*397) ^ Index.I;
-                hash = (hash*397) ^ Index.J;
+                var neighbor = Neighbor;
+                var hash = (Index.I*397) ^ Index.J;
+                hash = hash + ((neighbor.I*397) ^ neighbor.J);
                 return hash;
             }
         }
