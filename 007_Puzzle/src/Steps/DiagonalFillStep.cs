@@ -352,11 +352,15 @@ namespace Puzzle.Steps
                         canChange = true;
                     }
 
-                    // This branch only records that a change is needed; nothing is rewritten here.
+                    // This branch retypes the spawned cell of the move; a retry is needed only when
+                    // the type actually changed.
                     if (canChange && (
                         IsNearWinCondition(move.Index, EndGrid, m_chain.Data) || IsNearWinCondition(move.Neighbor, EndGrid, m_chain.Data)))
                     {
-                        anychange = true;
+                        if (ExcludeSpawn(changeIndex, EndGrid[changeIndex].Id))
+                        {
+                            anychange = true;
+                        }
                         continue;
                     }
                     else if (canChange == false)
