@@ -547,9 +547,10 @@ namespace Puzzle.Steps
                 if(!haveJelly)
                 {
                     m_unUnderJelled.Add(EndGrid.UnderJellyLayer[i]);
-                    // RemoveAt while i still advances means the next object slides into slot i and
-                    // is skipped until the next call.
+                    // After RemoveAt the next object slides into slot i, so i steps back to check
+                    // it on the next pass.
                     EndGrid.UnderJellyLayer.RemoveAt(i);
+                    i--;
                 }
             }
         }
