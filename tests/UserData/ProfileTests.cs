@@ -131,6 +131,34 @@ namespace Tests.UserData
         }
 
         [Fact]
+        public void BonusWonBeforeItsLevelIsOpenBecomesAvailable()
+        {
+            m_balance.Settings.General.BonusesSettings[BonusType.OneTypeKiller].AvailableFrom = 2;
+            var profile = NewProfile();
+
+            profile.Bonuses.AddBonus(BonusType.OneTypeKiller, 1);
+
+            Assert.Equal(1, profile.Bonuses[BonusType.OneTypeKiller].Count);
+            Assert.True(profile.Bonuses[BonusType.OneTypeKiller].Avaliable);
+        }
+
+        [Fact]
+        public void VisitorsForClosedLevelsBeyondTheTablePlacesAreLetGoOnLoad()
+        {
+            var profile = NewProfile();
+            profile.StartSession(profile.Levels.Current);
+            profile.EndSession(new PuzzleProgress { Score = 150 }, GameResult.Victory, HelpType.None);
+            // Two visitors wait at the one table for level 103, which the load closes again.
+            profile.Visitors.SpawnVisitor(profile.Levels[103], (Table)profile.Items[1], 1);
+            profile.Visitors.SpawnVisitor(profile.Levels[103], (Table)profile.Items[1], 1);
+            profile.Levels.VisibleIndex = 2;
+
+            var loaded = DefaultBalance.Reload(Serializer.Serialize(profile), m_balance);
+
+            Assert.Single(loaded.Visitors.All, v => v.Level.ConfigId == 103);
+        }
+
+        [Fact]
         public void SavedProfileLoadsBackEqualWithSharedObjects()
         {
             var profile = NewProfile();
