@@ -80,7 +80,7 @@ public partial class WatchWrapper : MonoBehaviour
 
 		// Expects a JSON array of objects. Each object may carry "random", "cash" and "voice",
 		// handled in that order. Any other shape fails at the casts.
-		List<object> data = (List<object>)MiniJSONV.Json.Deserialize(jsonData);
+		List<object> data = (List<object>)Facebook.MiniJSON.Json.Deserialize(jsonData);
 
 		foreach (object item in data)
 		{
@@ -167,7 +167,7 @@ public partial class WatchWrapper : MonoBehaviour
 		public void SendDataToWatch(Dictionary<string, object> data)
 		{
 			// Passes the state as one JSON string to a static Java method.
-			m_watchClass.CallStatic("sendCurrentStateToWatch", MiniJSONV.Json.Serialize(data));
+			m_watchClass.CallStatic("sendCurrentStateToWatch", Facebook.MiniJSON.Json.Serialize(data));
 		}
 	}
 
@@ -175,7 +175,7 @@ public partial class WatchWrapper : MonoBehaviour
 	{
 		public void SendDataToWatch(Dictionary<string, object> data)
 		{
-			Debug.Log("Watch not found on current platform!\n" + MiniJSONV.Json.Serialize(data));
+			Debug.Log("Watch not found on current platform!\n" + Facebook.MiniJSON.Json.Serialize(data));
 		}
 	}
 }
