@@ -619,16 +619,16 @@ public class Cafe_UI
 
         void SetAsJevel(World.CriticRq.CriticRec rec)
         {
-            var reqs = BalanceWrapper.Inst.GetConfigs<UserData.Settings.JewelConfig>().ToList();            
+            var jewelConfigs = BalanceWrapper.Inst.GetConfigs<UserData.Settings.JewelConfig>().ToList();            
             // First throws if no jewel config has this name.
-            var n = reqs.First(arg => arg.Name == rec.Key);
-            var rnd = DataManager.GetBundleByGuid<JewelRenderer>(n.Guid);
+            var jewelConfig = jewelConfigs.First(arg => arg.Name == rec.Key);
+            var jewelRenderer = DataManager.GetBundleByGuid<JewelRenderer>(jewelConfig.Guid);
             // A missing renderer is only logged; the next line still dereferences it.
-            if (rnd == null)
+            if (jewelRenderer == null)
             {
                 Debug.LogError(" NOF !!" + rec.Key);
             }
-            Root.FindChild("ICO").GetComponent<Image>().sprite = rnd.Icon;
+            Root.FindChild("ICO").GetComponent<Image>().sprite = jewelRenderer.Icon;
             // Clamped so over-collection shows as "5/5", not "7/5", and the bar never exceeds
             // full. With Count 0 the division gives NaN, or infinity if cur were nonzero.
             var cur =  Mathf.Clamp(rec.Collected, 0, rec.Count);

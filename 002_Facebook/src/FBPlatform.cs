@@ -55,8 +55,7 @@ public class FBPlatform : AnalyticsPlatform
 	{
 		if (!DevIds.Contains(SystemInfo.deviceUniqueIdentifier) && FB.IsInitialized)
 		{
-			Dictionary<string, object> parameters2 = parameters;
-			FB.LogAppEvent(eventName, null, parameters2);
+			FB.LogAppEvent(eventName, null, parameters);
 		}
 	}
 }

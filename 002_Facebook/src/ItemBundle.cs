@@ -20,10 +20,10 @@ public class ItemBundle : ConfigBundle<ItemConfig, ItemRenderer>
     {
         // A Canvas on the bundle gets the camera tagged MainCamera as its camera when the bundle
         // awakes.
-        var ps = GetComponent<Canvas>();
-        if (ps != null)
+        var canvas = GetComponent<Canvas>();
+        if (canvas != null)
         {
-            ps.worldCamera = Camera.main;
+            canvas.worldCamera = Camera.main;
         }
     }
 }

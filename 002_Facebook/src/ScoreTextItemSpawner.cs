@@ -65,8 +65,8 @@ public class ScoreTextItemSpawner : MonoBehaviour
                         UserData.Settings.JewelConfig config = BalanceWrapper.Inst.GetConfig<UserData.Settings.JewelConfig>(((ChangeGridStep)gameStep).StartGrid[index].Id);
                         if (config != null)
                         {
-                            JewelRenderer rnd = DataManager.GetBundleByGuid<JewelRenderer>(config.Guid);
-                            spawner.m_scoreText.color = rnd.Color;
+                            JewelRenderer jewelRenderer = DataManager.GetBundleByGuid<JewelRenderer>(config.Guid);
+                            spawner.m_scoreText.color = jewelRenderer.Color;
                         }
                     }
                 }

@@ -266,9 +266,9 @@ namespace BoardModules
 		/// </summary>
 		bool PlayDownJewelSound(ChangeGridStep step)
 		{
-			var level = m_data.Level.MasterLevel;
-			var lvl = m_data.Level.Config.MLevels[level];
-			if (!lvl.Goals.Contains(ConditionType.DownJewel))
+			var masterLevelIndex = m_data.Level.MasterLevel;
+			var masterLevel = m_data.Level.Config.MLevels[masterLevelIndex];
+			if (!masterLevel.Goals.Contains(ConditionType.DownJewel))
 				return true;
 
 			var cell = step.EndGrid.FirstOrDefault(c => c is DownJewelCell);
@@ -1329,10 +1329,10 @@ namespace BoardModules
 			var guid = BalanceWrapper.Inst.GetConfig<UserData.Settings.Config>(id).Guid;
 			var template = DataManager.GetBundleByGuid<DownJewelTargetRenderer>(guid);
 
-			var level = m_data.Level.MasterLevel;
-			var lvl = m_data.Level.Config.MLevels[level];
+			var masterLevelIndex = m_data.Level.MasterLevel;
+			var masterLevel = m_data.Level.Config.MLevels[masterLevelIndex];
 			int a = 0;
-			foreach (var index in lvl.DownTargets())
+			foreach (var index in masterLevel.DownTargets())
 			{
 				var pos = m_data.Cells[index].Position;
 				GameObject target = (GameObject)Instantiate(template.gameObject, pos, Quaternion.identity);
@@ -1667,7 +1667,6 @@ namespace BoardModules
 				yield break;
 			}
 
-			float waitFor = 0;
 			foreach (var index in unlayered)
 			{
 				if (m_data.JellyJewels[index].Animation.isPlaying)
@@ -1675,7 +1674,7 @@ namespace BoardModules
 					m_data.JellyJewels[index].StopSelectAnim();
 				}
 				var countdown = ((ILayeredCell)grid.JellyLayer[index]).LayerCounter - 1;
-				((SpecJewelLayeredRenderer)m_data.JellyJewels[index]).SetLayer(((ILayeredCell)grid.JellyLayer[index]).LayerCounter - 1);
+				((SpecJewelLayeredRenderer)m_data.JellyJewels[index]).SetLayer(countdown);
 			}
 		}
 

@@ -1037,16 +1037,17 @@ public class BonusStatus : CoolDown
         new QRec(UserData.Settings.Currency.Coins, 500),
     };
     /// <summary>
-    /// ack and acl are keyed by the bonus key; a key missing from them throws in TryStart.
+    /// bonusAmounts and bonusPrices are keyed by the bonus key; a key missing from them throws in
+    /// TryStart.
     /// </summary>
-    static Dictionary<string, int> ack = new Dictionary<string, int>
+    static Dictionary<string, int> bonusAmounts = new Dictionary<string, int>
     {
         { "BONUS_1", 3 },
         { "BONUS_2", 3 },
         { "BONUS_3", 3 },
     };
 
-    static Dictionary<string, int> acl = new Dictionary<string, int>
+    static Dictionary<string, int> bonusPrices = new Dictionary<string, int>
     {
         { "BONUS_1", 90 },
         { "BONUS_2", 175 },
@@ -1070,9 +1071,9 @@ public class BonusStatus : CoolDown
         switch (Key)
         {
             case "BONUS_1":
-                if (ProfileWrapper.TryResRem(UserData.Settings.Currency.Coins, acl[Key]))
+                if (ProfileWrapper.TryResRem(UserData.Settings.Currency.Coins, bonusPrices[Key]))
 				{
-                    PuzzleAnalyticsManager.Inst.InGameSpendings("CreateBonus", Key, ack[Key], UserData.Settings.Currency.Coins, acl[Key]);
+                    PuzzleAnalyticsManager.Inst.InGameSpendings("CreateBonus", Key, bonusAmounts[Key], UserData.Settings.Currency.Coins, bonusPrices[Key]);
 				}
 				else
 				{
@@ -1081,9 +1082,9 @@ public class BonusStatus : CoolDown
 				}
                 break;
             case "BONUS_2":
-                if (ProfileWrapper.TryResRem(UserData.Settings.Currency.Coins, acl[Key]))
+                if (ProfileWrapper.TryResRem(UserData.Settings.Currency.Coins, bonusPrices[Key]))
 				{
-                    PuzzleAnalyticsManager.Inst.InGameSpendings("CreateBonus", Key, ack[Key], UserData.Settings.Currency.Coins, acl[Key]);
+                    PuzzleAnalyticsManager.Inst.InGameSpendings("CreateBonus", Key, bonusAmounts[Key], UserData.Settings.Currency.Coins, bonusPrices[Key]);
 				}
 				else
 				{
@@ -1092,9 +1093,9 @@ public class BonusStatus : CoolDown
 				}
                 break;
             case "BONUS_3":
-                if (ProfileWrapper.TryResRem (UserData.Settings.Currency.Coins, acl[Key]))
+                if (ProfileWrapper.TryResRem (UserData.Settings.Currency.Coins, bonusPrices[Key]))
 				{
-                    PuzzleAnalyticsManager.Inst.InGameSpendings("CreateBonus", Key, ack[Key], UserData.Settings.Currency.Coins, acl[Key]);
+                    PuzzleAnalyticsManager.Inst.InGameSpendings("CreateBonus", Key, bonusAmounts[Key], UserData.Settings.Currency.Coins, bonusPrices[Key]);
 				}
 				else
 				{
