@@ -91,7 +91,7 @@ public class DebugGameMenu : MonoBehaviour
 				ProfileWrapper.Inst.Lives.RemoveLive(ProfileWrapper.Inst.Lives.CurrectNumber);
 			
 			// test watch
-			if (GUILayout.Button("Test Watch", GUILayout.Height(50)))
+			if (GUILayout.Button("Test Watch", GUILayout.Height(ButtonsHeight)))
 				WatchWrapper.Inst.SendDataToWatch();
 
 			// set max level
@@ -158,7 +158,7 @@ public class DebugGameMenu : MonoBehaviour
 			if (GUILayout.Button("Remove Invuln", GUILayout.Height(ButtonsHeight)))
                 ProfileWrapper.Inst.Lives.ForceRemoveInvulnerability();
 			// ресет часов
-			if (GUILayout.Button("Reset Watch", GUILayout.Height(50)))
+			if (GUILayout.Button("Reset Watch", GUILayout.Height(ButtonsHeight)))
 				WatchWrapper.Inst.Reset();
 			GUILayout.EndVertical();
 			GUILayout.EndHorizontal();
@@ -185,12 +185,12 @@ public class DebugGameMenu : MonoBehaviour
 
 			GUILayout.BeginHorizontal();
             // отобразить окошко отправки жизней
-			if (GUILayout.Button("Send Lives", GUILayout.Height(50)))
+			if (GUILayout.Button("Send Lives", GUILayout.Height(ButtonsHeight)))
 			{
                 SingleBehaviour<Interface>.Inst.InviteWindow.Show();
                 SingleBehaviour<Interface>.Inst.InviteWindow.Init(SocialItemType.Life, false, false, false);
 			}
-			if (GUILayout.Button("Send Bonuses", GUILayout.Height(50)))
+			if (GUILayout.Button("Send Bonuses", GUILayout.Height(ButtonsHeight)))
 			{
 				SingleBehaviour<Interface>.Inst.SendBonusesWindow.Show();
 				SingleBehaviour<Interface>.Inst.SendBonusesWindow.Init(SocialItemType.AddMoves);
@@ -198,7 +198,7 @@ public class DebugGameMenu : MonoBehaviour
 			GUILayout.EndHorizontal();
 			// показать яйцо
 			GUILayout.BeginHorizontal();
-			if (GUILayout.Button("Share egg", GUILayout.Height(50)))
+			if (GUILayout.Button("Share egg", GUILayout.Height(ButtonsHeight)))
 			{
 				SingleBehaviour<Interface>.Inst.ShareEggWindow.Show();
 				// Throws if the balance has no RandomBoxConfig, since First has no fallback.
@@ -206,7 +206,7 @@ public class DebugGameMenu : MonoBehaviour
 				SingleBehaviour<Interface>.Inst.ShareEggWindow.SetValues(box);
 			}
 			// показать рецепт
-			if (GUILayout.Button("New Recipe", GUILayout.Height(50)))
+			if (GUILayout.Button("New Recipe", GUILayout.Height(ButtonsHeight)))
             {
                 SingleBehaviour<Interface>.Inst.NewRecipeWindow.Show();
 
@@ -216,11 +216,11 @@ public class DebugGameMenu : MonoBehaviour
 			}
             GUILayout.EndHorizontal();
             GUILayout.BeginHorizontal();
-            if (GUILayout.Button("New Item", GUILayout.Height(50)))
+            if (GUILayout.Button("New Item", GUILayout.Height(ButtonsHeight)))
             {
                 PopupManager.Inst.ShowPopup(BalanceWrapper.Inst.Settings.General.PopupSettings.GetItemPopup);
             }
-            if (GUILayout.Button("New Star", GUILayout.Height(50)))
+            if (GUILayout.Button("New Star", GUILayout.Height(ButtonsHeight)))
             {
                 PopupManager.Inst.ShowPopup(BalanceWrapper.Inst.Settings.General.PopupSettings.GetStarWindow);
             }
@@ -349,7 +349,7 @@ public class DebugGameMenu : MonoBehaviour
 
 		GUILayout.BeginHorizontal();
         // показать рекорд рецепта
-		if (GUILayout.Button("Recipe Boss", GUILayout.Height(50)))
+		if (GUILayout.Button("Recipe Boss", GUILayout.Height(ButtonsHeight)))
         {
 			SingleBehaviour<Interface>.Inst.OvertakeWindow.Show();
             // Throws if no recipe is named "berry_muffin". The score is the sum of best scores
@@ -362,7 +362,7 @@ public class DebugGameMenu : MonoBehaviour
             SingleBehaviour<Interface>.Inst.OvertakeWindow.InitAsRecipeBoss(ip);
         }
 		// показать лидер уровня
-		if (GUILayout.Button("Level leader", GUILayout.Height(50)))
+		if (GUILayout.Button("Level leader", GUILayout.Height(ButtonsHeight)))
         {
 			SingleBehaviour<Interface>.Inst.OvertakeWindow.Show();
             Level level = ProfileWrapper.Inst.Levels.All.First(a => a.Config.Number == 1);
@@ -384,7 +384,7 @@ public class DebugGameMenu : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
 		// перегнать счет на уровне
-		if (GUILayout.Button("Overtake \nby score", GUILayout.Height(50)))
+		if (GUILayout.Button("Overtake \nby score", GUILayout.Height(ButtonsHeight)))
         {
 			User me = MainManager.Inst.SocialManager.Network.Me;
             FriendConfig friendConfig = ProfileWrapper.Inst.Friends.All.First(a => !a.Embedded);
@@ -400,15 +400,15 @@ public class DebugGameMenu : MonoBehaviour
         }
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-		if (GUILayout.Button("AdMob", GUILayout.Height(50), GUILayout.Width(80)))
+		if (GUILayout.Button("AdMob", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
             AdWrapper.ShowVideo("Test", typeof(GoogleMobiLeAdsAdPlatform), res => { });
-        if (GUILayout.Button("AdColony", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("AdColony", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
             AdWrapper.ShowVideo("Test", typeof(AdColonyAdPlatform), res => { });
-        if (GUILayout.Button("Vungle", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("Vungle", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
             AdWrapper.ShowVideo("Test", typeof(VungleAdPlatform), res => { });
         GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
-        if (GUILayout.Button("Auth", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("Auth", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
             PlayGamesPlatform.Instance.Authenticate(auth =>
 			{
                 Debug.Log("Auth " + auth + " " + PlayGamesPlatform.Instance.GetUserId());
@@ -445,15 +445,15 @@ public class DebugGameMenu : MonoBehaviour
                     }
                 }
             });
-        if (GUILayout.Button("SighOut", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("SighOut", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
             PlayGamesPlatform.Instance.SignOut();
-        if (GUILayout.Button("AchievsUI", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("AchievsUI", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
             PlayGamesPlatform.Instance.ShowAchievementsUI(status => Debug.Log("GPG.status = " + status));
         GUILayout.EndHorizontal();
 
         
         GUILayout.BeginHorizontal();
-        if (GUILayout.Button("Get achievs", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("Get achievs", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
         {
             Debug.Log("UserId" + PlayGamesPlatform.Instance.GetUserId());
             foreach (var achiev in BalanceWrapper.Inst.Settings.General.AchievementsSettings.Achievments)
@@ -462,7 +462,7 @@ public class DebugGameMenu : MonoBehaviour
                 Debug.Log(a.ToString());
             }
         }
-        if (GUILayout.Button("Clear Achievs", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("Clear Achievs", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
         {
             foreach (var achiev in BalanceWrapper.Inst.Settings.General.AchievementsSettings.Achievments)
             {
@@ -471,7 +471,7 @@ public class DebugGameMenu : MonoBehaviour
                 a.CurrentSteps = 0;
             }
         }
-        if (GUILayout.Button("Get events", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("Get events", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
         {
             // Both sources are queried so the cached and network-only lists can be compared in the
             // log; the callbacks may arrive in either order.
@@ -491,12 +491,12 @@ public class DebugGameMenu : MonoBehaviour
         GUILayout.EndHorizontal();
 
 		GUILayout.BeginHorizontal();
-		if (GUILayout.Button("Mixpanel\nconnect", GUILayout.Height(50), GUILayout.Width(80)))
+		if (GUILayout.Button("Mixpanel\nconnect", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
 			MixpanelWrapper.ConnectToEditor();
 		GUILayout.EndHorizontal();
 
 		GUILayout.BeginHorizontal();
-        if (GUILayout.Button("Random \n wear prize", GUILayout.Height(50), GUILayout.Width(80)))
+        if (GUILayout.Button("Random \n wear prize", GUILayout.Height(ButtonsHeight), GUILayout.Width(80)))
         {
             var rnd = new System.Random();
             var devices = (Device[])Enum.GetValues(typeof(Device));
@@ -516,11 +516,11 @@ public class DebugGameMenu : MonoBehaviour
 		GUILayout.EndHorizontal();
 
 		GUILayout.BeginHorizontal();
-		if (GUILayout.Button("MeAndFriends", GUILayout.Height(50), GUILayout.Width(50)))
+		if (GUILayout.Button("MeAndFriends", GUILayout.Height(ButtonsHeight), GUILayout.Width(50)))
 			m_url = "me?fields=id,first_name,last_name,picture.width(100).height(100),gender,age_range,email,"
 				+ "friends{id,age_range,first_name,last_name,gender,picture.width(100).height(100)}";
 
-		if (GUILayout.Button("Facebook Call", GUILayout.Height(50)))
+		if (GUILayout.Button("Facebook Call", GUILayout.Height(ButtonsHeight)))
 			FB.API(m_url, HttpMethod.GET, async => {
 				Debug.Log("FbCallResult: " + async.RawResult);
 				Debug.Log(async.Error);
@@ -528,7 +528,7 @@ public class DebugGameMenu : MonoBehaviour
 		GUILayout.EndHorizontal();
 
 		// закрыть меню
-		if (GUILayout.Button("Close", GUILayout.Height(50)))
+		if (GUILayout.Button("Close", GUILayout.Height(ButtonsHeight)))
 			ShowDebugMenu = false;
 
 		GUILayout.EndScrollView();
