@@ -592,9 +592,9 @@ public class MainManager : MonoBehaviour
         // interval, for example 0.5 s, becomes m_fps.
         this.m_accum += Time.timeScale / Time.deltaTime;
         ++this.m_frames;
-        if ((double)this.m_timeleft <= 0.0)
+        if (this.m_timeleft <= 0f)
         {
-            this.m_fps = this.m_accum / (float)this.m_frames;
+            this.m_fps = this.m_accum / this.m_frames;
             this.m_timeleft = this.m_updateInterval;
             this.m_accum = 0.0f;
             this.m_frames = 0;

@@ -321,7 +321,7 @@ public static class ProfileWrapper
 				if (acheivement.IsIncremental)
 				{
 					// Example: 3 of 12 steps reports 25.0. Result callbacks are ignored.
-					double percent = (100.0 * (double)curSteps / (double)acheivement.TotalSteps);
+					double percent = 100.0 * curSteps / acheivement.TotalSteps;
 					GooglePlayGames.PlayGamesPlatform.Instance.ReportProgress(key, percent, res => {} );
 				}
 				else

@@ -494,10 +494,10 @@ public class RecipeBook : Interface.Part
         {
 
             var level = ProfileWrapper.Inst.Levels.Current;
-            // A missing current level, or one numbered over 101, falls back to All[100].
-            if (level == null || level.Config.Number > 101)
+            // A missing current level, or one past the main book, falls back to the book's last.
+            if (level == null || level.Config.Number > Levels.CountLevelsInMainBook)
             {
-                level = ProfileWrapper.Inst.Levels.All[100];
+                level = ProfileWrapper.Inst.Levels.All[Levels.CountLevelsInMainBook - 1];
             }
             recipe = ProfileWrapper.Inst.Recipes[level];
         }
