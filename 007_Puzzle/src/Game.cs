@@ -104,15 +104,15 @@ namespace Puzzle
             if (m_state != GameState.End) throw new Exception("Can't restore game from '" + m_state + "' state.");
             m_state = GameState.Run;
             int rest = m_data.Settings.Container.GoalsSettings.VipFailCollectGoal.Count / 2;
-            var firstFoundProgress = m_data.Settings.Container.GoalsSettings.VipFailCollectGoal.ConfigIds.Where(id => Progress.CollectedJewels.ContainsKey(id));
+            var collectedIds = m_data.Settings.Container.GoalsSettings.VipFailCollectGoal.ConfigIds.Where(id => Progress.CollectedJewels.ContainsKey(id));
 
-            foreach (var curHero in firstFoundProgress)
+            foreach (var goalId in collectedIds)
             {
-                Progress.CollectedJewels[curHero] -= rest;
-                if (Progress.CollectedJewels[curHero] < 0)
+                Progress.CollectedJewels[goalId] -= rest;
+                if (Progress.CollectedJewels[goalId] < 0)
                 {
-                    rest = -Progress.CollectedJewels[curHero];
-                    Progress.CollectedJewels[curHero] = 0;
+                    rest = -Progress.CollectedJewels[goalId];
+                    Progress.CollectedJewels[goalId] = 0;
                 }
                 else
                 {

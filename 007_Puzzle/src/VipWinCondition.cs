@@ -30,17 +30,17 @@ public class VipWinCondition : Condition
     /// </summary>
     public override int StepCount(Progress progress, CellGrid grid, bool includeLayers)
     {
-        int yellowJelCounter = 0;
+        int collectedCount = 0;
 
-        foreach (var simpleGoalId in m_ids)
+        foreach (var goalId in m_ids)
         {
-            if (progress.CollectedJewels.ContainsKey(simpleGoalId))
+            if (progress.CollectedJewels.ContainsKey(goalId))
             {
-                yellowJelCounter += progress.CollectedJewels[simpleGoalId];
+                collectedCount += progress.CollectedJewels[goalId];
             }
         }
 
-        return Math.Max(m_startCount - yellowJelCounter, 0);
+        return Math.Max(m_startCount - collectedCount, 0);
     }
 
     public override bool IsNearCondition(Index2D index, CellGrid grid)

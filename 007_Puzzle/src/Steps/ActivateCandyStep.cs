@@ -29,8 +29,8 @@ namespace Puzzle.Steps {
         private List<int> m_usedId = new List<int>();
         private List<int> m_neightbords = new List<int>();
 
-        public ActivateCandyStep(StepChain chain, List<Index2D> candyIndex) : base(chain) {
-            m_candies = candyIndex;
+        public ActivateCandyStep(StepChain chain, List<Index2D> candies) : base(chain) {
+            m_candies = candies;
         }
 
         protected override void CalculateEndGrid() {

@@ -14,9 +14,9 @@ namespace Puzzle.Steps
 		protected override void CalculateEndGrid (Index2D where)
 		{
 			// The new booster takes its id from the cell at the other index.
-			Index2D candyIndex = (StartGrid[Index1] is CandyCell) ? Index2 : Index1;
+			Index2D otherIndex = (StartGrid[Index1] is CandyCell) ? Index2 : Index1;
 			                                                                          // The last argument marks the big candy variant.
-			                                                                          EndGrid[where] = new DestroyerBooster(StartGrid[candyIndex].Id, m_chain.Data.Settings.GetCellId("BigCandy"), true);
+			                                                                          EndGrid[where] = new DestroyerBooster(StartGrid[otherIndex].Id, m_chain.Data.Settings.GetCellId("BigCandy"), true);
 			ShouldActivate.Add (where);
 		}
 	}

@@ -13,9 +13,9 @@ namespace Puzzle.Steps
 		protected override void CalculateEndGrid (Index2D where)
 		{
 			// Takes the plain cell's id, since the candy is at the other index.
-			Index2D candyIndex = (StartGrid[Index1] is CandyCell) ? Index2 : Index1;
+			Index2D otherIndex = (StartGrid[Index1] is CandyCell) ? Index2 : Index1;
 			// The last argument marks the non-big variant.
-			EndGrid[where] = new DestroyerBooster(StartGrid[candyIndex].Id, m_chain.Data.Settings.GetCellId<DestroyerBooster>(), false);
+			EndGrid[where] = new DestroyerBooster(StartGrid[otherIndex].Id, m_chain.Data.Settings.GetCellId<DestroyerBooster>(), false);
 			ShouldActivate.Add (where);
 		}
 	}

@@ -105,7 +105,7 @@ namespace Puzzle.Steps
         private CellGrid            m_startGrid     = null;
         private List<Step>          m_steps         = null;
         private CellGrid            m_currentGrid   = null;
-        private bool                m_staffed       = false;
+        private bool                m_ended       = false;
         private bool                m_mainThread    = true;
         private Random              m_random        = null;
         private ChainActivator      m_activator;
@@ -188,7 +188,7 @@ namespace Puzzle.Steps
 
         public void AddStep(Step step, bool allowSpawns)
         {
-            if (m_staffed)
+            if (m_ended)
             {
                 throw new Exception("AddStep() can be called only before End() called");
             }
@@ -321,7 +321,7 @@ namespace Puzzle.Steps
 
         public List<Step> End(bool allowSpawns)
         {
-            if (m_staffed)
+            if (m_ended)
             {
                 throw new Exception("End() can be called only once");
             }
@@ -376,7 +376,7 @@ namespace Puzzle.Steps
                     break;
             }
 
-            m_staffed = true;
+            m_ended = true;
 
             return m_steps;
         }

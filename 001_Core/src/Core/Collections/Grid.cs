@@ -174,10 +174,10 @@ namespace Core.Collections
       {
         for (int i = 0; i < m_columns; i++)
         {
-          string index = this[i, j].ToString();
-          while(index.Length < 3)
-            index = "_" + index;
-          toShow += "[" + index + "] ";
+          string text = this[i, j].ToString();
+          while(text.Length < 3)
+            text = "_" + text;
+          toShow += "[" + text + "] ";
         }
         toShow += "\n";
       }

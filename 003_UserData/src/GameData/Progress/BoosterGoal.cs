@@ -15,19 +15,19 @@ namespace GameData.Progress
 
             // Starts at a random booster and steps forward with wraparound to the first booster
             // not already used as a goal. If every booster is already used, the loop never ends.
-            int type = rnd.Next(0, boosterList.Count);
+            int index = rnd.Next(0, boosterList.Count);
 
-            while (except.Find(g => g.Type == boosterList[type].Id) != null)
+            while (except.Find(g => g.Type == boosterList[index].Id) != null)
                 {
-                    type++;
-                    if (type == boosterList.Count)
+                    index++;
+                    if (index == boosterList.Count)
                     {
-                        type = 0;
+                        index = 0;
                     }
                 }
 
-            Type = boosterList[type].Id;
-            Config = boosterList[type];
+            Type = boosterList[index].Id;
+            Config = boosterList[index];
         }
     }
 }

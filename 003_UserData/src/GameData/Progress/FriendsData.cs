@@ -25,9 +25,9 @@ namespace GameData.Progress
 
         public void InternalInitialize(Balance balance)
         {
-            var balanceregions = balance.GetConfigs<FriendConfig>();
+            var friendConfigs = balance.GetConfigs<FriendConfig>();
             // The config entry named "Me" is left out of the friend list.
-            m_friends.AddRange(balanceregions.Where(a => a.Name != "Me"));
+            m_friends.AddRange(friendConfigs.Where(a => a.Name != "Me"));
         }
 
         public void AddOrUpdateFriend(FriendConfig friend, string userName)

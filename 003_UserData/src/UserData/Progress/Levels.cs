@@ -348,8 +348,8 @@ namespace UserData.Progress {
 
 				var notAq = visitors.FindAll(v => v.Level.Status == LevelStatus.NotAvailable);
 				if(notAq.Count > 0) {
-					foreach(var notAvailable in visitors.FindAll(v => { return v.Level.Status == LevelStatus.Visible && (v.Level.Config.Number - tableCount) >= Current.Config.Number; })) {
-						profile.Visitors.Remove(notAvailable);
+					foreach(var visibleVisitor in visitors.FindAll(v => { return v.Level.Status == LevelStatus.Visible && (v.Level.Config.Number - tableCount) >= Current.Config.Number; })) {
+						profile.Visitors.Remove(visibleVisitor);
 					}
 
 					var notAvailableVisitor = visitors.FindAll(v => v.Level.Status == LevelStatus.NotAvailable);
