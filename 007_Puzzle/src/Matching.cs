@@ -9,7 +9,7 @@ namespace Puzzle {
     /// three or more, and 2×2 squares of tiles sharing one Id.
     /// </summary>
     public static class Matching {
-        private static List<Index2D> s_boxMatrix = new List<Index2D> { 
+        private static List<Index2D> s_squareOffsets = new List<Index2D> { 
             new Index2D(0,0), 
             new Index2D(0,1), 
             new Index2D(1,0), 
@@ -24,18 +24,15 @@ namespace Puzzle {
         }
 
         public static bool HasMatches(CellGrid grid) {
-            bool result = HasMatchesInternal(grid);
-            return result;
+            return HasMatchesInternal(grid);
         }
 
         public static List<Match> FindMatches(CellGrid grid) {
-            List<Match> matches = FindMatchesInternal(grid);
-            return matches;
+            return FindMatchesInternal(grid);
         }
 
         public static List<Move> FindMoves(CellGrid grid) {
-            List<Move> moves = FindMovesInternal(grid).ToList();
-            return moves;
+            return FindMovesInternal(grid).ToList();
         }
 
         /// <summary>
@@ -104,7 +101,7 @@ namespace Puzzle {
                         continue;
 
                     bool isMatch = true;
-                    foreach (Index2D delta in s_boxMatrix) {
+                    foreach (Index2D delta in s_squareOffsets) {
                         int nI = i + delta.I;
                         int nJ = j + delta.J;
                         if (!grid.HasCell(nI, nJ) || grid[i, j].Id != grid[nI, nJ].Id) {
@@ -123,8 +120,7 @@ namespace Puzzle {
 
         private static List<Match> FindMatchesInternal(CellGrid grid) {
             List<Match> lines = FindLines(grid);
-            List<Match> matches = CombineLines(lines);
-            return matches;
+            return CombineLines(lines);
         }
 
         /// <summary>
@@ -157,13 +153,13 @@ namespace Puzzle {
                             // Swap in place, test both cells for a match, then swap back. The swap
                             // back must run before the yield so the caller never sees the swapped
                             // grid.
-                            ICell h = grid[index];
+                            ICell held = grid[index];
                             grid[index] = grid[neighbour]; 
-                            grid[neighbour] = h;
-                            bool has = IsInMatch(grid, index) || IsInMatch(grid, neighbour);
+                            grid[neighbour] = held;
+                            bool makesMatch = IsInMatch(grid, index) || IsInMatch(grid, neighbour);
                             grid[neighbour] = grid[index];
-                            grid[index] = h;
-                            if (has) {
+                            grid[index] = held;
+                            if (makesMatch) {
                                 yield return move;
                             }
                         }
@@ -244,7 +240,7 @@ namespace Puzzle {
                     usedIndex.Add(startIndex);
                     
                     bool hasMatch = true;
-                    foreach (Index2D delta in s_boxMatrix) {
+                    foreach (Index2D delta in s_squareOffsets) {
                         int nI = i + delta.I;
                         int nJ = j + delta.J;
                         usedIndex.Add(new Index2D(nI, nJ));
@@ -318,40 +314,40 @@ namespace Puzzle {
         }
 
         /// <summary>
-        /// True if the cell lies in a horizontal run of three (l counts left and right), a vertical
-        /// run of three (r counts up and down), or any of the four 2×2 squares that contain it.
+        /// True if the cell lies in a horizontal run of three (counted left and right), a vertical
+        /// run of three (counted up and down), or any of the four 2×2 squares that contain it.
         /// </summary>
         public static bool IsInMatch(CellGrid grid, Index2D index) {
             if (!IsNormalCell(grid, index) || !grid[index].Matchable)
                 return false;
 
             int id = grid[index].Id;
-            int l = 1, r = 1;
+            int horizontalRun = 1, verticalRun = 1;
             Index2D temp = index[Side2D.Left];
             while (IsNormalCell(grid, temp) && grid[temp].Id == id && grid[temp].Matchable) {
-                l++;
-                if (l == 3)
+                horizontalRun++;
+                if (horizontalRun == 3)
                     return true;
                 temp = temp[Side2D.Left];
             }
             temp = index[Side2D.Right];
             while (IsNormalCell(grid, temp) && grid[temp].Id == id && grid[temp].Matchable) {
-                l++;
-                if (l == 3)
+                horizontalRun++;
+                if (horizontalRun == 3)
                     return true;
                 temp = temp[Side2D.Right];
             }
             temp = index[Side2D.Up];
             while (IsNormalCell(grid, temp) && grid[temp].Id == id && grid[temp].Matchable) {
-                r++;
-                if (r == 3)
+                verticalRun++;
+                if (verticalRun == 3)
                     return true;
                 temp = temp[Side2D.Up];
             }
             temp = index[Side2D.Bottom];
             while (IsNormalCell(grid, temp) && grid[temp].Id == id && grid[temp].Matchable) {
-                r++;
-                if (r == 3)
+                verticalRun++;
+                if (verticalRun == 3)
                     return true;
                 temp = temp[Side2D.Bottom];
             }
@@ -360,15 +356,15 @@ namespace Puzzle {
             for (int i = -1; i < 1; ++i) {
                 for (int j = -1; j < 1; ++j) {
                     temp = new Index2D(i + index.I, j + index.J);
-                    bool res = true;
-                    foreach (Index2D delta in s_boxMatrix) {
+                    bool isSquare = true;
+                    foreach (Index2D delta in s_squareOffsets) {
                         Index2D pos = temp + delta;
                         if (!grid.HasCell(pos) || id != grid[pos].Id) {
-                            res = false;
+                            isSquare = false;
                             break;
                         }
                     }
-                    if (res) {
+                    if (isSquare) {
                         return true;
                     }
                 }

@@ -480,9 +480,9 @@ namespace Puzzle.Steps
                 groups[i].Shuffle(m_chain.Random);
 
                 List<Index2D> nominated = new List<Index2D>();
-                foreach (var group in groups[i])
+                foreach (var cell in groups[i])
                 {
-                    foreach (var neighbor in group.Neighdors)
+                    foreach (var neighbor in cell.Neighdors)
                     {
                         if ((nominated.Contains(neighbor) == false && m_changeable.ContainsKey(neighbor) == false && Matching.IsNormalCell(EndGrid, neighbor))
                             && EndGrid[neighbor] is Cell)
@@ -688,18 +688,18 @@ namespace Puzzle.Steps
         private int GetNextId()
         {
             int id = -1;
-            Dictionary<int, int> JewelsFall = m_chain.Data.JewelsFall;
+            Dictionary<int, int> jewelsFall = m_chain.Data.JewelsFall;
             while (true)
             {
                 // Redraws until the type is at most 5 above the rarest spawned type. Example:
                 // counts {a:3, b:9}, so b is refused because 10 > 3+5.
                 id = m_chain.Data.Settings.Types.Random(m_chain.Random);
-                if (JewelsFall.ContainsKey(id) == false)
+                if (jewelsFall.ContainsKey(id) == false)
                 {
-                    JewelsFall.Add(id, 0);
+                    jewelsFall.Add(id, 0);
                 }
-                int minValue = JewelsFall.Min(a => a.Value);
-                if (JewelsFall[id] + 1 <= minValue + 5)
+                int minValue = jewelsFall.Min(a => a.Value);
+                if (jewelsFall[id] + 1 <= minValue + 5)
                 {
                     break;
                 }

@@ -169,9 +169,9 @@ namespace Puzzle.Steps
             {
                 m_destroyedJewels[id] = 0;
             }
-            foreach (KeyValuePair<int,string> id in m_chain.Data.Settings.Container.JewelsSettings.SpecJewelsIdMap)
+            foreach (KeyValuePair<int,string> specJewel in m_chain.Data.Settings.Container.JewelsSettings.SpecJewelsIdMap)
             {
-                m_destroyedJewels[id.Key] = 0;
+                m_destroyedJewels[specJewel.Key] = 0;
             }
         }
 
@@ -581,9 +581,9 @@ namespace Puzzle.Steps
             {
                 AddScore(index, settings.ScorePerJelly);
             }
-            foreach (UnderJellyObject step in m_unUnderJelled)
+            foreach (UnderJellyObject underJellyObject in m_unUnderJelled)
             {
-                Index2D index = new Index2D(step.ObjectInfo.UpLeftPoint.I, step.ObjectInfo.UpLeftPoint.J);
+                Index2D index = new Index2D(underJellyObject.ObjectInfo.UpLeftPoint.I, underJellyObject.ObjectInfo.UpLeftPoint.J);
                 AddScore(index, settings.ScorePerJelly);
             }
             foreach (Index2D index in m_randomBoxesUnboxed)
