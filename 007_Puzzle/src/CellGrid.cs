@@ -67,7 +67,7 @@ namespace Puzzle
 
         protected override ICell GetDefaultValue()
         {
-            return Cell.Empty as ICell;
+            return Cell.Empty;
         }
 
         protected override bool IsItemsEquals(ICell item1, ICell item2)

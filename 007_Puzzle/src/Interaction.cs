@@ -59,24 +59,24 @@ namespace Puzzle
             foreach (var stepType in stepsTypes)
             {
                 bool success = false;
-                Type p = stepType;
+                Type baseType = stepType;
                 // Walks base types up to CombineStep<,> to read the two cell types it combines.
-                while (p != null && p != typeof (object))
+                while (baseType != null && baseType != typeof (object))
                 {
-                    Type current = p.IsGenericType ? p.GetGenericTypeDefinition() : p;
+                    Type current = baseType.IsGenericType ? baseType.GetGenericTypeDefinition() : baseType;
                     if (baseCombineType == current)
                     {
                         success = true;
                         break;
                     }
 
-                    p = p.BaseType;
+                    baseType = baseType.BaseType;
                 }
 
                 if (success)
                 {
-                    Type gtp1 = p.GetGenericArguments()[0];
-                    Type gtp2 = p.GetGenericArguments()[1];
+                    Type cellType1 = baseType.GetGenericArguments()[0];
+                    Type cellType2 = baseType.GetGenericArguments()[1];
 
                     var info = stepType.GetConstructor(new Type[]
                     {
@@ -87,7 +87,7 @@ namespace Puzzle
 
                     if (info != null)
                     {
-                        AddInteraction(stepType, gtp1, gtp2, info);
+                        AddInteraction(stepType, cellType1, cellType2, info);
                     }
                 }
             }

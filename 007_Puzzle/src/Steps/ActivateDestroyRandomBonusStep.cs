@@ -101,9 +101,9 @@ namespace Puzzle.Steps
 							do
 							{
 								Random rnd = new Random();
-								int i = rnd.Next(0, EndGrid.Lines);
-								int j = rnd.Next(0, EndGrid.Columns);
-								rand = new Index2D(j, i);
+								int line = rnd.Next(0, EndGrid.Lines);
+								int column = rnd.Next(0, EndGrid.Columns);
+								rand = new Index2D(column, line);
 							}
 							while (EndGrid[rand] is DownJewelCell);
 							return rand;

@@ -452,7 +452,7 @@ namespace Puzzle.Steps
                 if (layer != null)
                 {
                     // Some layers still remained
-                    EndGrid[index] = (ICell)(ILayeredCell)layer;
+                    EndGrid[index] = layer;
                     continue;
                 }
 
@@ -467,7 +467,7 @@ namespace Puzzle.Steps
                 if (EndGrid[index] is Puzzle.Cells.RandomBoxCell)
                 {
                     // With several random boxes opened in one step, the last one processed wins.
-                    m_chain.Progress.RandomBoxId = ((RandomBoxCell) EndGrid[index]).Id;
+                    m_chain.Progress.RandomBoxId = EndGrid[index].Id;
                     m_randomBoxesUnboxed.Add(index);
                     EndGrid[index] = Puzzle.Cells.Cell.Empty;
                 }
@@ -486,7 +486,7 @@ namespace Puzzle.Steps
                 if (layerJelly != null)
                 {
                     // Some layers still remained
-                    EndGrid.JellyLayer[index] = (ICell)(ILayeredCell)layerJelly;
+                    EndGrid.JellyLayer[index] = layerJelly;
                     continue;
                 }
                 

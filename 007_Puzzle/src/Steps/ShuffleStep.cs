@@ -35,9 +35,9 @@ namespace Puzzle.Steps
         }
       }
 
-      // cnt holds the fewest matches seen; starting it at 50 means a shuffle is only kept if it
-      // leaves under 50 matches.
-      int maxMoves = 0, bestSeed = 0, maxMatches = 0, cnt = 50;
+      // fewestMatches holds the fewest matches seen; starting it at 50 means a shuffle is only
+      // kept if it leaves under 50 matches.
+      int maxMoves = 0, bestSeed = 0, fewestMatches = 50;
 
       for (int i = 0; i <= 50; ++i)
       {
@@ -47,16 +47,16 @@ namespace Puzzle.Steps
         int matches = Matching.FindMatches(EndGrid).Count;
         // While matches remain, any seed with fewer wins; once zero is reached, only match-free
         // seeds with more moves replace it.
-        if (((cnt > 0) && (matches < cnt))
-          || ((cnt == 0) && (matches == 0) && (maxMoves < moves)))
+        if (((fewestMatches > 0) && (matches < fewestMatches))
+          || ((fewestMatches == 0) && (matches == 0) && (maxMoves < moves)))
         {
           bestSeed = seed;
           maxMoves = moves;
-          cnt = matches;
+          fewestMatches = matches;
         }
 
         // Stops early once a match-free shuffle offers at least four moves.
-        if ((cnt == 0) && (maxMoves > 3))
+        if ((fewestMatches == 0) && (maxMoves > 3))
         {
           break;
         }

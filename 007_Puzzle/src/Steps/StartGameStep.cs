@@ -33,49 +33,49 @@ namespace Puzzle.Steps
     {
       List<Index2D> free = PreSetFromSettings();
 
-      bool noMatches = true;
-      int cnt = 0;
-      CellGrid gridTemp = null;
-      Dictionary<int, int> boxTemp = new Dictionary<int, int>();
-      // Starts at int.MaxValue so the first valid fill is always stored, which keeps gridTemp
+      bool keepSearching = true;
+      int validFills = 0;
+      CellGrid bestGrid = null;
+      Dictionary<int, int> bestColourCounts = new Dictionary<int, int>();
+      // Starts at int.MaxValue so the first valid fill is always stored, which keeps bestGrid
       // non-null before the copy below.
-      int movesTemp = int.MaxValue;
-      while (noMatches)
+      int fewestGoalMoves = int.MaxValue;
+      while (keepSearching)
       {
-        noMatches = false;
+        keepSearching = false;
         FillRandom(free);
         if (Matching.HasMatches(EndGrid) || (Matching.FindMoves(EndGrid).Count < 3))
         {
-          noMatches = true;
+          keepSearching = true;
         }
         else
         {
           int moves = MovesNearGoals(EndGrid, m_chain.Data);
-          if (moves < movesTemp)
+          if (moves < fewestGoalMoves)
           {
-            gridTemp = new CellGrid(EndGrid);
-            boxTemp = new Dictionary<int, int>(m_localIds);
-            movesTemp = moves;
+            bestGrid = new CellGrid(EndGrid);
+            bestColourCounts = new Dictionary<int, int>(m_localIds);
+            fewestGoalMoves = moves;
           }
           // After 41 valid fills, keeps refilling while matches or too few moves persist, but
           // accepts the best stored fill as soon as a valid one appears.
-          if (cnt > 40)
+          if (validFills > 40)
           {
             continue;
           }
 
-          cnt++;
+          validFills++;
           // A valid fill with zero moves near goals ends the search at once.
           if (moves != 0)
           {
-            noMatches = true;
+            keepSearching = true;
           }
         }
       }
 
-      EndGrid.CopyFrom(gridTemp);
+      EndGrid.CopyFrom(bestGrid);
       // Restores the colour counts that belong to the chosen grid, not to the last fill tried.
-      m_localIds = boxTemp;
+      m_localIds = bestColourCounts;
 
       PostSetFromSettings(free);
       // Adds this board's colour counts to the running totals, creating keys on first use.
