@@ -80,9 +80,9 @@ public struct Address
     /// With the defaults every field is "" rather than null, so IsValide returns false instead of
     /// throwing. A default(Address) has null fields.
     /// </summary>
-    public Address(string fulln = "", string country = "", string city = "", string addressline = "", string state = "", string zipcode = "", string email = "")
+    public Address(string fullName = "", string country = "", string city = "", string addressline = "", string state = "", string zipcode = "", string email = "")
     {
-        FullName = fulln;
+        FullName = fullName;
         Country = country;
         City = city;
 

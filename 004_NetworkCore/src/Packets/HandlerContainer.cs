@@ -35,16 +35,16 @@ namespace Network.Core.Packets
                     continue;
                 }
 
-                Type typeC = type;
+                Type current = type;
                 Type packetType = null;
-                while (typeC != null)
+                while (current != null)
                 {
-                    if(typeC.IsGenericType && typeC.GetGenericTypeDefinition() == typeof(PacketHandler<>))
+                    if(current.IsGenericType && current.GetGenericTypeDefinition() == typeof(PacketHandler<>))
                     {
-                        packetType = typeC.GetGenericArguments()[0];
+                        packetType = current.GetGenericArguments()[0];
                         break;
                     }
-                    typeC = typeC.BaseType;
+                    current = current.BaseType;
                 }
 
                 if (packetType == null)

@@ -91,12 +91,12 @@ namespace Puzzle.Helpers
                 {
                     m_updateFrame(); // 重い処理じゃよ
                 }
-                catch(System.Threading.ThreadAbortException AbortException)
+                catch(System.Threading.ThreadAbortException)
                 {
                     // AbortされちゃったExceptionだよ。
                     // ThreadAsyncProcess独自の停止じゃなくて、直接Abortされたときだよ
                 }
-                catch(Exception Exception)
+                catch(Exception)
                 {
                     // いやーん　なんかエラーきたーーー
                 }

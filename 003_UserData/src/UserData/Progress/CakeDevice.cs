@@ -34,8 +34,8 @@ namespace UserData.Progress
 
       // The per-device factor is in [0.70, 1.30), so a 60 s interval becomes somewhere from 42 s
       // to about 78 s. This keeps stations from all firing together.
-      float per = Item.s_random.Next(700, 1300) / 1000f;
-      m_duration = new TimeSpan((long)(Config.Interval.Span.Ticks * per));
+      float factor = Item.s_random.Next(700, 1300) / 1000f;
+      m_duration = new TimeSpan((long)(Config.Interval.Span.Ticks * factor));
 
       // A newly bought station starts with PrevTime at MinValue, so its first call happens on the
       // next Update.

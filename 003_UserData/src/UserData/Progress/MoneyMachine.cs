@@ -37,7 +37,7 @@ namespace UserData.Progress
     internal override void InternalInitialize(bool loaded = false)
     {
       base.InternalInitialize(loaded);
-      OnItemChangeStatus += OnOnItemChangeStatusHandler;
+      OnItemChangeStatus += OnItemChangeStatusHandler;
       // Loaded machines keep their saved coins and durability.
       if (!loaded)
       {
@@ -54,7 +54,7 @@ namespace UserData.Progress
       Count = 0;							// очищаем монетки
     }
 
-    private void OnOnItemChangeStatusHandler(Item item, ItemStatus old)
+    private void OnItemChangeStatusHandler(Item item, ItemStatus old)
     {
       if (item != this)
       {

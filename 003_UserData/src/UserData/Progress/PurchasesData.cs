@@ -111,17 +111,17 @@ namespace UserData.Progress
 			if (!m_actions.ContainsKey(actionType))
 			{
 				var duration = m_balance.Settings.General.InappsSettings.Actions[actionType].Duration;
-				DateTime goodTime;
+				DateTime endTime;
 				// A configured duration of zero or less means the window never expires.
 				if (duration.Total <= 0)
 				{
-					goodTime = DateTime.MaxValue;
+					endTime = DateTime.MaxValue;
 				}
 				else
 				{
-					goodTime = DateTime.Now + (TimeSpan) duration;
+					endTime = DateTime.Now + (TimeSpan) duration;
 				}
-				m_actions.Add(actionType, goodTime);
+				m_actions.Add(actionType, endTime);
 			}
 		}
 

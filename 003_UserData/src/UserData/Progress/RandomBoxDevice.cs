@@ -25,7 +25,7 @@ namespace UserData.Progress
     {
       get
       {
-        return RemainingTime.CompareTo(new TimeSpan(0)) <= 0;
+        return RemainingTime.CompareTo(TimeSpan.Zero) <= 0;
       }
     }
     public DateTime PrevTime { get; set; }
@@ -95,10 +95,10 @@ namespace UserData.Progress
       // already run.
       if (m_profile.RandomBoxData.AttemptsCount == 1)
       {
-        RandomBoxDeviceContentConfigValue rx = new RandomBoxDeviceContentConfigValue();
-        rx.ContentCount = 1;
-        rx.ContentType = "HummerBonus"; 
-        return rx;
+        RandomBoxDeviceContentConfigValue firstPrize = new RandomBoxDeviceContentConfigValue();
+        firstPrize.ContentCount = 1;
+        firstPrize.ContentType = "HummerBonus"; 
+        return firstPrize;
       }
 
        return null;
@@ -112,14 +112,14 @@ namespace UserData.Progress
     /// </summary>
     public RandomBoxDeviceContentConfigValue GetItemToSelect(List<RandomBoxDeviceContentConfigValue> variants, BubbleGumChanceCoefType chanceCoefType)
     {
-      var r = new System.Random();
-      float maxSize = variants.Sum(a => a.ChanceCoefs[chanceCoefType]);//считаем общего кол-во шариков
-      float point = maxSize * (float)r.NextDouble();//сделате случайным образом точку, которая указывает на выпадение одного шарика из всех
-      float minRate = 0;
+      var random = new System.Random();
+      float totalWeight = variants.Sum(a => a.ChanceCoefs[chanceCoefType]);//считаем общего кол-во шариков
+      float point = totalWeight * (float)random.NextDouble();//сделате случайным образом точку, которая указывает на выпадение одного шарика из всех
+      float upperBound = 0;
       foreach (var value in variants)//вычисляем в какой шарик попала точка, если точка не попала ни в один из шариков, то возвращаем последний
       {
-        minRate += value.ChanceCoefs[chanceCoefType];
-        if (point < minRate)
+        upperBound += value.ChanceCoefs[chanceCoefType];
+        if (point < upperBound)
         {
           return value;
         }

@@ -135,7 +135,7 @@ namespace UserData.Progress
       }
 
       // Blocked while an offer is still running or a bought gift is still queued.
-      if ((TimeSpan)ActionRemainedTime > new TimeSpan(0, 0, 0) || GiftsWaitingList.Count > 0) {
+      if ((TimeSpan)ActionRemainedTime > TimeSpan.Zero || GiftsWaitingList.Count > 0) {
         return false;
       }
 

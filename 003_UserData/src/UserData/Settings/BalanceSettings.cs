@@ -517,10 +517,7 @@ namespace UserData.Settings
             public Dictionary<RecipeConfig, string> RecipesUrls { get; set; }
             public Dictionary<ItemConfig, string> DevicessUrls { get; set; }
 
-            /// <summary>
-            /// 0 is cast to PlatformType, giving whichever member has value zero.
-            /// </summary>
-            public PlatfromUrls() : this(0) { }
+            public PlatfromUrls() : this(PlatformType.Undefined) { }
 
             public PlatfromUrls(PlatformType platform)
             {

@@ -209,7 +209,7 @@ namespace UserData.Settings
         /// </summary>
         public IEnumerable<Index2D> OfType(CellType type)
         {
-            var rez = new List<Index2D>();
+            var result = new List<Index2D>();
             for (int i = 0; i < Columns; i++)
             {
                 for (int j = 0; j < Lines; j++)
@@ -217,11 +217,11 @@ namespace UserData.Settings
                     if (this[i, j] == type)
                     {
                         // The returned Index2D is (column, flipped line), not raw storage indices.
-                        rez.Add(new Index2D(i, Lines - j - 1));
+                        result.Add(new Index2D(i, Lines - j - 1));
                     }
                 }
             }
-            return rez;
+            return result;
         }
 
         /// <summary>
