@@ -596,13 +596,13 @@ public class Cafe_UI
             Root.FindChild("ICO").GetComponent<Image>().sprite = device1;
             // Overwritten two lines later; only the count text remains.
             Root.FindChild("TXT").GetComponent<Text>().text = "Device";
-            var mx = 1;
+            var requiredCount = 1;
             // A device requirement is binary: 0/1 or 1/1, and the bar is either empty or full.
-            var cmp = rec.Completed ? 1 : 0;
-            Root.FindChild("TXT").GetComponent<Text>().text = "" + cmp + "/" + mx;
+            var completedCount = rec.Completed ? 1 : 0;
+            Root.FindChild("TXT").GetComponent<Text>().text = "" + completedCount + "/" + requiredCount;
             Image bar = Root.FindChild("IMG/PBAR").GetComponent<Image>();
-            bar.fillAmount = (cmp);
-            if (cmp >= 1)
+            bar.fillAmount = (completedCount);
+            if (completedCount >= 1)
             {
                 Root.FindChild("galochka").gameObject.SetActive(true);
                 Root.FindChild("ICO (1)").gameObject.SetActive(false);

@@ -31,20 +31,20 @@ public static class FullUnderJellyHelper
             busyArray[i] = level.Selected[i] != CellType.UnderJellyObject;
         }
 
-        int lvl = 0;
+        int groupIndex = 0;
         
         foreach (var group in ujGroups)
         {
             int w = group.Key.X;
             int h = group.Key.Y;
 
-            int c = group.Count();
+            int objectCount = group.Count();
 
             // The first group starts from the empty layout; each later group extends every layout
             // found so far.
-            if (lvl == 0)
+            if (groupIndex == 0)
             {
-                FindPlacesInternal(result, levelConfig, busyArray, new List<UnderJellyObjectInfo>(), w, h, c, onlyCheck);
+                FindPlacesInternal(result, levelConfig, busyArray, new List<UnderJellyObjectInfo>(), w, h, objectCount, onlyCheck);
             }
             else
             {
@@ -79,11 +79,11 @@ public static class FullUnderJellyHelper
                         }
                     }
 
-                    FindPlacesInternal(result, levelConfig, busyArray2, infos, w, h, c, onlyCheck);
+                    FindPlacesInternal(result, levelConfig, busyArray2, infos, w, h, objectCount, onlyCheck);
                 }
             }
 
-            lvl++;
+            groupIndex++;
         }
 
         if (result.Count == 0)

@@ -1170,14 +1170,14 @@ namespace BoardModules
 		private IEnumerator ActivateCandies(ActivateCandyStep step)
 		{
 			var coroutines = new List<Coroutine>();
-			var d = new List<DestroyerBoosterRenderer>();
+			var candyBoosters = new List<DestroyerBoosterRenderer>();
 			foreach (var index in step.CandiesDestroy.Keys)
 			{
 				var sourceBooster = m_data.Spawner.Boosters.Values.First(v => v is DestroyerBoosterRenderer);
 				var boosterObjedt = (GameObject)Instantiate(sourceBooster.gameObject, m_data.Cells[index].Position, Quaternion.identity);
 				var booster = boosterObjedt.GetComponent<DestroyerBoosterRenderer>();
 				booster.EndGame = true;
-				d.Add(booster);
+				candyBoosters.Add(booster);
 				booster.SetStep(step);
 				coroutines.Add(StartCoroutine(booster.Activate(index, m_board, step.CandiesDestroy[index])));
 			}
@@ -1186,9 +1186,9 @@ namespace BoardModules
 			{
 				yield return coroutine;
 			}
-			foreach (var dbr in d)
+			foreach (var candyBooster in candyBoosters)
 			{
-				Destroy(dbr.gameObject);
+				Destroy(candyBooster.gameObject);
 			}
 			Pause = false;
 		}
@@ -1196,7 +1196,7 @@ namespace BoardModules
 		private IEnumerator ActivateCandies(ActivateBoosterAndCandyStep step)
 		{
 			var coroutines = new List<Coroutine>();
-			var d = new List<DestroyerBoosterRenderer>();
+			var candyBoosters = new List<DestroyerBoosterRenderer>();
 			foreach (var index in step.CandiesDestroy.Keys)
 			{
 				Pause = true;
@@ -1205,7 +1205,7 @@ namespace BoardModules
 				var booster = boosterObject.GetComponent<DestroyerBoosterRenderer>();
 				booster.EndGame = true;
 
-				d.Add(booster);
+				candyBoosters.Add(booster);
 				var dest = new List<Index2D>();
 				// Cells that boosters activate in the same step are left out of a candy's sweep,
 				// so they do not get a destroy animation twice.
@@ -1218,9 +1218,9 @@ namespace BoardModules
 			{
 				yield return coroutine;
 			}
-			foreach (var dbr in d)
+			foreach (var candyBooster in candyBoosters)
 			{
-				Destroy(dbr.gameObject);
+				Destroy(candyBooster.gameObject);
 			}
 			m_waitForCandy = false;
 			Pause = false;
