@@ -608,10 +608,10 @@ public class Cafe : Bundle
         }
     }
 
-    private IEnumerator PlayIdleAnimation(float d = 0)
+    private IEnumerator PlayIdleAnimation(float delay = 0)
     {
         var name = string.Empty;
-        yield return new WaitForSeconds(d);
+        yield return new WaitForSeconds(delay);
         if (m_annaAnimation.AnimationName != "idle" && m_annaAnimation.AnimationName != "idle2")
         {
             // Range(0,10) returns 0..9, so "idle" has a 4 in 10 chance. Otherwise it alternates
@@ -682,14 +682,14 @@ public class Cafe : Bundle
     /// </summary>
     public IEnumerator PlaceItemAnimation(Item item, Vector3 icon)
     {
-        var ir = m_items[item];
-        ir.SetClicable(false);
+        var itemRenderer = m_items[item];
+        itemRenderer.SetClicable(false);
         MainManager.Inst.DisabeleEventSystem();
-        if (ir is MoneyMachineRenderer)
+        if (itemRenderer is MoneyMachineRenderer)
         {
-            (ir as MoneyMachineRenderer).ChangeVisibleCanvas(false);
+            (itemRenderer as MoneyMachineRenderer).ChangeVisibleCanvas(false);
         }
-        ir.ChangeVisible(true, 50);
+        itemRenderer.ChangeVisible(true, 50);
         Vector3 endPos = m_items[item].Transform.position;
         Vector3 startPos = icon;
         // The arc bulges 200 to 450 units along (-1, 0.6). The sine term is 0 at the start and end
@@ -699,61 +699,61 @@ public class Cafe : Bundle
         var timeToMove = m_timeToFly;
         
         float timer = 0;
-        ir.Transform.position = startPos;
-        ir.PlayGetHuge(out timer);
+        itemRenderer.Transform.position = startPos;
+        itemRenderer.PlayGetHuge(out timer);
         yield return new WaitForSeconds(timer);
-        if (ir is MoneyMachineRenderer)
+        if (itemRenderer is MoneyMachineRenderer)
         {
-            (ir as MoneyMachineRenderer).ChangeVisibleCanvas(false);
+            (itemRenderer as MoneyMachineRenderer).ChangeVisibleCanvas(false);
         }
         timer = 0;
-        if (ir is MoneyMachineRenderer)
+        if (itemRenderer is MoneyMachineRenderer)
         {
-            (ir as MoneyMachineRenderer).ChangeVisibleCanvas(false);
+            (itemRenderer as MoneyMachineRenderer).ChangeVisibleCanvas(false);
         }
         // Lerp clamps at 1, so once timer reaches timeToMove the item sits on endPos and the
         // distance drops to 0.
-        while (distToTarget > 5 || ir.Transform.localScale.x > 1)
+        while (distToTarget > 5 || itemRenderer.Transform.localScale.x > 1)
         {
             yield return null;
             timer += Time.deltaTime;
 
             if (timer > 0.2f * timeToMove)
             {
-                if (ir.Transform.localScale.x > 1)
+                if (itemRenderer.Transform.localScale.x > 1)
                 {
                     // With timeToMove 1, scale is 2.2 at timer 0.2 and 1.0 at timer 0.7.
-                    ir.Transform.localScale = (2.2f - 1.2f * (((timer - 0.2f) / (timeToMove / 2)))) * Vector3.one;
+                    itemRenderer.Transform.localScale = (2.2f - 1.2f * (((timer - 0.2f) / (timeToMove / 2)))) * Vector3.one;
                 }
             }
             if (distToTarget > 5)
             {
                 float perc = timer / timeToMove;
-                ir.Transform.position = Vector3.Lerp(startPos, endPos, perc);
-                ir.Transform.position += offset * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
+                itemRenderer.Transform.position = Vector3.Lerp(startPos, endPos, perc);
+                itemRenderer.Transform.position += offset * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
                 Quaternion q = new Quaternion();
                 q.eulerAngles = new Vector3(0, 10, -10) * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
 
-                ir.Transform.rotation = q;
-                distToTarget = Vector3.Distance(ir.Transform.position, endPos);
+                itemRenderer.Transform.rotation = q;
+                distToTarget = Vector3.Distance(itemRenderer.Transform.position, endPos);
             }
 
         }
-        ir.Transform.localScale = Vector3.one;
+        itemRenderer.Transform.localScale = Vector3.one;
         Quaternion q1 = new Quaternion();
         q1.eulerAngles = Vector3.zero;
-        ir.Transform.localRotation = q1;
-        ir.SetOriginalOrder();
-        ir.SetClicable(true);
+        itemRenderer.Transform.localRotation = q1;
+        itemRenderer.SetOriginalOrder();
+        itemRenderer.SetClicable(true);
         MainManager.Inst.EnableEventSystem();
-        if (ir is MoneyMachineRenderer)
+        if (itemRenderer is MoneyMachineRenderer)
         {
-            (ir as MoneyMachineRenderer).ChangeVisibleCanvas(true);
-            (ir as MoneyMachineRenderer).ShowTutorial();
+            (itemRenderer as MoneyMachineRenderer).ChangeVisibleCanvas(true);
+            (itemRenderer as MoneyMachineRenderer).ShowTutorial();
         } 
-        else if (ir is RandomBoxDeviceRenderer)
+        else if (itemRenderer is RandomBoxDeviceRenderer)
         {
-            (ir as RandomBoxDeviceRenderer).ShowTutorial();
+            (itemRenderer as RandomBoxDeviceRenderer).ShowTutorial();
         } 
         // Waits for open panels and popups to close before toggling input off and on again.
         while (SingleBehaviour<Interface>.Inst.IsAnyShown || PopupManager.Inst.IsShowingPopup)

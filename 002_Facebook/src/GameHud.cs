@@ -270,29 +270,29 @@ public class GameHud : Interface.Part
         {
             GameObject prefab = Resources.Load("bundles/visitors/molly") as GameObject;
             VisitorBundle bundle = prefab.GetComponent<VisitorBundle>();
-            VisitorGameBundle bref = bundle.Game;
+            VisitorGameBundle visitorGameBundle = bundle.Game;
 
-            InitVisitorAfterLoad(bref);
+            InitVisitorAfterLoad(visitorGameBundle);
         }
         else
         {
             DataManager.GetBundleByGuidAsync<VisitorBundle>(visitor.Config.GameGuid, (bundle) =>
             {
-                VisitorGameBundle bref = bundle.Game;
-                InitVisitorAfterLoad(bref);
+                VisitorGameBundle visitorGameBundle = bundle.Game;
+                InitVisitorAfterLoad(visitorGameBundle);
             });
         }
     }
 
-    void InitVisitorAfterLoad(VisitorGameBundle bref)
+    void InitVisitorAfterLoad(VisitorGameBundle visitorGameBundle)
     {
         m_visitorParent.gameObject.SetActive(true);
         m_visitorParent.rotation = Quaternion.identity;
 
-        GameObject visitor = Instantiate(bref.gameObject);
+        GameObject visitor = Instantiate(visitorGameBundle.gameObject);
         visitor.transform.SetParent(m_visitorParent);
-        visitor.transform.localPosition = bref.transform.position;
-        visitor.transform.localScale = bref.transform.localScale;
+        visitor.transform.localPosition = visitorGameBundle.transform.position;
+        visitor.transform.localScale = visitorGameBundle.transform.localScale;
 
         m_visitor = visitor;
 
@@ -609,9 +609,9 @@ public class GameHud : Interface.Part
         // At zero score every dish stage is reset back to the first image.
         if (m_board.CurrentScore == 0)
         {
-            foreach (GameObject dinner in m_dishInGame)
+            foreach (GameObject dish in m_dishInGame)
             {
-                dinner.SetActive(false);
+                dish.SetActive(false);
             }
             DishCookState(1); //m_dishInGame is not null here
         }
@@ -692,9 +692,9 @@ public class GameHud : Interface.Part
         }
         else
         {
-            foreach (var dinner in m_dishInGame)
+            foreach (var dish in m_dishInGame)
             {
-                dinner.SetActive(false);
+                dish.SetActive(false);
             }
             m_dishInGame[m_dishInGame.Length - 1].SetActive(true);
         }

@@ -75,10 +75,10 @@ public class LevelGoalPopup : Popup
         m_enableLastExclam = enableLastExclam;
     }
 
-    private IEnumerator HideWindow(float f)
+    private IEnumerator HideWindow(float displayTime)
     {
         // Half a second comes off the display time, e.g. 4 gives 3.5 s before the flight starts.
-        float counter = f - 0.5f;
+        float counter = displayTime - 0.5f;
         m_close = false;
         // Close() ends the wait early.
         while (counter > 0 && !m_close)

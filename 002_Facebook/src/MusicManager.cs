@@ -396,31 +396,31 @@ public class MusicManager : MonoBehaviour
 
     private IEnumerator PlayOneShotAsync(string sound)
     {
-        var rr = Resources.LoadAsync<AudioClip>(sound);
-        yield return rr;
+        var request = Resources.LoadAsync<AudioClip>(sound);
+        yield return request;
 
-        if (rr!=null) {
-            PlayOneShot(sound, (AudioClip)rr.asset);
+        if (request!=null) {
+            PlayOneShot(sound, (AudioClip)request.asset);
         }
     }
 
     private IEnumerator PlayLoopedAsync(string sound, float time)
     {
-        var rr = Resources.LoadAsync<AudioClip>(sound);
-        yield return rr;
+        var request = Resources.LoadAsync<AudioClip>(sound);
+        yield return request;
 
-        if (rr != null) {
-            StartCoroutine(PlayLooped((AudioClip)rr.asset, time));
+        if (request != null) {
+            StartCoroutine(PlayLooped((AudioClip)request.asset, time));
         }
     }
 
     private IEnumerator PlayLoopedAsync(string sound, Func<bool> loop)
     {
-        var rr = Resources.LoadAsync<AudioClip>(sound);
-        yield return rr;
+        var request = Resources.LoadAsync<AudioClip>(sound);
+        yield return request;
 
-        if (rr!=null) {
-            StartCoroutine(PlayLooped((AudioClip)rr.asset, loop));
+        if (request!=null) {
+            StartCoroutine(PlayLooped((AudioClip)request.asset, loop));
         }
     }
 

@@ -58,13 +58,13 @@ public class PostboxButton : MonoBehaviour
         if (InternetConnection.IsAvailable == true)
         {
             bool gifts = ProfileWrapper.Inst.RealGiftsData.GiftsWaitingList.Count > 0;
-            bool imidentity = ProfileWrapper.Inst.Wear.Received.Count > 0;
+            bool hasReceivedWear = ProfileWrapper.Inst.Wear.Received.Count > 0;
 
             // Check can still be called from events after destruction, and m_destroyed guards
             // against touching the UI then.
             if (m_destroyed == false)
             {
-                if (ClientManager.Inst.Items.Count > 0 || gifts || imidentity)
+                if (ClientManager.Inst.Items.Count > 0 || gifts || hasReceivedWear)
                 {
                     // The animator controller is switched only when the counter state changes, so
                     // the animation does not restart on every poll.

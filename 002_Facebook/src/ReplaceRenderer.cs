@@ -26,7 +26,7 @@ public class ReplaceRenderer : MonoBehaviour
 		var board	= GameManager.Inst.Board;
 		var t		= transform;
 		
-		var jsp = m_jewel.localPosition;
+		var jewelStartLocalPosition = m_jewel.localPosition;
 
 		gameObject.SetActive(true);
 		StartCoroutine(DebugLocalScale(m_trowel.transform));
@@ -118,12 +118,12 @@ public class ReplaceRenderer : MonoBehaviour
 
 		StartCoroutine(MoveFrom(m_jewel.position, board.Data.Cells[i1].Position, board.Data.Cells[i2].Jewel.Transform));
 
-		var ss = m_animator.GetAnimatorTransitionInfo(0).nameHash;
+		var startTransitionHash = m_animator.GetAnimatorTransitionInfo(0).nameHash;
 		m_animator.SetTrigger("end");
 		MusicManager.Inst.PlayOneShot( ChuzzleSoundType.BonusReplaceEnd );
 		// Waits until the animator leaves its current transition, so the delay below counts from
 		// the end animation.
-		while (ss == m_animator.GetAnimatorTransitionInfo(0).nameHash)
+		while (startTransitionHash == m_animator.GetAnimatorTransitionInfo(0).nameHash)
 		{
 			yield return null;
 		}
@@ -138,7 +138,7 @@ public class ReplaceRenderer : MonoBehaviour
 
 		yield return new WaitForSeconds(0.667f);
 		// Restores the socket offset saved at the start so the next use begins from the same pose.
-		m_jewel.localPosition = jsp;
+		m_jewel.localPosition = jewelStartLocalPosition;
 		gameObject.SetActive(false);
 
 		yield return null;

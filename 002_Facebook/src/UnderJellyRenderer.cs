@@ -77,16 +77,16 @@ public class UnderJellyRenderer : SpecJewelRenderer
         // Maps each goal's spawner jewel to its cell id. Every goal cell must have a spawner
         // jewel, and no two goals may share one, because Dictionary.Add throws on null or repeated
         // keys.
-        Dictionary<JewelRenderer, int> jId = new Dictionary<JewelRenderer, int>();
-        foreach (var gi in Interface.Inst.GameHud.Goals) {
-            var id = gi.CellId;
-            jId.Add(board.Data.Spawner.Jewels.FirstOrDefault(c => c.Key == id).Value, id);
+        Dictionary<JewelRenderer, int> cellIdByJewel = new Dictionary<JewelRenderer, int>();
+        foreach (var goal in Interface.Inst.GameHud.Goals) {
+            var id = goal.CellId;
+            cellIdByJewel.Add(board.Data.Spawner.Jewels.FirstOrDefault(c => c.Key == id).Value, id);
         }
-        var gitem = Interface.Inst.GameHud.Goals.Find(c => {
+        var targetGoal = Interface.Inst.GameHud.Goals.Find(c => {
             // The goal is the one whose jewel name appears in this object's name.
-            return c.CellId == (jId[jId.Keys.First(d => name.Contains(d.name))]);
+            return c.CellId == (cellIdByJewel[cellIdByJewel.Keys.First(d => name.Contains(d.name))]);
         });
-            m_target = gitem.Icon.transform.position;
+            m_target = targetGoal.Icon.transform.position;
         Vector3 startPos = SpriteTransform.position;
         startPos.z = Transform.position.z;
         float distToTarget = Vector3.Distance(startPos, m_target);
@@ -122,7 +122,7 @@ public class UnderJellyRenderer : SpecJewelRenderer
             SpriteTransform.localScale = startScale * 1f - startScale * 0.9f * Mathf.Sin(perc * Mathf.PI / 2f);
             SpriteTransform.position = Vector3.Lerp(startPos, m_target, perc);
         }
-        gitem.PlayUpdateGoalAnimation();
+        targetGoal.PlayUpdateGoalAnimation();
         m_rabbitSprites.ForEach(rs => rs.sortingOrder = 0);
         // Set only after the goal animation has been started.
         m_hasArivial = true;

@@ -658,8 +658,8 @@ public class VipGameHud : Interface.Part
 
 		// The height-to-width ratio drives the camera size. A 1920x1080 screen gives about 1.78,
 		// so the size is about 1.78 * 706 * 1.03, roughly 1293.
-		float koef = (float)Screen.height / (float)Screen.width;
-		cam.GetComponent<Camera>().orthographicSize = koef * 706f * 1.03f;
+		float heightToWidth = (float)Screen.height / (float)Screen.width;
+		cam.GetComponent<Camera>().orthographicSize = heightToWidth * 706f * 1.03f;
 		cam.transform.localPosition = new Vector3(317f, -62f, -1666f);
 
 		// This depends on a board object with exactly this scene path. If it is not found, BG is
@@ -669,7 +669,7 @@ public class VipGameHud : Interface.Part
 		BG.transform.localPosition = new Vector3(1650f, -72f);
 
 		// Tall screens with a ratio of 1.6 or more get wider bonus spacing and a higher row.
-		if (1.6f <= koef)
+		if (1.6f <= heightToWidth)
 		{
 			step = 210f;
 			position = new Vector3(150f, 200f);

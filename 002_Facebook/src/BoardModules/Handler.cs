@@ -1852,10 +1852,10 @@ namespace BoardModules
 		{
 			while (ProfileWrapper.Inst.Bonuses[BonusType.PlusNFriendSteps].Count > 0)
 			{
-				var bs = BalanceWrapper.Inst.Settings.General.BonusesSettings.Bonuses.First(a => a.BonusType == BonusType.PlusNFriendSteps);
+				var friendBonusSettings = BalanceWrapper.Inst.Settings.General.BonusesSettings.Bonuses.First(a => a.BonusType == BonusType.PlusNFriendSteps);
 
-				m_board.Game.Progress.Score += ((FriendBonusSettings)bs).ScoreByStep;
-				ActionUtility.SafeInvoke(OnAddScore, ((FriendBonusSettings)bs).ScoreByStep);
+				m_board.Game.Progress.Score += ((FriendBonusSettings)friendBonusSettings).ScoreByStep;
+				ActionUtility.SafeInvoke(OnAddScore, ((FriendBonusSettings)friendBonusSettings).ScoreByStep);
 				ProfileWrapper.Inst.Bonuses[BonusType.PlusNFriendSteps].Count--;
 				ActionUtility.SafeInvoke(OnConvertFriendBonus, m_board.Game.Progress.Score);
 				yield return new WaitForSeconds(0.2f);

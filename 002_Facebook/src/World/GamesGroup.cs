@@ -65,38 +65,38 @@ namespace World
 		/// </summary>
 		private void Set()
 		{
-			var am = 0;
+			var levelCount = 0;
 			foreach(var rec in ProfileWrapper.Inst.Recipes.All) {
 				if(((UserData.Settings.Config)rec.Config).Name == "Music_device") {
-					am = rec.Config.Levels.Count;
+					levelCount = rec.Config.Levels.Count;
 					break;
 				}
 			}
 			
-			if(am<3) {Debug.LogError("Error");return;}
+			if(levelCount<3) {Debug.LogError("Error");return;}
 			
-			var l = new List<int>();
-			// This loop ends only because at least 3 distinct values exist. With am equal to 3 it
+			var levelIndices = new List<int>();
+			// This loop ends only because at least 3 distinct values exist. With levelCount equal to 3 it
 			// has to draw until it gets 0, 1 and 2 in some order.
-			while(l.Count != 3) {
-				int val = UnityEngine.Random.Range(0, am);
-				if(!l.Contains(val)) {
-					l.Add(val);
+			while(levelIndices.Count != 3) {
+				int val = UnityEngine.Random.Range(0, levelCount);
+				if(!levelIndices.Contains(val)) {
+					levelIndices.Add(val);
 				}
 			}
 			
 			Games = new List<GameState>() { 
-				new GameState(l[0]) { 
+				new GameState(levelIndices[0]) { 
 					// Rewards rise with the star slot: slot 0 gives 100 coins, slot 1 gives 5
 					// medals, slot 2 gives 20 medals.
 					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Coins, 100)},
 					StarNumber = 0
 				}, 
-				new GameState(l[1]) { 
+				new GameState(levelIndices[1]) { 
 					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Keys, 5)},
 					StarNumber = 1
 				}, 
-				new GameState(l[2]) { 
+				new GameState(levelIndices[2]) { 
 					Rewards = new List<QRec>(){new QRec(UserData.Settings.Currency.Keys, 20)},
 					StarNumber = 2
 				} 
