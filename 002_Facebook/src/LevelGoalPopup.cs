@@ -88,7 +88,7 @@ public class LevelGoalPopup : Popup
         }
 
         // The score object's original parent is the return target passed to the HUD flights.
-        Transform prnt = m_scoreObject.transform.parent;
+        Transform returnParent = m_scoreObject.transform.parent;
 
         if (!m_level.Config.IsCritic && m_startWindow.activeInHierarchy)
         {
@@ -102,7 +102,7 @@ public class LevelGoalPopup : Popup
 
             m_scoreObject.transform.SetParent(Canvas.transform);
 
-            StartCoroutine(Interface.Inst.GameHud.ScoreGoal.GetGoals(m_scoreObject.transform, prnt));
+            StartCoroutine(Interface.Inst.GameHud.ScoreGoal.GetGoals(m_scoreObject.transform, returnParent));
             yield return new WaitForSeconds(0.2f);
 
             // Goal i flies to HUD goal i, so the HUD needs at least as many goals as m_goals.
@@ -110,7 +110,7 @@ public class LevelGoalPopup : Popup
             {
                 var goal = m_goals[i];
                 goal.GoalCount.gameObject.SetActive(false);
-                StartCoroutine(Interface.Inst.GameHud.Goals[i].GetGoals(goal.transform, prnt));
+                StartCoroutine(Interface.Inst.GameHud.Goals[i].GetGoals(goal.transform, returnParent));
                 // Flights start 0.2 s apart.
                 yield return new WaitForSeconds(0.2f);
             }
@@ -122,18 +122,18 @@ public class LevelGoalPopup : Popup
             for (int i = 0; i < m_vipGoal.GoodGoalItems.Count; i++)
             {
                 var goal = m_vipGoal.GoodGoalItems[i];
-                prnt = goal.transform.parent;
+                returnParent = goal.transform.parent;
                 goal.transform.SetParent(Canvas.transform);
-                StartCoroutine(Interface.Inst.VipGameHud.GetGoals(goal.transform, prnt, i, false));
+                StartCoroutine(Interface.Inst.VipGameHud.GetGoals(goal.transform, returnParent, i, false));
                 yield return new WaitForSeconds(0.2f);
             }
 
             for (int i = 0; i < m_vipGoal.BadGoalItems.Count; i++)
             {
                 var goal = m_vipGoal.BadGoalItems[i];
-                prnt = goal.transform.parent;
+                returnParent = goal.transform.parent;
                 goal.transform.SetParent(Canvas.transform);
-                StartCoroutine(Interface.Inst.VipGameHud.GetGoals(goal.transform, prnt, i, true));
+                StartCoroutine(Interface.Inst.VipGameHud.GetGoals(goal.transform, returnParent, i, true));
                 yield return new WaitForSeconds(0.2f);
             }
         }

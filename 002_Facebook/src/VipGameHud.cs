@@ -298,8 +298,8 @@ public class VipGameHud : Interface.Part
 		var winGoals = board.Data.Settings.GoalsSettings.VipWinCollectGoals;
 		for (var i = 0; i < winGoals.ConfigIds.Count; ++i)
 		{
-			int uId = winGoals.ConfigIds[i];
-			this.m_goalsIcon.sprite = DataManager.GetBundleByGuid<JewelRenderer>(BalanceWrapper.Inst.GetConfig<JewelConfig>(uId).Guid).Icon;
+			int jewelConfigId = winGoals.ConfigIds[i];
+			this.m_goalsIcon.sprite = DataManager.GetBundleByGuid<JewelRenderer>(BalanceWrapper.Inst.GetConfig<JewelConfig>(jewelConfigId).Guid).Icon;
 			var newGoal = GameObject.Instantiate(m_goal);
 			newGoal.transform.SetParent(m_winGoalPlace.transform);
 			newGoal.transform.localScale = Vector3.one * 0.8f;
@@ -310,8 +310,8 @@ public class VipGameHud : Interface.Part
 		var failGoals = board.Data.Settings.GoalsSettings.VipFailCollectGoal;
         for (var i = 0; i < failGoals.ConfigIds.Count; ++i)
         {
-            int uId = failGoals.ConfigIds[i];
-            this.m_goalsIcon.sprite = DataManager.GetBundleByGuid<JewelRenderer>(BalanceWrapper.Inst.GetConfig<JewelConfig>(uId).Guid).Icon;
+            int jewelConfigId = failGoals.ConfigIds[i];
+            this.m_goalsIcon.sprite = DataManager.GetBundleByGuid<JewelRenderer>(BalanceWrapper.Inst.GetConfig<JewelConfig>(jewelConfigId).Guid).Icon;
             var newGoal = GameObject.Instantiate(m_goal);
             newGoal.transform.SetParent(m_failGoalPlace.transform);
             newGoal.transform.localScale = Vector3.one * 0.8f;
@@ -321,15 +321,15 @@ public class VipGameHud : Interface.Part
     }
 
 	//! анимация цели
-	public IEnumerator GetGoals(Transform lgg, Transform parent, int index, bool isBad)
+	public IEnumerator GetGoals(Transform goalPiece, Transform parent, int index, bool isBad)
 	{
 		// Both goal lists are filled by DisplayGoals, so it must run first and index must be below
 		// the chosen list's count.
 		var target = isBad ? m_failGoals[index].transform : m_winGoals[index].transform;
 		var endPos = Camera.main.WorldToScreenPoint(target.position);
-		var startPos = lgg.position;
+		var startPos = goalPiece.position;
 
-		lgg.SetParent(GameManager.Inst.Board.Canvas.transform);
+		goalPiece.SetParent(GameManager.Inst.Board.Canvas.transform);
 
 		// Random sideways bow of 0 to 300 units to the left, applied through the sine below.
 		Vector3 offset = Vector3.left * UnityEngine.Random.Range(0, 300);
@@ -347,30 +347,30 @@ public class VipGameHud : Interface.Part
 			// 0.275), about 0.76.
 			if (timer > 0.2f * timeToMove)
 			{
-				if (lgg.localScale.x > 0.4f)
+				if (goalPiece.localScale.x > 0.4f)
 				{
-					lgg.localScale = (1 - 0.65f * ((timer - 0.2f) / (timeToMove / 2f))) * Vector3.one;
+					goalPiece.localScale = (1 - 0.65f * ((timer - 0.2f) / (timeToMove / 2f))) * Vector3.one;
 				}
 			}
 
 			float perc = timer / timeToMove;
-			lgg.position = Vector3.Lerp(startPos, endPos, perc);
+			goalPiece.position = Vector3.Lerp(startPos, endPos, perc);
 			// The sine of (timeToMove - timer) / timeToMove times pi is 0 at both ends and 1
 			// halfway, so the piece leaves and lands on the straight line and bows out most at
 			// mid-flight.
-			lgg.position += offset * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
-			distToTarget = Vector3.Distance(lgg.position, endPos);
+			goalPiece.position += offset * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
+			distToTarget = Vector3.Distance(goalPiece.position, endPos);
 		}
 
 		// The piece is returned to its old parent and reset, and reappears after 2 s, so the same
 		// transform can fly again.
 		target.localScale = Vector3.one * 0.8f;
-		lgg.gameObject.SetActive(false);
-		lgg.SetParent(parent);
-		lgg.position = startPos;
-	    lgg.localScale = Vector3.one;
+		goalPiece.gameObject.SetActive(false);
+		goalPiece.SetParent(parent);
+		goalPiece.position = startPos;
+	    goalPiece.localScale = Vector3.one;
 		yield return new WaitForSeconds(2f);
-		lgg.gameObject.SetActive(true);
+		goalPiece.gameObject.SetActive(true);
 
 	}
 

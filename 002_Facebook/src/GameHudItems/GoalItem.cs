@@ -156,27 +156,27 @@ namespace GameHudItems {
         }
 
         /// <summary>
-        /// Flies the goal piece lgg from its slot to this item along an arc, then puts it back
-        /// under parent and plays the update clip. The piece is re-parented to the board canvas
+        /// Flies the goal piece from its slot to this item along an arc, then puts it back under
+        /// parent and plays the update clip. The piece is re-parented to the board canvas
         /// while it moves.
         /// </summary>
-        public IEnumerator GetGoals(Transform lgg, Transform parent) {
-            // The target is converted to screen space because lgg moves under the board canvas and
+        public IEnumerator GetGoals(Transform goalPiece, Transform parent) {
+            // The target is converted to screen space because goalPiece moves under the board canvas and
             // uses screen coordinates.
             Vector3 endPos = Camera.main.WorldToScreenPoint(this.transform.position);
-            Vector3 startPos = lgg.position;
-            lgg.SetParent(SingleBehaviour<GameManager>.Inst.Board.Canvas.transform);
+            Vector3 startPos = goalPiece.position;
+            goalPiece.SetParent(SingleBehaviour<GameManager>.Inst.Board.Canvas.transform);
             // A random sideways bulge of up to 550 units, scaled by sin over the flight, so each
             // piece follows its own curve and the bulge is zero at the start and at the end.
             Vector3 offset = Vector3.right * (float) UnityEngine.Random.Range(-550, 550);
             float distToTarget = Vector3.Distance(startPos, endPos);
             float timeToMove = SingleBehaviour<Interface>.Inst.GameHud.GoalFlyTime;
             float timer = 0f;
-            lgg.GetComponent<Animator>().enabled = true;
-            lgg.GetComponent<Animator>().Play("button_loop", 0, 0f);
+            goalPiece.GetComponent<Animator>().enabled = true;
+            goalPiece.GetComponent<Animator>().Play("button_loop", 0, 0f);
             // The looping button animation runs only for the first 0.2 s; after that StopAnim
             // turns off the Animator, which would otherwise override the scale set below.
-            this.StartCoroutine(this.StopAnim(0.2f, lgg));
+            this.StartCoroutine(this.StopAnim(0.2f, goalPiece));
             // Ends within 5 units of the target. Lerp clamps perc at 1 and the sine offset becomes
             // 0 once timer reaches timeToMove, so the loop always finishes.
             while (distToTarget > 5f) {
@@ -185,29 +185,29 @@ namespace GameHudItems {
                 // Shrinking starts after 20% of the flight time and stops once scale reaches 0.4.
                 // For example, with timeToMove = 2 and timer = 1, scale = 1 - 0.65*(0.8/1) = 0.48.
                 if (timer > (0.2f * timeToMove)) {
-                    if (lgg.localScale.x > 0.4f) {
-                        lgg.localScale = (1f - (0.65f * ((timer - 0.2f) / (timeToMove / 2f)))) * Vector3.one;
+                    if (goalPiece.localScale.x > 0.4f) {
+                        goalPiece.localScale = (1f - (0.65f * ((timer - 0.2f) / (timeToMove / 2f)))) * Vector3.one;
                     }
                 }
                 float perc = timer / timeToMove;
-                lgg.position = Vector3.Lerp(startPos, endPos, perc);
-                lgg.position += offset * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
-                distToTarget = Vector3.Distance(lgg.position, endPos);
+                goalPiece.position = Vector3.Lerp(startPos, endPos, perc);
+                goalPiece.position += offset * Mathf.Sin(Mathf.Clamp01((timeToMove - timer) / timeToMove) * Mathf.PI);
+                distToTarget = Vector3.Distance(goalPiece.position, endPos);
             }
             SingleBehaviour<Interface>.Inst.GameHud.GetComponent<Canvas>().sortingOrder = 2;
             this.ChangeVisible(true);
-            lgg.gameObject.SetActive(false);
-            lgg.localScale = Vector3.one;
-            lgg.SetParent(parent);
+            goalPiece.gameObject.SetActive(false);
+            goalPiece.localScale = Vector3.one;
+            goalPiece.SetParent(parent);
             // startPos was a world position; here it is written back as a world position under
             // parent.
-            lgg.position = startPos;
+            goalPiece.position = startPos;
             this.m_animation.clip = this.m_goalUpdate;
             this.m_animation.Play();
-            // Waits 2 s before showing lgg again, which keeps the update clip visible while the
+            // Waits 2 s before showing goalPiece again, which keeps the update clip visible while the
             // piece is hidden.
             yield return new WaitForSeconds(2f);
-            lgg.gameObject.SetActive(true);
+            goalPiece.gameObject.SetActive(true);
             this.transform.localScale = Vector3.one;
         }
 
@@ -333,9 +333,9 @@ namespace GameHudItems {
             }
         }
 
-        private IEnumerator StopAnim(float time, Transform lgg) {
+        private IEnumerator StopAnim(float time, Transform goalPiece) {
             yield return new WaitForSeconds(time);
-            lgg.GetComponent<Animator>().enabled = false;
+            goalPiece.GetComponent<Animator>().enabled = false;
         }
 
         /// <summary>
