@@ -161,8 +161,8 @@ namespace GameHudItems {
         /// while it moves.
         /// </summary>
         public IEnumerator GetGoals(Transform goalPiece, Transform parent) {
-            // The target is converted to screen space because goalPiece moves under the board canvas and
-            // uses screen coordinates.
+            // The target is converted to screen space because the piece moves under the board canvas
+            // and uses screen coordinates.
             Vector3 endPos = Camera.main.WorldToScreenPoint(this.transform.position);
             Vector3 startPos = goalPiece.position;
             goalPiece.SetParent(SingleBehaviour<GameManager>.Inst.Board.Canvas.transform);
@@ -204,8 +204,8 @@ namespace GameHudItems {
             goalPiece.position = startPos;
             this.m_animation.clip = this.m_goalUpdate;
             this.m_animation.Play();
-            // Waits 2 s before showing goalPiece again, which keeps the update clip visible while the
-            // piece is hidden.
+            // Waits 2 s before showing the piece again, which keeps the update clip visible while it
+            // is hidden.
             yield return new WaitForSeconds(2f);
             goalPiece.gameObject.SetActive(true);
             this.transform.localScale = Vector3.one;
