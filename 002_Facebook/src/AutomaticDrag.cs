@@ -148,7 +148,6 @@ public class AutomaticDrag : MonoBehaviour
         // (1-1080/3412)/2≈0.342, border 0.342*2700≈923.
         float worldWidth = height * ASPECT_MAX;
         float percent = (1f - width / worldWidth) / 2f;
-        float screenBorderX = percent * worldWidth;
 
         m_borderWorld = percent * m_borderMultiplyer;
     }

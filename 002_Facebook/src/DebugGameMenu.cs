@@ -250,7 +250,7 @@ public class DebugGameMenu : MonoBehaviour
 					SingleBehaviour<GameManager>.Inst.Board.ForceWin(m_score);
 					// The win is forced with the score from the field above; the level goal popup
 					// is then shown explicitly.
-					var lgpop = PopupManager.Inst.ShowPopup<LevelGoalPopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.LevelGoalPopup);
+					PopupManager.Inst.ShowPopup<LevelGoalPopup>(BalanceWrapper.Inst.Settings.General.PopupSettings.LevelGoalPopup);
 				}
 				if (GUILayout.Button("Fail", GUILayout.Height(ButtonsHeight)))
 					SingleBehaviour<GameManager>.Inst.Board.ForceFail();
@@ -619,7 +619,6 @@ public class DebugGameMenu : MonoBehaviour
 					// which would stop this Update at this point.
 					JewelConfig cost = costs.First(c => c.Id == jewel);
 					var jewelRenderer = DataManager.GetBundleByGuid<JewelRenderer>(cost.Guid);
-					Sprite icon = jewelRenderer.Icon;
 					m_jewels.Add(jewel);
 					m_names.Add(jewelRenderer.name);
 					m_texture.Add(jewelRenderer.name);

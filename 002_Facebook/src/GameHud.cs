@@ -231,7 +231,6 @@ public class GameHud : Interface.Part
 
 
 
-        BonusSettings friendBonus = BalanceWrapper.Inst.Settings.General.BonusesSettings[BonusType.PlusNFriendSteps];
         m_friendBonusAvatar.gameObject.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.PlusNFriendSteps, m_level.Config.Number, m_level.Config is FairLevelConfig));
 
         m_bonusHB.SetActive(ProfileWrapper.Inst.BonsesAccess(BonusType.HummerBonus,m_level.Config.Number, m_level.Config is FairLevelConfig));
@@ -650,8 +649,6 @@ public class GameHud : Interface.Part
     private void Update()
     {
         CheckOrientation();
-
-        int score = m_score.Counter.IntValue;
 
         if (!(m_level.Config is FairLevelConfig))
         {

@@ -292,7 +292,6 @@ public class GameShop : Interface.Part
 
         m_count = 0;
 
-        bool available = false;
         int k = 0;
         
         // Bonuses are ordered by the level they unlock at. List.Sort is unstable, so bonuses that
@@ -342,7 +341,6 @@ public class GameShop : Interface.Part
 
         m_count = 0;
 
-        bool available = false;
 
         int k = 0;
         foreach (SkinConfig skin in BalanceWrapper.Inst.Settings.General.ShopSettings.Skins)

@@ -203,7 +203,6 @@ public class LevelGoalPopup : Popup
     private void OnLanscape()
     {
         float newSize = 1f;
-        Vector3 offset = new Vector3(0, 0, 0);
         // Relies on these exact child paths; FindChild returns null if they are renamed.
         GameObject newGoals = transform.FindChild("content/start_game/goals_pool").gameObject;
         RectTransform rt = newGoals.GetComponent <RectTransform>();
@@ -219,7 +218,6 @@ public class LevelGoalPopup : Popup
         // Goals scale with the aspect ratio, e.g. 9:16 gives 0.5625 - 0.05 = 0.5125.
         float ratio = ((float)Screen.width) / Screen.height;
         float newSize = ratio - 0.05f;
-        Vector3 offset = new Vector3(0, 0, 0);
         GameObject newGoals = transform.FindChild("content/start_game/goals_pool").gameObject;
         RectTransform rt = newGoals.GetComponent<RectTransform>();
         rt.localScale = new Vector3(newSize, newSize);

@@ -131,9 +131,7 @@ namespace Puzzle
 
         public static bool CanCombine(CellGrid grid, Index2D index1, Index2D index2)
         {
-            Type t;
-            Type tt;
-            return CanCombine(grid, index1, index2, out t, out tt);
+            return CanCombine(grid, index1, index2, out _, out _);
         }
 
         /// <summary>

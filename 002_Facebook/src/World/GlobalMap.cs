@@ -530,7 +530,6 @@ public class Cafe
         CashDevice = new CashBox();
         CashDevice.Init();
 
-        TimeSpan interval = new TimeSpan(0, 0, 19);
         Exchange = new ExGroup(string.Empty);
         Bonuses = new BonusGroup(string.Empty);
         Games = new GamesGroup(new TimeSpan(23, 59, 59));
