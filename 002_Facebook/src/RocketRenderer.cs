@@ -156,14 +156,13 @@ public class RocketRenderer : SpecJewelRenderer
                 var particle = m_particles[i];
                 var renderer = m_renderer[i];
                 var color = m_colors[i];
-                var ct = color;
                 // Alpha falls linearly with the remaining time. At timer 0.15, alpha is half the
                 // cached alpha.
-                ct.a = (Mathf.Min(Mathf.Clamp01(m_colors[i].a * timer / m_timeToFade), m_colors[i].a));
+                color.a = (Mathf.Min(Mathf.Clamp01(m_colors[i].a * timer / m_timeToFade), m_colors[i].a));
                 var em = particle.emission;
                 em.rate = new ParticleSystem.MinMaxCurve(m_ems[i].rate.constantMax * timer / m_timeToFade / 4);
 
-                renderer.material.SetColor("_TintColor", ct);
+                renderer.material.SetColor("_TintColor", color);
             }
 
         }
