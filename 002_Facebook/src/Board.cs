@@ -892,11 +892,12 @@ public class Board : Bundle
         // Destruction waits 5.033 s for the mortar animation to play.
         yield return new WaitForSeconds(5.033f);
 
+        // ProcessSteps holds the board in Prepare until the steps are done.
+        State = BoardState.Idle;
+
         StartCoroutine(ProcessSteps(m_game.DestroyJewels(indices.ToArray())));
 
         m_oneTypeKillerBonus.gameObject.SetActive(false);
-
-        State = BoardState.Idle;
     }
 
     private IEnumerator HummerBonusAnimation(Index2D boomIndex)
@@ -930,8 +931,9 @@ public class Board : Bundle
         // applied. A charge is used only after that.
         yield return StartCoroutine(m_replaceBonus.StartReplace(item1, item2));
         yield return null;
-        StartCoroutine(ProcessSteps(m_game.ReplaceJewels(item1, item2)));
+        // ProcessSteps holds the board in Prepare until the steps are done.
         State = BoardState.Idle;
+        StartCoroutine(ProcessSteps(m_game.ReplaceJewels(item1, item2)));
         
         foreach (Index2D index in m_replacedJewel)
         {

@@ -9,10 +9,8 @@ public class CafeFacebookButton : MonoBehaviour
     
     private void Start()
     {
-        // Deactivating this object in Start stops Update and coroutines on this script. Start does
-        // not run again if the object is re-enabled, and the script never re-enables its own
-        // object.
-        gameObject.SetActive(false);
+        // The button stays hidden until the login state below is known.
+        m_button.SetActive(false);
 
         DisplayFacebookButton(MainManager.Inst.SocialManager.Network.IsLoggedIn);
 

@@ -281,17 +281,14 @@ public class Cafe_UI
 		}
 
 		/// <summary>
-		/// Hides reward slots beyond the game's reward count; with the two slots here, a game with
-		/// no rewards hides slot 0 and then indexes Rewards[1].
+		/// Hides reward slots beyond the game's reward count.
 		/// </summary>
 		public void SetVals(World.GameState game)
 		{
 		    for (int i = 0; i < RwdList.Count; i++)
 		    {
 		        var curItem = RwdList[i];
-                // Only the slot whose index equals the count is hidden, so this holds for at most
-                // one slot per call.
-                if (game.Rewards.Count == i)
+                if (game.Rewards.Count <= i)
                 {
                     curItem.Root.SetActive(false);
                 }

@@ -741,9 +741,8 @@ public class ClientManager : MonoBehaviour
 				{
 					count++;
 				}
-				// Duplicates of these types from the same sender are pruned. The list starts
-				// empty, so the first matching group is marked for deletion in full. For a later
-				// group, only items whose sender matches every item already marked are added.
+				// Duplicates of these types from the same sender are pruned: the first item of the
+				// group stays, the others are marked for deletion.
 				if ((grouping.Key.Type == SocialItemType.LifeThank ||
 					grouping.Key.Type == SocialItemType.Life ||
 					grouping.Key.Type == SocialItemType.Thanks ||
@@ -753,7 +752,7 @@ public class ClientManager : MonoBehaviour
 					// Select item to delete
 					foreach (SocialItem socialItem in grouping)
 					{
-						if (itemToRemove.All(c => c.From == socialItem.From))
+						if (socialItem != grouping.First())
 						{
 							idToDelete.Add(socialItem.Id);
 							itemToRemove.Add(socialItem);

@@ -364,9 +364,7 @@ public class InviteWindowTab : MonoBehaviour
         {
             if (selected == true)
             {
-                // This makes the selection the same list object as m_users, so later additions or
-                // removals on either one change both.
-                m_selectedUsers = m_users;
+                m_selectedUsers = new List<User>(m_users);
             }
             else
             {

@@ -81,9 +81,18 @@ public static class ProfileWrapper
 	
 	public static void ReplaceProfile(Profile conflicted)
 	{
+		ActionUtility.SafeInvoke(OnPreReplaceProfile);
 		s_inst = conflicted;
-		// Writes on the calling thread and does not update the stored save date.
+		s_inst.AchievementsData.OnGotAchievement += OnGotAchievementHandler; 
+		s_inst.AchievementsData.OnIncrementAchievement += OnIncrementAchievementHandler; 
+		// A background save still running finishes first. This one writes on the calling thread
+		// and does not update the stored save date.
+		if (s_saveThread != null && s_saveThread.IsAlive)
+		{
+			s_saveThread.Join();
+		}
 		SaveThread();
+		ActionUtility.SafeInvoke(OnPostReplaceProfile);
 	}
 	
 	public static bool CanResRem(QRec request)
@@ -124,13 +133,16 @@ public static class ProfileWrapper
 		{
 			if (file == null)
 			{
-				LoadNew();
+				LoadNew(GameManager.Inst);
 				Save();
 				Debug.LogError("Stream NULL");
 			}
+			else
+			{
+				s_inst = Profile.Load(file, BalanceWrapper.Inst, GameManager.Inst, false);
+			}
 			// When the main file parses to null, it is deleted and the reserve copy is read
 			// instead.
-			s_inst = Profile.Load(file, BalanceWrapper.Inst, GameManager.Inst, false);
 			if (s_inst == null)
 			{
 				if (file != null)
@@ -163,9 +175,9 @@ public static class ProfileWrapper
 		s_inst.AchievementsData.OnIncrementAchievement += OnIncrementAchievementHandler; 
 	}
 
-	public static void LoadNew()
+	public static void LoadNew(IGameConnector connector = null)
 	{
-		s_inst = Profile.Load(null, BalanceWrapper.Inst, null, true);
+		s_inst = Profile.Load(null, BalanceWrapper.Inst, connector, true);
 	}
 	
 	public static void Save()
@@ -236,10 +248,11 @@ public static class ProfileWrapper
     {
     	while (true)
 		{		
-			if (!string.IsNullOrEmpty(s_compressedCopy))
+			// Taken and cleared in one step, so a copy the save thread writes meanwhile is kept.
+			string compressedCopy = Interlocked.Exchange(ref s_compressedCopy, string.Empty);
+			if (!string.IsNullOrEmpty(compressedCopy))
 			{
-				ClientManager.Inst.UpdateProfile(s_compressedCopy, LastSave);
-				s_compressedCopy = string.Empty;
+				ClientManager.Inst.UpdateProfile(compressedCopy, LastSave);
 			}
 			yield return null;
 		}

@@ -811,6 +811,9 @@ public class VipGameHud : Interface.Part
 			if (friend.Embedded)
 			{
 				FriendBundle avatar = DataManager.GetBundleByGuid<FriendBundle>(friend.Guid);
+				spin.Reset();
+				spin.enabled = false;
+				this.m_friendAvatar.sprite = avatar.Icon;
 			}
 			else
 			{

@@ -93,20 +93,20 @@ namespace CafeHudItems
             m_lvl = level;
             m_level.text = level.ToString();
             m_isSelected = isSelect;
-            // Preselection runs before the cooldown check, so on first Init the timer is still
-            // inactive and the click goes through.
+            // The cooldown timer is shown before preselection, so a friend on cooldown is not
+            // clicked.
+            if (config.Cooldown > DateTime.UtcNow)
+            {
+                m_timer.gameObject.SetActive(true);
+                m_timer.Init(config);
+            }
+
             if (isSelect)
             {
                 if (ProfileWrapper.Inst.Tutorial.FriendChoiseLevel <= ProfileWrapper.Inst.Levels.CurrentIndex + 1)
                     OnClick();
                 else
                     ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.PlusNFriendSteps].Count = 0;
-            }
-
-            if (config.Cooldown > DateTime.UtcNow)
-            {
-                m_timer.gameObject.SetActive(true);
-                m_timer.Init(config);
             }
         }
 

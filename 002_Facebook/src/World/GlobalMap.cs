@@ -1025,7 +1025,7 @@ public class BonusStatus : CoolDown
     /// A bonus can be collected only after it has been started and its cooldown has run out; Idle
     /// true means not yet started.
     /// </summary>
-    public bool Available { get { return (Idle && Ready) ? true : false; } }
+    public bool Available { get { return (!Idle && Ready) ? true : false; } }
     public string Key { get; private set; }
 
     public bool Blocked;

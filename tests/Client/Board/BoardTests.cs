@@ -76,6 +76,31 @@ namespace Tests.Client.Boards
             Assert.Equal(1, board.Game.Progress.Turn);
         }
 
+        [Fact]
+        public void TheOneTypeKillerAndTheReplaceHoldTheBoardUntilTheirStepsAreDone()
+        {
+            global::Board board = StartBoard();
+            GameObject mortar = ((Component)typeof(global::Board).GetField("m_oneTypeKillerBonus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board)).gameObject;
+            board.ActivateBonus(GameData.Progress.BonusType.OneTypeKiller, true);
+            Tap(board.Data.Cells.First().Jewel);
+            EngineHost.RunFrames(600, () => !mortar.activeSelf);
+
+            // The mortar is gone and the jewels are being destroyed: no move is taken yet.
+            Assert.False(mortar.activeSelf);
+            Assert.Equal(BoardState.Prepare, board.State);
+            EngineHost.RunFrames(600, () => board.State == BoardState.Idle);
+            Assert.Equal(BoardState.Idle, board.State);
+
+            // The replace swaps two jewels, then plays the swap's steps.
+            GameData.Progress.Bonus replace = ProfileWrapper.Inst.Bonuses[GameData.Progress.BonusType.ReplaceBonus];
+            int charges = replace.Count;
+            board.ActivateBonus(GameData.Progress.BonusType.ReplaceBonus, true);
+            Tap(board.Data.Cells.First().Jewel);
+            Tap(board.Data.Cells.Last().Jewel);
+            EngineHost.RunFrames(600, () => replace.Count != charges);
+            Assert.Equal(BoardState.Prepare, board.State);
+        }
+
         private global::Board StartBoard()
         {
             global::Board board = BuildScene(m_level);

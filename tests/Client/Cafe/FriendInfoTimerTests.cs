@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CafeHudItems;
 using Tests.Client.Windows;
 using UnityEngine;
@@ -21,6 +22,26 @@ namespace Tests.Client.Cafe
 
             Assert.True(timer.gameObject.activeSelf);
             Widgets.Wait(() => !timer.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AFriendOnCooldownIsNotPreselected()
+        {
+            EngineHost.Reset();
+            BalanceWrapper.Reload();
+            ProfileWrapper.LoadNew();
+            ProfileWrapper.Inst.Tutorial.FriendChoiseLevel = 0;
+            FriendConfig chef = ProfileWrapper.Inst.Friends.All.First(f => f.Embedded);
+            chef.Cooldown = DateTime.UtcNow.AddMinutes(1);
+            FriendInfo card = Widgets.Add<FriendInfo>();
+            // As in the card's prefab, the timer is hidden until a cooldown shows it.
+            card.GetComponentInChildren<FriendInfoTimer>().gameObject.SetActive(false);
+            bool clicked = false;
+            card.OnFriendClick += (friend, avatar) => clicked = true;
+
+            card.Init(chef, 1, true);
+
+            Assert.False(clicked);
         }
     }
 }

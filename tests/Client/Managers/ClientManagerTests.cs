@@ -34,12 +34,17 @@ namespace Tests.Client.Managers
             tablet.Wallet[Currency.Coins] = 777;
             m_server.Storage.Accounts.Add(7, new Storage.Account { Id = 7, Profile = Serializer.Serialize(tablet, true), DeviceId = "tablet", DeviceName = "Tablet", LastSave = DateTime.Now.AddHours(1) });
             ProfileWrapper.Inst.Id = 7;
+            bool replaced = false;
+            Action onReplaced = () => replaced = true;
+            ProfileWrapper.OnPostReplaceProfile += onReplaced;
 
             main.StartCoroutine(ClientManager.Inst.Initialize(ProfileWrapper.Inst, DateTime.Now, false));
             Widgets.Wait(() => Object.FindObjectOfType<ProfileConflictWindow>() != null);
             Object.FindObjectOfType<ProfileConflictWindow>().ReplaceClick();
 
             Widgets.Wait(() => ProfileWrapper.Inst.Wallet[Currency.Coins] == 777);
+            ProfileWrapper.OnPostReplaceProfile -= onReplaced;
+            Assert.True(replaced);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Reflection;
+using Tests.Client.Windows;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +25,22 @@ namespace Tests.Client.Managers
             Assert.False(social.Network.IsLoggedIn);
             Assert.Empty(social.Network.Friends);
             Assert.NotNull(social.Network.Me);
+        }
+
+        [Fact]
+        public void TheCafeFacebookButtonOffersTheLoginWhileLoggedOut()
+        {
+            EngineHost.Reset();
+            BalanceWrapper.Reload();
+            ProfileWrapper.LoadNew();
+            Widgets.Main();
+            CafeFacebookButton button = Widgets.Add<CafeFacebookButton>();
+            var login = (GameObject)typeof(CafeFacebookButton).GetField("m_button", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button);
+
+            EngineHost.Frame();
+
+            Assert.True(button.gameObject.activeSelf);
+            Assert.True(login.activeSelf);
         }
     }
 }

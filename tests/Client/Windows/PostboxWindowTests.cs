@@ -33,18 +33,21 @@ namespace Tests.Client.Windows
             Widgets.Set(row, typeof(PostboxWindowMessageElement), "m_friendAvatars",
                 Enumerable.Range(0, 5).Select(i => Widgets.Prefab<Image>("test/avatar" + i)).ToList());
             Widgets.Set(postbox, typeof(PostboxWindow), "m_messagePrefab", row.gameObject);
-            // Ann sends a life from her game.
+            // Ann sends a life from her game, twice.
             main.SocialManager.Network.LogIn(new List<User> { new User { Id = "ann" }, new User { Id = "me" } });
+            ClientManager.Inst.SendItem(SocialItemType.Life, "", new[] { "me" });
             ClientManager.Inst.SendItem(SocialItemType.Life, "", new[] { "me" });
             Widgets.Wait(Widgets.ClientIdle);
             main.SocialManager.Network.LogIn(new List<User> { new User { Id = "me" }, new User { Id = "ann" } });
             int lives = ProfileWrapper.Inst.Lives.CurrectNumber;
 
-            // Fetched twice, as a profile upload fetches again: the life is listed once.
+            // Fetched twice, as a profile upload fetches again: one life is listed once, and the
+            // second one from the same friend is deleted on the server.
             ClientManager.Inst.UpdateItemList();
             ClientManager.Inst.UpdateItemList();
             Widgets.Wait(Widgets.ClientIdle);
             Assert.Single(ClientManager.Inst.Items);
+            Assert.Single(m_server.Storage.Items);
             Interface.Inst.PostboxWindow.Show();
             Widgets.Wait(() => Object.FindObjectOfType<PostboxWindowMessageElement>() != null);
             Object.FindObjectOfType<PostboxWindowMessageElement>().OkButtonClick();
